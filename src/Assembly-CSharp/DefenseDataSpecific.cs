@@ -1,0 +1,8 @@
+public class DefenseDataSpecific
+{
+	public float armor;
+
+	public float dps;
+
+	public float bonus;
+}

@@ -1,0 +1,8 @@
+namespace GooglePlayGames.BasicApi.Events
+{
+	public enum EventVisibility
+	{
+		Hidden = 1,
+		Revealed
+	}
+}

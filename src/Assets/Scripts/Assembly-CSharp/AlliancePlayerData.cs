@@ -1,0 +1,7 @@
+public class AlliancePlayerData
+{
+    public int id;
+    public string name;
+    public FlagAlliance flag;
+    public int rank;
+}

@@ -1,0 +1,4 @@
+public interface ICleanupable
+{
+	void Cleanup();
+}

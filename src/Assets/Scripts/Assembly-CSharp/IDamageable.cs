@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDamageable
+{
+	void WasHit(GameObject attacker);
+}

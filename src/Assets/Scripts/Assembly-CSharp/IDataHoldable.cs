@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDataHoldable<T>
+{
+	T Data { get; }
+}

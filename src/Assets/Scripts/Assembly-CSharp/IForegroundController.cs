@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IForegroundController
+{
+	void OnForeground();
+	void OnBackground();
+}

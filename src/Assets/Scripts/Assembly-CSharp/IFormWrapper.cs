@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IFormWrapper
+{
+	void AddField(string fieldName, string value);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IHangarTitansFilter
+{
+	string Tag { get; }
+
+	bool IsValid(TitanCollectionData collectionData);
+}

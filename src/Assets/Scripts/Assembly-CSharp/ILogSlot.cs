@@ -1,0 +1,11 @@
+using SimpleJSON;
+using UnityEngine;
+
+public interface ILogSlot
+{
+	Transform GetTransform();
+
+	JSONClass GetData();
+
+	int GetSortingValue();
+}

@@ -1,0 +1,4 @@
+public interface IMovable
+{
+	void StopedMoving();
+}

@@ -1,0 +1,4 @@
+public interface IObserverWK
+{
+	void Notify(EObserverMessageWK message, object sender, object data);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IOnSceneLoadedObserver
+{
+	void OnLevelWasLoadedEx(string loadedLevelName);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IPilotsPanelReceiver
+{
+	void SelectPilot(UINewAcademyPilot pilot);
+}

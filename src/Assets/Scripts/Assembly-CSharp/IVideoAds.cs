@@ -1,0 +1,6 @@
+using SimpleJSON;
+
+public interface IVideoAds
+{
+	void GiveRewards(JSONClass obj);
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public enum LOGIN_EVENT 
+{
+	TRY_LOGIN = 1, //0001
+	LOGGED = 2, //0010
+	DOWNLOAD_JSONS = 3, 
+	TRY_READ_CONFIG = 4,
+	CONFIG_READ = 5,
+	TRY_PARSE_USER_DATA = 6,
+	USER_DATA_PARSED = 7,
+	TRY_LOAD_SCENE = 8,
+	SCENE_LOADED = 9,
+	
+	COUNT = 10,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MainBaseStatus
+{
+	IDLE, 
+	UPGRADING, 
+	UPGRADED,
+}

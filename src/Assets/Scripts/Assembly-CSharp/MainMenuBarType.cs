@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MainMenuBarType
+{
+	ASSEMBLE, 
+	UPGRADE, 
+	FORGE, 
+}

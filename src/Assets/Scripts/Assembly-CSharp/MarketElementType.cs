@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum MarketElementType
+{
+	RESOURCES, 
+	PIECES, 
+	ARTIFACTS, 
+	PILOTS, 
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum MarketShopType
+{ 
+	ROOKIE
+}

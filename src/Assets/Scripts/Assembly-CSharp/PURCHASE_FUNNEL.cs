@@ -1,0 +1,12 @@
+public enum PURCHASE_FUNNEL
+{
+	None,
+	OnMarketPopupOpened,
+	OnMarketInitialized,
+	OnMarketPurchaseStarted,
+	OnMarketPurchase,
+	OnHTTPInit,
+	OnHTTPResult,
+	BackendValidating,
+	PurchaseFinished,
+}

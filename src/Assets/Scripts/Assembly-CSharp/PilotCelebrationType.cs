@@ -1,0 +1,6 @@
+public enum PilotCelebrationType
+{
+	NONE,
+	NEW,
+	UPGRADE
+}

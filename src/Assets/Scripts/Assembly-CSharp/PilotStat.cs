@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public enum PilotStat
+{
+	ATTACK,
+	DEFENSE,
+	HELPER,
+	TACTIC,
+}

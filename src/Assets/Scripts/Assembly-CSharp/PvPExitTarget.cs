@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum PvPExitTarget
+{
+	NULL, 
+	PVP_PANEL, 
+	RANKINGS, 
+	ALLIANCE,
+	SELF_DEFENSES,
+}

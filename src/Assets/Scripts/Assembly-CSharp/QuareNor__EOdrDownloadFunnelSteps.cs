@@ -1,0 +1,12 @@
+namespace QuareNor
+{
+	public enum EOdrDownloadFunnelSteps
+	{
+		None,
+		Initiated,
+		InProgress,
+		Error,
+		Fallback,
+		Finished
+	}
+}

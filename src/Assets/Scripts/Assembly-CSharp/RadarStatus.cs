@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum RadarStatus
+{
+	IDLE,
+	UPGRADING,
+	UPGRADED
+}

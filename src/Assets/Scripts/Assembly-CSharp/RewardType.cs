@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum RewardType {
+	GIFT, 
+	REWARD, 
+	
+	COUNT
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum TitanArm
+{
+	NONE,
+	LEFT,
+	RIGHT
+}

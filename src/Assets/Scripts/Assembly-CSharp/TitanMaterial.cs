@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum TitanMaterial
+{
+	COMBO = 0,
+	HERO = 1,
+}

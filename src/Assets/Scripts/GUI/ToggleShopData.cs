@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ToggleShopData : MonoBehaviour {
+
+    public MarketShopType shopType;
+}

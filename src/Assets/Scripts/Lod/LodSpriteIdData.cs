@@ -1,0 +1,7 @@
+using System;
+
+[Serializable()]
+public class LodSpriteIdStorage {
+	public string						guid;
+	public string						name;
+}

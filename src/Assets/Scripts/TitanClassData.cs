@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TitanClassData : MonoBehaviour
+{
+    public TitanClass titanClass;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class RankDividerElement : MonoBehaviour {
+
+	public Text lbl;
+
+	public void Init(int lvl){
+		lbl.text = lvl.ToString();
+	}
+}

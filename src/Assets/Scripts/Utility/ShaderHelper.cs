@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static class ShaderHelper
+{
+	public static void RenewShaders(GameObject o)
+	{}
+}

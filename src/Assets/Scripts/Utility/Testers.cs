@@ -1,0 +1,4 @@
+public class Testers
+{
+	public static bool Test = false;
+}

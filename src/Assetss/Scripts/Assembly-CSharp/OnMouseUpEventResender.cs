@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OnMouseUpEventResender : MonoBehaviour {
+
+	void OnMouseUp()
+	{
+		transform.root.SendMessage("OnMouseUp");
+	}
+}

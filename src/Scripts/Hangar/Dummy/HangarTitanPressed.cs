@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HangarTitanPressed : MonoBehaviour
+{
+    public HangarTitanVisualizer visualizer;
+
+    private void OnMouseUpAsButton()
+    {
+        visualizer.Clicked();
+    }
+}

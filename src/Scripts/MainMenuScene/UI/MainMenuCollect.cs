@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MainMenuCollect : MonoBehaviour
+{
+    void Start() {
+    }
+
+    void Update() {
+    }
+}

@@ -1,0 +1,6 @@
+public enum AcademyStatus
+{
+    IDLE = 0,
+    UPGRADING,
+    UPGRADED
+}

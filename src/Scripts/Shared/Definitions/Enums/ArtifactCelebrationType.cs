@@ -1,0 +1,5 @@
+public enum ArtifactCelebrationType
+{
+    NONE = 0,
+    RANK_UP
+}

@@ -1,0 +1,7 @@
+public enum AttackType
+{
+    MELEE = 0,
+    RANGED,
+    NONE,
+    COUNT
+}

@@ -1,0 +1,7 @@
+public enum ButtonClicks
+{
+	NORMAL = 0,
+	BACK,
+	CONFIRM,
+	ERROR
+}

@@ -1,0 +1,5 @@
+public enum CameraType
+{
+	MAIN_UI = 0,
+	SCENE
+}

@@ -1,0 +1,6 @@
+public enum CollectionsTypes
+{
+    BASIC = 0,
+    HYBRID,
+    SECRET,
+}

@@ -1,0 +1,20 @@
+public enum ContextTutorials
+{
+    TITAN_DEPLOYMENT,
+    SPEEDUPS,
+    RANKUP,
+    PILOT_UPGRADE,
+    GO_TO_DEFENSE,
+    DEFENSE,
+    ALLIANCES_MAIN,
+    ALLIANCES,
+    FUSER,
+    GO_TO_PVP,
+    PVP,
+    GO_TO_ACADEMY,
+    ACADEMY,
+    HANGAR_3,
+    FORGE_3,
+    HANGAR_PRE_BATTLE_01,
+    COUNT
+}

@@ -1,0 +1,6 @@
+public enum CostType
+{
+    TITANIUM = 0,
+    URANIUM,
+    CREDITS
+}

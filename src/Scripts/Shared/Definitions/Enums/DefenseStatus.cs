@@ -1,0 +1,6 @@
+public enum DefenseStatus
+{
+    IDLE = 0,
+    UPGRADING,
+    UPGRADED
+}

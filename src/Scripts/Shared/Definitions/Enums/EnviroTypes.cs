@@ -1,0 +1,10 @@
+public enum EnviroTypes
+{
+    GRASS = 0,
+    CRYSTAL,
+    CRYSTAL_EVO_1,
+    ALLIANCE,
+    GRASS_EVO_1,
+    LAVA,
+    THUNDRA
+}

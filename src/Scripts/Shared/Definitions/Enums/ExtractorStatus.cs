@@ -1,0 +1,8 @@
+public enum ExtractorStatus
+{
+    IDLE = 0,
+    WORKING,
+    WAITING_TO_COLLECT,
+    UPGRADING,
+    UPGRADED
+}

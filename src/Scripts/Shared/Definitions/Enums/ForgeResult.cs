@@ -1,0 +1,7 @@
+public enum ForgeResult
+{
+    PIECE = 0,
+    PILOT_CARD,
+    ARTIFACT,
+    NOTHING
+}

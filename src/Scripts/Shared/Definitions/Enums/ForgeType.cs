@@ -1,0 +1,8 @@
+public enum ForgeType
+{
+    FREE_ONLY = 0,
+    PREMIUM,
+    FREE,
+    PILOTS,
+    OTHER
+}

@@ -1,0 +1,7 @@
+public enum GoalCategory
+{
+    BATTLE = 0,
+    TITANS,
+    UPGRADE,
+	DAILY
+}

@@ -1,0 +1,12 @@
+using SimpleJSON;
+
+namespace UTNotifications
+{
+    public static class JSON
+    {
+        public static JSONNode Parse(string aJSON)
+        {
+            return JSONNode.Parse(aJSON);
+        }
+    }
+}

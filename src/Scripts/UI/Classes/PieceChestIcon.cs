@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PieceChestIcon : MonoBehaviour
+{
+	public CardPiece card;
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+using SimpleJSON;
+
+
+public class TutorialStepWaitTillDestroyedAll : TutorialStepWait {
+
+    public TutorialStepWaitTillDestroyedAll(int id, string nameValue, JSONClass dataValuesValue)
+        : base(id, nameValue, dataValuesValue)
+    {
+
+    }
+
+    public override void Start()
+    {
+        RealStart();
+    }
+    public override void RealStart() {
+        TutorialManager.instance.DelayedCall(CheckIfCondtionZ, 0.2f);
+        TutorialManager.instance.block3dActions = false;
+        TutorialManager.instance.BlockerBattle.SetActive(false);
+        if (this.pause == true)
+            Time.timeScale = 0;
+    }
+
+    public void CheckIfCondtionZ() {
+        CheckIfCondtion();
+    }
+
+    public override bool CheckIfCondtion() {
+        if (GridControl.instance.AllTurretsAreGone())
+        {
+            _Condition = true;
+            doNotCallDelay = true;
+            TutorialManager.instance.CancelDelayedCall();
+            if (TutorialManager.instance.activeBattleTutorial == 1) {
+                TutorialManager.instance.block3dActions = true;
+                TutorialManager.instance.BlockerBattle.SetActive(true);
+            }
+            return true;
+        }
+        else
+        {
+            TutorialManager.instance.DelayedCall(CheckIfCondtionZ, 0.2f);
+            return false;
+        }
+    }
+
+    public override void CallStartDelayed() {
+        TutorialManager.instance.DelayedCall(RealStart, delay);
+    }
+}

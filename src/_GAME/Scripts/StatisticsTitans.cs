@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StatisticsTitans : MonoBehaviour
+{
+	public int turretsDestoryed;
+
+	public void addTurretDestoryed()
+	{
+		turretsDestoryed++;
+	}
+}

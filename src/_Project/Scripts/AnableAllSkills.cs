@@ -1,0 +1,10 @@
+using UnityEngine;
+using GameAnalyticsSDK;
+
+public class AnableAllSkills : MonoBehaviour {
+
+	public void OnClick () {
+        SetStatsManager.ADD_ALL_SKILLS = true;
+        SceneLoaderHelper.LoadScene(SceneLoaderHelper.GetActiveSceneName());
+	}
+}

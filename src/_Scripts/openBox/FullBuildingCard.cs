@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FullBuildingCard : MonoBehaviour 
+{
+	public BuildingCard			card;
+	public GameObject			infoFrameObj;
+	public Text					lblName;
+	public Text					lblLevel;
+
+	public void Init( string building, int level, bool animation = false, float animSpeed = 0.3f, float delay = 0.0f )
+	{
+		card.Init( building, animation, animSpeed, delay );
+		
+		if (animation)
+		{
+			card.Pressed();
+			
+			infoFrameObj.GetComponent<RectTransform>().anchoredPosition = new Vector3(-1071.0f, 0.0f, 0.0f);
+			LeanTween.move( infoFrameObj.GetComponent<RectTransform>(), new Vector3(0.0f, 0.0f, 0.0f), animSpeed ).setEase(LeanTweenType.linear).setDelay( delay+animSpeed ).useEstimatedTime = true;
+		}
+		else
+		{
+			infoFrameObj.GetComponent<RectTransform>().anchoredPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		}
+			
+		lblName.text    = LocalizationManager.Instance.GetText("tid_building_" + building);
+		lblLevel.text   = LocalizationManager.Instance.GetText("tid_level") + " " + level.ToString();
+	}
+}
