@@ -422,7 +422,7 @@ public class PopupManager : MonoBehaviour
         _currentPopup.Add (popupDifferentAccounts);
     }
 
-    public void ShowAlertPopup(string title, string description, System.Action callback, bool closable = true, bool inBattle = false)
+    public void ShowAlertPopup(string title, string description, System.Action callback = null, bool closable = true, bool inBattle = false)
     {
         CheckCurrentPopup();
         back.SetActive(false);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Spine.Unity;
 
 public class ArrowControl : MonoBehaviour 
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Spine.Unity;
-using I2.Loc;
 using System.Collections.Generic;
 
 public class PilotPopupControl : MonoBehaviour 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
-using Javelin.Action;
 
 public class CalvenoAnalytics : MonoBehaviour, IForegroundController
 {

@@ -1,11 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ConnectionManagers;
-using PromoSystem;
 using SimpleJSON;
-using Pooling;
-using Stores.Component;
 
 public class GridControl : MonoBehaviour {
 	private GameObject _doorObject;

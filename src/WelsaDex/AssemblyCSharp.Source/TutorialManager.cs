@@ -1,4 +1,3 @@
-using GameDataEditor;
 using SimpleJSON;
 using System;
 using System.Collections;

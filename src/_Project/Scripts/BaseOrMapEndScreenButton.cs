@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using W;
-using PathologicalGames;
-using MessagePack;
-using GameAnalyticsSDK;
 
 
 public class BaseOrMapEndScreenButton : MonoBehaviour

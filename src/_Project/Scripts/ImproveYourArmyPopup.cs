@@ -1,5 +1,4 @@
 using UnityEngine;
-using N2DI.CarouselView;
 
 public class ImproveYourArmyPopup : MonoBehaviour {
 

@@ -1,8 +1,6 @@
 using System;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
-using W;
 using Random = UnityEngine.Random;
 
 public class TitanPlaceEndScreen : MonoBehaviour

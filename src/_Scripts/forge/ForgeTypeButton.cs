@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rewards;
 using UnityEngine.UI;
 
 public class ForgeTypeButton : MonoBehaviour 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using NativeToolbox;
 using System.Collections.Generic;
-using Stores;
 using UnityEngine.Purchasing;
 using SimpleJSON;
 using System;

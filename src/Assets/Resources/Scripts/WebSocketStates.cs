@@ -1,11 +1,8 @@
-using WebSocketSharp;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
 using System;
-using ValroRio;
-using Newtonsoft.Json;
 
 public class WebsocketReconnectData
 {

@@ -8,9 +8,8 @@ using BestHTTP;
 using BestHTTP.WebSocket;
 using SimpleJSON;
 using System.Text.RegularExpressions;
-using CalvenoAnalytics;
+using static CalvenoAnalytics;
 using UnityEngine.SceneManagement;
-using AudioSupervisor;
 
 public class ConnectionManager : MonoBehaviour, IForegroundController, IRemoteDataSubscriber {
 
@@ -1399,12 +1398,12 @@ public class ConnectionManager : MonoBehaviour, IForegroundController, IRemoteDa
 
 	private IEnumerator WaitForCalvenoAnalytics(string ev, Dictionary<string, object> dic)
 	{
-		while(CalvenoAnalytics.CalvenoAnalytics.Instance == null)
+		while(CalvenoAnalytics.Instance == null)
 		{
 			yield return null;
 		}
 
-		CalvenoAnalytics.CalvenoAnalytics.Instance.SendEvent(ev, dic);
+		CalvenoAnalytics.Instance.SendEvent(ev, dic);
 	}
 
 	public void CheckJSONVersion(string response)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using Kongregate.Mobile.KongregateAPI;
 using UnityEngine.UI;
 
 public class TitanSelectButtonsManager : MonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Multiplayer.Scripts.Utility;
 using UnityEngine;
 
 public static class ThumbsLoaderHelper

@@ -1,4 +1,3 @@
-using MiniJSON;
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using MiniJSON;
 using SimpleJSON;
 
 public class PveEventStartCommand : Command

@@ -1,7 +1,6 @@
 #pragma warning disable 0649
 using System;
 using System.Collections;
-using Clans;
 using UnityEngine;
 using UnityEngine.UI;
 

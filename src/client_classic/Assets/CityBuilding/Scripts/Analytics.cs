@@ -5,8 +5,6 @@ using System.Runtime.InteropServices;
 using System.Linq;
 
 #if UNITY_ANDROID
-using NativeToolsLib;
-using OnePF;
 #endif
 
 using UnityEngine.Purchasing;
@@ -14,7 +12,6 @@ using UnityEngine.Analytics;
 using SimpleJSON;
 
 #if ENABLE_NATIVETOOLSPLUGIN
-using NativeToolKit;
 #endif
 
 public class AnalyticsManager

@@ -1,5 +1,3 @@
-using GameInput.Gestures;
-using GameInput.Handlers;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using SimpleJSON;
-using ExtensionMethods;
-using I2.Loc;
 
 public class AlliancePlayerSendMessagePanel : MonoBehaviour, IResourcesModuleHooked {
 

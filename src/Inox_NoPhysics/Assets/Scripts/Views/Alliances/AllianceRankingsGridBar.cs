@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
-using ExtensionMethods;
-using I2.Loc;
 
 public class AllianceRankingsGridBar : MonoBehaviour {
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ExtensionMethods;
 
 using SimpleJSON;
-using I2.Loc;
 
 public class AllianceRankingsPanel : MonoBehaviour {
 	

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
-using I2.Loc;
 
 public class AllianceSendMessagePanel : MonoBehaviour {
 

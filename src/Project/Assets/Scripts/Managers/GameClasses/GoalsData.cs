@@ -92,7 +92,7 @@ public class GoalsData
 		obj["battle"] = bclasses;
 
 		JSONClass rclasses = new JSONClass();
-		foreach(KeyValuePair<TitanClass, ObmelorDictionary<TitanPartType, int>> pair in rclasses)
+		foreach(KeyValuePair<TitanClass, ObmelorDictionary<TitanPartType, int>> pair in (JSONNode)rclasses)
 		{
 			JSONClass tmp = new JSONClass();
 			foreach(KeyValuePair<TitanPartType, int> pair2 in pair.Value)

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
 using System.Linq;
 using SimpleJSON;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using NewPlayerProfile.Model;
 using UnityEngine.UI;
 using SimpleJSON;
 using System;

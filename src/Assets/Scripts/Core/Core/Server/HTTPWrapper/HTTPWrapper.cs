@@ -15,7 +15,7 @@ public class HTTPWrapper<T> where T : struct
         Func<IEnumerator, Coroutine> startCoroutine,
         Action<IFormWrapper, T> onInit,
         Action<string, string, T> onResult,
-        EHTTPMethod method
+        EHTTPMethod method = EHTTPMethod.Get
     )
     {
         _httpLogic = new BestHTTPLogic<T>(salt, url, endpoint, query, startCoroutine, onInit, onResult, method);

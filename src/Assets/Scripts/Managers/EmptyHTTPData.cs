@@ -1,0 +1,4 @@
+// The data of an HTTP request that carries none.
+public struct EmptyHTTPData
+{
+}

@@ -1,0 +1,9 @@
+using SimpleJSON;
+
+public abstract class Command
+{
+	public string id;
+	public int ts;
+
+	public abstract JSONClass ToJSON();
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public class ObmelorDictionary<K, V> : Dictionary<K, V>
+{
+	public ObmelorDictionary() {}
+	public ObmelorDictionary(IDictionary<K, V> source) : base(source) {}
+}

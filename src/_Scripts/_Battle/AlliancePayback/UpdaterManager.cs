@@ -1,0 +1,4 @@
+public static class UpdaterManager
+{
+	public const string METHOD_POST = "POST";
+}

@@ -1,0 +1,225 @@
+// Stand-in for the game's server: login and register, the game data files, the commands WebSocket and the
+// services the client calls, answered on 127.0.0.1 only from what the client sends and the player states it keeps.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+	public partial class Server : IDisposable
+	{
+		// The game data files the client downloads at login (GameDataManager.ParseConfig reads each).
+		public static readonly string[] ConfigNames = { "texts", "globals", "items", "player", "alliances", "goals", "tutorial", "store", "offers", "autobattle", "forge", "hangar", "extractors", "pve_events", "pve", "academy", "fuser", "pvp", "defense", "notifications", "defense_models", "black_market", "time_box", "video_ads" };
+
+		readonly HttpListener _listener = new HttpListener();
+		readonly string _dataDir;
+		readonly string _resourcesDir;
+		readonly string _startState;
+		readonly Dictionary<string, string> _configHashes = new Dictionary<string, string>();
+		readonly object _lock = new object();
+		JsonObject _players;
+		readonly Random _random = new Random();
+
+		public string Url { get; }
+		public readonly List<string> Received = new List<string>();
+
+		// dataDir keeps the registered players (players.json); resourcesDir holds the game data files;
+		// startState is the state file a new player gets (the start of the tutorial by default).
+		public Server(string dataDir, string resourcesDir, string startState = null)
+		{
+			_dataDir = dataDir;
+			_resourcesDir = resourcesDir;
+			_startState = startState ?? Path.Combine(StatesDir, "new_player.json");
+			Directory.CreateDirectory(dataDir);
+			string playersFile = Path.Combine(dataDir, "players.json");
+			_players = File.Exists(playersFile) ? JsonNode.Parse(File.ReadAllText(playersFile)).AsObject() : new JsonObject();
+			foreach (string name in ConfigNames)
+			{
+				string file = Path.Combine(resourcesDir, name + ".json");
+				if (File.Exists(file))
+				{
+					_configHashes[name] = Convert.ToHexString(SHA1.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+				}
+			}
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Url = "http://127.0.0.1:" + port;
+			_listener.Prefixes.Add(Url + "/");
+			_listener.Start();
+			Task.Run(Loop);
+		}
+
+		public static string StatesDir => Path.Combine(AppContext.BaseDirectory, "states");
+
+		async Task Loop()
+		{
+			while (_listener.IsListening)
+			{
+				HttpListenerContext ctx;
+				try { ctx = await _listener.GetContextAsync(); }
+				catch { return; }
+				_ = Task.Run(() => Handle(ctx));
+			}
+		}
+
+		async Task Handle(HttpListenerContext ctx)
+		{
+			string host = ctx.Request.Headers["X-Original-Host"] ?? "";
+			string path = ctx.Request.Url.AbsolutePath;
+			try
+			{
+				if (ctx.Request.IsWebSocketRequest)
+				{
+					await Commands(ctx, path.Trim('/'));
+					return;
+				}
+				string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+				var form = Form(ctx.Request.Url.Query.TrimStart('?'));
+				foreach (var kv in Form(body)) form[kv.Key] = kv.Value;
+				lock (_lock) Received.Add(host + path);
+				if (host.StartsWith("config.")) { Reply(ctx, Config(path)); }
+				else if (host.Contains("login.")) { Reply(ctx, Login(path, form)); }
+				else { Reply(ctx, Service(host, path, ctx.Request.HttpMethod, form)); }
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("[GameServer] " + e);
+				try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch { }
+			}
+		}
+
+		static Dictionary<string, string> Form(string text)
+		{
+			var form = new Dictionary<string, string>();
+			foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = pair.IndexOf('=');
+				if (eq > 0) form[WebUtility.UrlDecode(pair.Substring(0, eq))] = WebUtility.UrlDecode(pair.Substring(eq + 1));
+			}
+			return form;
+		}
+
+		static void Reply(HttpListenerContext ctx, string text)
+		{
+			if (text == null) { ctx.Response.StatusCode = 404; text = "{\"status\":\"error\",\"error\":\"not found\"}"; }
+			byte[] bytes = Encoding.UTF8.GetBytes(text);
+			ctx.Response.ContentType = "application/json";
+			ctx.Response.ContentLength64 = bytes.Length;
+			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			ctx.Response.Close();
+		}
+
+		string Config(string path)
+		{
+			string hash = Path.GetFileNameWithoutExtension(path);
+			var kv = _configHashes.FirstOrDefault(c => c.Value == hash);
+			return kv.Key == null ? null : File.ReadAllText(Path.Combine(_resourcesDir, kv.Key + ".json"));
+		}
+
+		static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+		// GET login.../tw/ registers a new player; GET login.../tw/{id} logs an existing one in.
+		string Login(string path, Dictionary<string, string> query)
+		{
+			string id = path.Split('/', StringSplitOptions.RemoveEmptyEntries).Skip(1).FirstOrDefault();
+			JsonObject player;
+			lock (_lock)
+			{
+				if (string.IsNullOrEmpty(id) || !_players.ContainsKey(id))
+				{
+					id = (100000 + _players.Count + 1).ToString();
+					player = new JsonObject { ["name"] = "Player" + id, ["state"] = JsonNode.Parse(File.ReadAllText(_startState)) };
+					_players[id] = player;
+					Save();
+				}
+				player = _players[id].AsObject();
+			}
+			var config = new JsonObject();
+			foreach (var kv in _configHashes) config[kv.Key] = kv.Value;
+			var data = new JsonObject
+			{
+				["player"] = id,
+				["session"] = ((uint)_random.Next(100000, int.MaxValue)).ToString(),
+				["ts"] = Now,
+				["version"] = 1,
+				["extension"] = "",
+				["config"] = config,
+				["urls"] = new JsonObject { ["store"] = "", ["twitter"] = new JsonArray("", ""), ["facebook"] = new JsonArray("", "") },
+				["state"] = player["state"].DeepClone(),
+			};
+			return new JsonObject { ["status"] = "success", ["data"] = data }.ToJsonString();
+		}
+
+		void Save()
+		{
+			File.WriteAllText(Path.Combine(_dataDir, "players.json"), _players.ToJsonString());
+		}
+
+		// The commands WebSocket: each command packet is acked with its pack number; settings and chat are answered on their channels.
+		async Task Commands(HttpListenerContext ctx, string playerId)
+		{
+			var wsCtx = await ctx.AcceptWebSocketAsync(null);
+			WebSocket ws = wsCtx.WebSocket;
+			var buffer = new byte[1 << 16];
+			while (ws.State == WebSocketState.Open)
+			{
+				var text = new StringBuilder();
+				WebSocketReceiveResult r;
+				do
+				{
+					r = await ws.ReceiveAsync(buffer, CancellationToken.None);
+					if (r.MessageType == WebSocketMessageType.Close) { await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None); return; }
+					text.Append(Encoding.UTF8.GetString(buffer, 0, r.Count));
+				} while (!r.EndOfMessage);
+				lock (_lock) Received.Add("ws " + text);
+				JsonNode answer = Message(playerId, JsonNode.Parse(text.ToString()).AsObject());
+				if (answer != null)
+				{
+					await ws.SendAsync(Encoding.UTF8.GetBytes(answer.ToJsonString()), WebSocketMessageType.Text, true, CancellationToken.None);
+				}
+			}
+		}
+
+		JsonNode Message(string playerId, JsonObject msg)
+		{
+			if (msg.ContainsKey("pack"))
+			{
+				return new JsonObject { ["status"] = "success", ["data"] = new JsonObject { ["pack"] = msg["pack"].GetValue<int>() } };
+			}
+			string channel = (string)msg["channel"], type = (string)msg["type"];
+			if (channel == "settings" && type == "login")
+			{
+				JsonObject player;
+				lock (_lock) player = _players[playerId]?.AsObject();
+				var data = new JsonObject
+				{
+					["offers"] = new JsonObject(),
+					["rankings"] = new JsonObject { ["ranking"] = "ranking", ["alliance_ranking"] = "alliance_ranking" },
+					["trophies"] = player?["state"]?["pvp"]?["trophies"]?.DeepClone() ?? 0,
+				};
+				return new JsonObject { ["channel"] = channel, ["type"] = type, ["data"] = data };
+			}
+			if (channel == "settings" && type == "return")
+			{
+				return new JsonObject { ["channel"] = channel, ["type"] = type, ["data"] = new JsonObject { ["ts"] = Now, ["config"] = 1 } };
+			}
+			return Chat(playerId, msg);
+		}
+
+		public void Dispose()
+		{
+			_listener.Close();
+		}
+	}
+}

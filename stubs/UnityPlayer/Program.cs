@@ -1,0 +1,144 @@
+// Stand-in for the Unity player: starts the game-server stand-in, loads scene 0, runs the frame loop and takes typed input.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace UnityPlayer
+{
+	public static class Program
+	{
+		const string Usage = "commands: frames N | click PATH | type PATH TEXT | tree [PATH] | scene | quit";
+
+		public static int Main(string[] args)
+		{
+			string data = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ?? "playerdata", script = null, state = null;
+			bool server = true;
+			for (int i = 0; i < args.Length; i++)
+			{
+				switch (args[i])
+				{
+					case "--data": data = args[++i]; break;
+					case "--script": script = args[++i]; break;
+					case "--state": state = args[++i]; break;
+					case "--no-server": server = false; break;
+					default: Console.Error.WriteLine("usage: UnityPlayer [--data DIR] [--script FILE] [--state FILE] [--no-server]"); return 2;
+				}
+			}
+			using (var game = Start(Path.GetFullPath(data), server, state))
+			{
+				TextReader input = script != null ? new StreamReader(script) : Console.In;
+				Console.WriteLine(Usage);
+				string line;
+				while ((line = input.ReadLine()) != null)
+				{
+					if (script != null) Console.WriteLine("> " + line);
+					if (!Execute(line.Trim(), Console.Out)) break;
+				}
+			}
+			return 0;
+		}
+
+		// Points the game at its data folder and (unless told not to) at a local game server, then loads scene 0.
+		public static IDisposable Start(string data, bool server = true, string state = null)
+		{
+			Directory.CreateDirectory(data);
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+			GameServer.Server gameServer = null;
+			if (server && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+			{
+				gameServer = new GameServer.Server(Path.Combine(data, "server"), Resources.Root, state == null ? null : Path.GetFullPath(state));
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", gameServer.Url);
+			}
+			SceneManager.buildScenes = Scenes.BuildOrder;
+			SceneManager.sceneBuilder = Scenes.Build;
+			SceneManager.LoadScene(0);
+			PlayerLoop.RunFrame();
+			return gameServer;
+		}
+
+		public static bool Execute(string line, TextWriter output)
+		{
+			string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) return true;
+			switch (words[0])
+			{
+				case "frames":
+					int n = words.Length > 1 ? int.Parse(words[1]) : 1;
+					for (int i = 0; i < n; i++) PlayerLoop.RunFrame();
+					break;
+				case "click":
+					output.WriteLine(Click(line.Substring(6).Trim()) ? "clicked" : "no such active object, or nothing to click there");
+					break;
+				case "type":
+					var field = Find(words.Length > 1 ? words[1] : "")?.GetComponent<InputField>();
+					if (field == null) { output.WriteLine("no active input field there"); break; }
+					field.text = words.Length > 2 ? words[2] : "";
+					field.DeactivateInputField();
+					break;
+				case "tree":
+					var top = words.Length > 1 ? Find(line.Substring(5).Trim()) : null;
+					foreach (var root in top != null ? new[] { top } : PlayerLoop.Roots.ToArray()) Print(root, 0, output);
+					break;
+				case "scene":
+					output.WriteLine(SceneManager.GetActiveScene().name);
+					break;
+				case "quit":
+					return false;
+				default:
+					output.WriteLine(Usage);
+					break;
+			}
+			return true;
+		}
+
+		// A path is a chain of object names from a root ("Canvas/Panel/Button"); a name alone finds the first active object so named.
+		public static GameObject Find(string path)
+		{
+			var go = GameObject.Find(path);
+			return go != null && go.activeInHierarchy ? go : null;
+		}
+
+		// A tap: pointer down, up and click, each sent to the nearest object up the hierarchy that handles it, as Unity's event system does.
+		public static bool Click(string path)
+		{
+			var go = Find(path);
+			if (go == null) return false;
+			var pointer = new PointerEventData(EventSystem.current);
+			bool handled = false;
+			handled |= Send<IPointerDownHandler>(go, h => h.OnPointerDown(pointer));
+			handled |= Send<IPointerUpHandler>(go, h => h.OnPointerUp(pointer));
+			handled |= Send<IPointerClickHandler>(go, h => h.OnPointerClick(pointer));
+			return handled;
+		}
+
+		static bool Send<T>(GameObject go, Action<T> call)
+		{
+			for (var t = go.transform; t != null; t = t.parent)
+			{
+				var handlers = t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
+				if (handlers.Length == 0) continue;
+				foreach (var h in handlers) call(h);
+				return true;
+			}
+			return false;
+		}
+
+		static void Print(GameObject go, int depth, TextWriter output)
+		{
+			if (!go.activeInHierarchy) return;
+			var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+			var text = go.GetComponent<Text>();
+			if (text != null && !string.IsNullOrEmpty(text.text)) line.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+			if (go.GetComponent<Button>() != null) line.Append(" [button]");
+			if (go.GetComponent<InputField>() != null) line.Append(" [input]");
+			if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
+			output.WriteLine(line);
+			foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, output);
+		}
+	}
+}

@@ -1,0 +1,163 @@
+// Stand-in for the Unity player's scene files: builds each scene the game loads by name, from the game's own classes,
+// with their inspector fields filled with blank placeholders of the right type, as Unity would deserialize them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace UnityPlayer
+{
+	public static class Scenes
+	{
+		public static readonly string[] BuildOrder = { "LoginScene", "ReloadingScene", "MainMenuSceneAndroid", "TutorialHangarScene", "RadarScene", "BattleEditor", "DefenseEditorAndroid", "AllianceSceneAndroid", "AllianceBattleEditor", "AllianceDefenseEditor" };
+
+		static readonly Assembly game = Assembly.Load("Assembly-CSharp");
+		static readonly Assembly engine = typeof(GameObject).Assembly;
+		const int MaxDepth = 3;
+
+		// Each scene: its objects (a path, then the scripts on it), in the order Unity starts them.
+		static readonly Dictionary<string, string[][]> scenes = new Dictionary<string, string[][]>
+		{
+			["LoginScene"] = new[]
+			{
+				new[] { "EventSystem", "UnityEngine.EventSystems.EventSystem" },
+				new[] { "CommandManager", "CommandManager" },
+				new[] { "CalvenoAnalytics", "CalvenoAnalytics" },
+				new[] { "ConnectionManager", "ConnectionManager" },
+				new[] { "MegaManager", "MegaManager", "PlayerManager" },
+				new[] { "Canvas/TopBar", "TopBarController" },
+				new[] { "TutorialManager", "TutorialManager" },
+				new[] { "GoalsManager", "GoalsManager" },
+				new[] { "SharedImagesManagerEx", "SharedImagesManagerEx" },
+				new[] { "SoundManager", "SoundManager" },
+				new[] { "Canvas/LoadingPanelText", "UILoadingPanelText" },
+				new[] { "Canvas/LoadingPanel", "UILoadingPanelControl" },
+				new[] { "PopupManager", "PopupManager" },
+			},
+			["ReloadingScene"] = new string[0][],
+			["MainMenuSceneAndroid"] = new[]
+			{
+				new[] { "EventSystem", "UnityEngine.EventSystems.EventSystem" },
+				new[] { "Canvas/MainMenu", "MainMenuController" },
+			},
+		};
+
+		public static void Build(string name)
+		{
+			if (!scenes.TryGetValue(name, out var objects))
+			{
+				Debug.LogWarning("UnityPlayer: no scene named " + name);
+				return;
+			}
+			var made = new List<Component>();
+			var roots = new List<GameObject>();
+			foreach (var spec in objects)
+			{
+				var go = Path(spec[0], roots);
+				foreach (var script in spec.Skip(1))
+				{
+					var type = game.GetType(script) ?? engine.GetType(script);
+					if (type == null) { Debug.LogWarning("UnityPlayer: no script " + script + " for " + name); continue; }
+					made.Add(go.AddComponent(type));
+				}
+			}
+			foreach (var c in made) Fill(c, made, 0);
+			if (name == "LoginScene") SetLogin(made);
+			foreach (var root in roots) root.SetActive(true);
+		}
+
+		// ConnectionManager's default game data: the texts shipped with the game.
+		static void SetLogin(List<Component> made)
+		{
+			var cm = made.FirstOrDefault(c => c.GetType().Name == "ConnectionManager");
+			cm?.GetType().GetField("defaultJSONS").SetValue(cm, new[] { Resources.Load<TextAsset>("texts") }.Where(t => t != null).ToArray());
+		}
+
+		static GameObject Path(string path, List<GameObject> roots)
+		{
+			GameObject go = null;
+			foreach (var part in path.Split('/'))
+			{
+				var child = go == null ? roots.FirstOrDefault(r => r.name == part) : go.transform.Find(part)?.gameObject;
+				if (child == null)
+				{
+					child = new GameObject(part);
+					if (go == null) { child.SetActive(false); roots.Add(child); }
+					else child.transform.SetParent(go.transform, false);
+				}
+				go = child;
+			}
+			return go;
+		}
+
+		// The fields Unity serializes: public or [SerializeField], not static, readonly or [NonSerialized].
+		static IEnumerable<FieldInfo> Serialized(Type type)
+		{
+			for (var t = type; t != null && t.Assembly != engine && t != typeof(object); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized)
+						yield return f;
+		}
+
+		static void Fill(object target, List<Component> made, int depth)
+		{
+			var owner = (target as Component)?.gameObject;
+			foreach (var f in Serialized(target.GetType()))
+			{
+				if (f.GetValue(target) != null) continue;
+				// A field hidden from the inspector holds no scene reference, only the defaults Unity gives.
+				bool references = owner != null && !f.IsDefined(typeof(HideInInspector));
+				var value = Placeholder(f.FieldType, f.Name, owner, references, made, depth);
+				if (value != null) f.SetValue(target, value);
+			}
+		}
+
+		static object Placeholder(Type t, string name, GameObject owner, bool references, List<Component> made, int depth)
+		{
+			if (t == typeof(string)) return "";
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (typeof(UnityEventBase).IsAssignableFrom(t)) return t.IsAbstract ? null : Activator.CreateInstance(t);
+			bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+			if (t == typeof(GameObject))
+			{
+				if (!references) return null;
+				return prefab ? PlayerLoop.Asset(() => new GameObject(name)) : Child(owner, name);
+			}
+			if (typeof(Component).IsAssignableFrom(t))
+			{
+				if (!references || t.IsAbstract || depth >= MaxDepth) return null;
+				var existing = made.FirstOrDefault(t.IsInstanceOfType);
+				if (existing != null && !prefab) return existing;
+				var go = prefab ? PlayerLoop.Asset(() => new GameObject(name)) : Child(owner, name);
+				var c = t == typeof(Transform) ? go.transform : go.GetComponent(t) ?? go.AddComponent(t);
+				Fill(c, made, depth + 1);
+				return c;
+			}
+			if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+			{
+				if (!references || t.IsAbstract || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+				var asset = (UnityEngine.Object)Activator.CreateInstance(t, true);
+				asset.name = name;
+				return asset;
+			}
+			if (t.IsClass && !t.IsAbstract && t.IsSerializable && t.Assembly == game && depth < MaxDepth && t.GetConstructor(Type.EmptyTypes) != null)
+			{
+				var value = Activator.CreateInstance(t);
+				Fill(value, made, depth + 1);
+				return value;
+			}
+			return null;
+		}
+
+		static GameObject Child(GameObject owner, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(owner.transform, false);
+			return go;
+		}
+	}
+}
