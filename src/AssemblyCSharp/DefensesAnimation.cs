@@ -13,6 +13,8 @@ public class DefensesAnimationControl : MonoBehaviour
 	public const int ANIM_ID_SHOW = 0;
 	public const int ANIM_ID_SHOOT_RANGE_RIGHT = 1;
 	public const int ANIM_ID_SHOOT_RANGE_LEFT = 2;
+	public const int SHOOTR_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_RANGE_RIGHT;
+	public const int SHOOTL_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_RANGE_LEFT;
 	
 	//
 	//PRIVATE MEMBERS

@@ -20,6 +20,11 @@ public class TitanRangedAnimationControl : TitansAnimationBase
 	public const int ANIM_ID_LASER_BEAM = 7;
 	public const int ANIM_ID_MISSLE_RAIN = 8;
 	public const int ANIM_ID_PROTECTION = 9;
+	public const int SHOOTR_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_RANGE_RIGHT;
+	public const int SHOOTL_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_RANGE_LEFT;
+	public const int EMPTY_ANIMATION_FRAME_PAUSE = ANIM_ID_LASER_BEAM;
+	public const int MISSILE_RAIN_ANIMATION_FRAME_PAUSE = ANIM_ID_MISSLE_RAIN;
+	public const int PROTECTION_ANIMATION_FRAME_PAUSE = ANIM_ID_PROTECTION;
 	
 	//
 	//PRIVATE MEMBERS

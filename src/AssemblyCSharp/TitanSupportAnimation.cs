@@ -23,6 +23,15 @@ public class TitanSupportAnimationControl : TitansAnimationBase
 	public const int ANIM_ID_TELEPORT = 11;	
 	public const int ANIM_ID_GODMODE = 12;
 	public const int ANIM_ID_VIBRATION = 13;
+	public const int SHOOTR_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_RANGE_RIGHT;
+	public const int SHOOTL_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_RANGE_LEFT;
+	public const int MELEER_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_MELEE_RIGHT;
+	public const int MELEEL_ANIMATION_FRAME_PAUSE = ANIM_ID_SHOOT_MELEE_LEFT;
+	public const int RAPAIR_ANIMATION_FRAME_PAUSE = ANIM_ID_REPAIR;
+	public const int EMPCHARGE_ANIMATION_FRAME_PAUSE = ANIM_ID_EMP_CHARGE;
+	public const int TELEPORT_ANIMATION_FRAME_PAUSE = ANIM_ID_TELEPORT;
+	public const int GODMODE_ANIMATION_FRAME_PAUSE = ANIM_ID_GODMODE;
+	public const int VIBRATION_ANIMATION_FRAME_PAUSE = ANIM_ID_VIBRATION;
 	
 	//*************
 	public override void playIdle()

@@ -21,6 +21,7 @@ public class TitansPilotComponent : MonoBehaviour, IObserverWK
     public SkillsPanelOverTitansControl panelSkillsOverTitanControl;
     public BattleComponent myBattleComponent;
     public static bool blockSkill01 = false;
+    public static class SkillType { public const int AOE = 4, DRIVE_BY_BEAM = 8, DRIVE_PAST = 3, AOE_TARGET = 24, CONE_TARGET = 23, AOE_CONE = 10, DRIVE_PAST_BEAM = 15, TIME_WARP_STOP = 17, MARKED_METEOR = -1, MARKED_HEALING_CLOUD = -2, TIMED_NUKE = -3, FLAME_STUN = -4, NUKE = -5; }
 	
     public class TitanSkillAndHisButton
     {

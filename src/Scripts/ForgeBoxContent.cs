@@ -186,7 +186,7 @@ public class ForgeBoxContent : MonoBehaviour
 			artifactTuntable.gameObject.SetActive (false);
 			pilotTuntable.gameObject.SetActive (false);
             piece.Init(PlayerTitanPart.CreateFromTitanJSON((JSONClass) rewards[currentIndex].Value, false),
-                null, freeForgeSpace: 0.3f);
+                null, animSpeed: 0.3f);
 			break;
 		case "pilot": 
 			pilotTuntable.GetComponent<RectTransform> ().anchoredPosition3D = initialPosition;

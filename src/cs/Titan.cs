@@ -940,7 +940,7 @@ public class Titan {
 		}
 	}
 
-	public Titan Fuse(List<PlayerTitanPart> materials, bool save) {
+	public Titan Fuse(List<PlayerTitanPart> materials, bool save = false) {
 		uint xpFinal = 0;
 		Titan original = PlayerManager.Instance.player.titans[this.uid];
 		Titan temp = original.Clone();

@@ -42,13 +42,11 @@ namespace GameServer
 			Directory.CreateDirectory(dataDir);
 			string playersFile = Path.Combine(dataDir, "players.json");
 			_players = File.Exists(playersFile) ? JsonNode.Parse(File.ReadAllText(playersFile)).AsObject() : new JsonObject();
-			foreach (string name in ConfigNames)
+			LoadWorld();
+			// Each file by its hash; a language's texts stand in texts_{lang}.json.
+			foreach (string file in Directory.GetFiles(resourcesDir, "*.json"))
 			{
-				string file = Path.Combine(resourcesDir, name + ".json");
-				if (File.Exists(file))
-				{
-					_configHashes[name] = Convert.ToHexString(SHA1.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
-				}
+				_configHashes[Path.GetFileNameWithoutExtension(file)] = Convert.ToHexString(SHA1.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
 			}
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
@@ -146,7 +144,11 @@ namespace GameServer
 				player = _players[id].AsObject();
 			}
 			var config = new JsonObject();
-			foreach (var kv in _configHashes) config[kv.Key] = kv.Value;
+			foreach (string name in ConfigNames)
+			{
+				string file = name == "texts" && query.TryGetValue("lang", out string lang) && _configHashes.ContainsKey("texts_" + lang) ? "texts_" + lang : name;
+				if (_configHashes.TryGetValue(file, out string hash)) config[name] = hash;
+			}
 			var data = new JsonObject
 			{
 				["player"] = id,
@@ -171,6 +173,7 @@ namespace GameServer
 		{
 			var wsCtx = await ctx.AcceptWebSocketAsync(null);
 			WebSocket ws = wsCtx.WebSocket;
+			lock (_sockets) _sockets[playerId] = ws;
 			var buffer = new byte[1 << 16];
 			while (ws.State == WebSocketState.Open)
 			{
@@ -186,7 +189,7 @@ namespace GameServer
 				JsonNode answer = Message(playerId, JsonNode.Parse(text.ToString()).AsObject());
 				if (answer != null)
 				{
-					await ws.SendAsync(Encoding.UTF8.GetBytes(answer.ToJsonString()), WebSocketMessageType.Text, true, CancellationToken.None);
+					await Send(ws, answer);
 				}
 			}
 		}
@@ -206,8 +209,9 @@ namespace GameServer
 				{
 					["offers"] = new JsonObject(),
 					["rankings"] = new JsonObject { ["ranking"] = "ranking", ["alliance_ranking"] = "alliance_ranking" },
-					["trophies"] = player?["state"]?["pvp"]?["trophies"]?.DeepClone() ?? 0,
+					["trophies"] = player?["state"]?["player"]?["trophies"]?.DeepClone() ?? 0,
 				};
+				if (player?["state"]?["alliance"] is JsonObject al) data["alliance"] = al.DeepClone();
 				return new JsonObject { ["channel"] = channel, ["type"] = type, ["data"] = data };
 			}
 			if (channel == "settings" && type == "return")

@@ -49,7 +49,7 @@ namespace UnityPlayer
 			Directory.CreateDirectory(data);
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
 			GameServer.Server gameServer = null;
-			if (server && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+			if (server)
 			{
 				gameServer = new GameServer.Server(Path.Combine(data, "server"), Resources.Root, state == null ? null : Path.GetFullPath(state));
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", gameServer.Url);

@@ -27,7 +27,7 @@ namespace UnityPlayer
 				new[] { "CommandManager", "CommandManager" },
 				new[] { "CalvenoAnalytics", "CalvenoAnalytics" },
 				new[] { "ConnectionManager", "ConnectionManager" },
-				new[] { "MegaManager", "MegaManager", "PlayerManager" },
+				new[] { "MegaManager", "MegaManager" },
 				new[] { "Canvas/TopBar", "TopBarController" },
 				new[] { "TutorialManager", "TutorialManager" },
 				new[] { "GoalsManager", "GoalsManager" },

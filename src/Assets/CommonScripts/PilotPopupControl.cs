@@ -46,7 +46,7 @@ public class PilotPopupControl : MonoBehaviour
 	bool unpfysu;
 	Vector3 previous;
 
-    public void Init(float typingDelay, Vector2 position, string speachTid, string buttonTid, TutorialStepTouchScreen touchStep, TextAnchor anchor, System.Action callback = null, bool justTap = false, float delay = 0, bool unposue = false, bool hide_after_time = false, bool slots_highlight = false)
+    public void Init(float typingDelay, Vector2 position, string speachTid, string buttonTid, TutorialStepTouchScreen touchStep, TextAnchor anchor = TextAnchor.UpperRight, System.Action callback = null, bool justTap = false, float delay = 0, bool unposue = false, bool hide_after_time = false, bool slots_highlight = false)
     {
 		this.hide_after_time = hide_after_time;
 		unpfysu = unposue;

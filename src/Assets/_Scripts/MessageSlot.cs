@@ -320,8 +320,8 @@ public class MessageSlot : MonoBehaviour, ILogSlot {
 		
 		int[] resources = new int[] { data["resources"].AsObject["u"].AsInt, data["resources"].AsObject["t"].AsInt, data["resources"].AsObject["c"].AsInt};
 		
-		PopupManager.Instance.ShowItemsShow(type: rType, info: null, forgePackages: forgePackages, pieces: pieces,
-		                                    artifacts: artifacts, packages: packages, pilots: pilots, itemsArray: resources, msgID: data["hash"].Value, isClaimed: data["claimed"].AsBool);
+		PopupManager.Instance.ShowItemsShow(rewardType: rType, data: null, forgesReward: forgePackages, pieces: pieces,
+		                                    artifacts: artifacts, speedups: packages, pilots: pilots, resources: resources, hash: data["hash"].Value, claimed: data["claimed"].AsBool);
 	}
 	
 	public void ReplyPressed() {

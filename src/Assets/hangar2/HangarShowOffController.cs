@@ -359,6 +359,10 @@ public class HangarShowOffController : MenuPanelController, IHangarController
         clicked = null;
     }
 
+    public void TitanPanelPressed(GameObject go) {}
+
+    public bool GoToAssembler(HangarTitanVisualizer t) { return false; }
+
     public void RefreshTitans()
     {
         clicked.GetComponent<HangarShowOffTitanVisualizer>().rootNode.gameObject.SetActive(true);

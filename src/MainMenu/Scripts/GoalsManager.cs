@@ -191,12 +191,12 @@ public class GoalBattle : Goal
 
 public class GoalBuilding : Goal
 {
-	public string building;
+	public BuildingType building;
 	public int level;
 
 	public GoalBuilding(int idValue, GoalCategory categoryValue, JSONClass dataValue, string typeValue, string rewardType, uint rewardValue, int time, bool daily, int order) : base(idValue, categoryValue, dataValue, typeValue, rewardType, rewardValue, time, order)
 	{
-		building = dataValue["building"].Value;
+		building = (BuildingType)Enum.Parse(typeof(BuildingType), dataValue["building"].Value, true);
 		if (dataValue.ContainsKey("level"))
 		{
 			specifcType = GoalTypes.BUILDING_LEVEL_UP;
@@ -709,7 +709,7 @@ public class GoalsManager : MonoBehaviour {
 		}
 	}
 
-	public int GetNumberOfReadyToClaimGoals(GoalCategory[] cats)
+	public int GetNumberOfReadyToClaimGoals(params GoalCategory[] cats)
 	{
 		int num = 0;
 		foreach (GoalCategory cat in cats)

@@ -15,7 +15,7 @@ public class PlayerTitanPart
 
     public PlayerTitanPart(){}
 
-    public PlayerTitanPart(TitanPart aTitanPart, TitanSubCategory aRarity, string aUID, bool generateUID, bool minRandomStats, bool fromFuse=false)
+    public PlayerTitanPart(TitanPart aTitanPart, TitanSubCategory aRarity, string aUID, bool generateUID, bool minRandomStats=false, bool fromFuse=false)
     {
         rarity = aRarity;
         titanPart = aTitanPart;

@@ -15,6 +15,7 @@ public class SkillsParams {
     public int type;
     public int type_effect;
     public string affects;
+    public static class TYPE_EFFECT { public const int SYNERGY_EFFECT = 4; }
     
 
     public SkillsParams(JSONClass data)

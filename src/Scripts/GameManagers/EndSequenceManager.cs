@@ -1884,7 +1884,7 @@ public class EndSequenceManager : MonoBehaviour
 
       if (_win)
       {
-        packages = PlayerManager.Instance.player.GetPvpForgeRewards(PlayerManager.Instance.player.trophies);
+        packages.AddRange(PlayerManager.Instance.player.GetPvpForgeRewards(PlayerManager.Instance.player.trophies));
       }
     }
     else if (!MegaManagerBattle.instance.isPveEvent)

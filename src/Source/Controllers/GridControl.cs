@@ -644,9 +644,9 @@ public class GridControl : MonoBehaviour {
 			}
 		}
 		//Destroying slots - and tower areas
-		foreach (GameObject slotObject in ObjectCreationManager.instance.slotsObjects)
+		foreach (GameObject s in ObjectCreationManager.instance.slotsObjects)
 		{
-			Destroy(slotObject);
+			Destroy(s);
 		}
 		ObjectCreationManager.instance.ResetSlots();
 		

@@ -32,7 +32,7 @@ public class PayCreditsButton : MonoBehaviour {
 		}
 	}
 	
-	public void SetValues(int aCredits, bool aCheckAvailable) 
+	public void SetValues(int aCredits, bool aCheckAvailable = true) 
 	{
 		credits 			= aCredits;
 		checkAvailable 		= aCheckAvailable;

@@ -192,7 +192,7 @@ public class TutorialManager : MonoBehaviour
             ruin.levelId = 1;
             foreach (KeyValuePair<string, Titan> keyValuePair in PlayerManager.Instance.player.completedTitans)
             {
-                if (keyValuePair.Value.body.titanPart.partModification == PartModification.NORMAL && keyValuePair.Value.titanClass == TitanClass.MELEE)
+                if (keyValuePair.Value.body.titanPart.partModification == TitanPartModification.X && keyValuePair.Value.titanClass == TitanClass.TANK)
                 {
                     PlayerManager.Instance.player.pilots["richy"].level = 1;
                     PlayerManager.Instance.player.pilots["richy"].xp = 0;
@@ -212,7 +212,7 @@ public class TutorialManager : MonoBehaviour
         {
             foreach (KeyValuePair<string, Titan> keyValuePair in PlayerManager.Instance.player.completedTitans)
             {
-                if (keyValuePair.Value.body.titanPart.partModification == PartModification.NORMAL && keyValuePair.Value.titanClass == TitanClass.RANGED)
+                if (keyValuePair.Value.body.titanPart.partModification == TitanPartModification.X && keyValuePair.Value.titanClass == TitanClass.RANGED)
                 {
                     PlayerManager.Instance.player.pilots["sergio"].level = 1;
                     PlayerManager.Instance.player.pilots["sergio"].xp = 0;
@@ -870,7 +870,7 @@ public class TutorialManager : MonoBehaviour
         }
         if (!this._buttonThroughRectTranform.gameObject.activeInHierarchy || !((UnityEngine.Object)this._buttonObj != (UnityEngine.Object)null))
             return;
-        Vector2 zero = Vector2.zero;
+        Vector3 zero = Vector2.zero;
         float num = 1f;
         if (this._buttonObj.name == "select_titan_button_01")
         {

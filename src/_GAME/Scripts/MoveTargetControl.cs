@@ -484,7 +484,7 @@ public class MoveTargetControl : TimeScaleIndependentComponent
 
 					if (GlobalVariables.CURRENT_BATTLE_MODE == 5 && GlobalVariables.PAUSE)
 					{
-						TaskManager.instance.addAction(TaskManager.TitanActionType.MOVE_TO_TILE, MoveAndSelectComponent.SELECTED_OBJECT.obj, null, new int[] { x, z });
+						TaskManager.instance.addAction(TaskManager.TitanActionType.MOVE_TO_TILE, MoveAndSelectComponent.SELECTED_OBJECT.obj, null, new int[] { x, z }, null);
 					}
 					else if (moveLine != null)
 					{

@@ -8,7 +8,7 @@ public class NewSkillEndScreen : MonoBehaviour {
     public Text skillDesc;
     public HideOnTap hideOnTap;
 
-    public void Init (Sprite s, string sn, string sd, System.Action callback)
+    public void Init (Sprite s, string sn, string sd, System.Action callback = null)
     {
         skillImage.sprite = s;
         skillName.text = sn;

@@ -352,7 +352,7 @@ public class AllianceWarMapManager : MonoBehaviour {
 		
 		GlobalVariables.PvP.EXIT_TARGET = PvPExitTarget.ALLIANCE;
 		
-		MegaManager.Instance.currentPlayerBuilding = PlayerManager.Instance.player.GetBuildingByBuildingType(BuildingType.ALLIANCE) as Building;
+		MegaManager.Instance.currentPlayerBuilding = PlayerManager.Instance.player.GetBuildingByBuildingType(BuildingType.ALLIANCE) as PlayerBuilding;
 
 		SceneLoaderHelper.LoadScene("AllianceBattleEditor");
 
@@ -382,7 +382,7 @@ public class AllianceWarMapManager : MonoBehaviour {
 
         GlobalVariables.Defense.GO_TO_ALLIANCES = true;
 
-        MegaManager.Instance.currentPlayerBuilding = PlayerManager.Instance.player.GetBuildingByBuildingType(BuildingType.ALLIANCE) as Building;
+        MegaManager.Instance.currentPlayerBuilding = PlayerManager.Instance.player.GetBuildingByBuildingType(BuildingType.ALLIANCE) as PlayerBuilding;
         SceneLoaderHelper.LoadScene("AllianceDefenseEditor");
 
         Handheld.StartActivityIndicator();

@@ -80,27 +80,27 @@ public class AllianceWarMemberSlot : MonoBehaviour {
 
 		switch((PlayerTidRanks)player.rank) {
 
-		case PlayerTidRanks.BRONZE:
+		case PlayerTidRanks.TID_RANK_1:
 
                 lblRank.GetComponent<Gradient>().topColor = SharedImagesManagerEx.Instance.colorsRank1[0];
 				lblRank.GetComponent<Gradient>().bottomColor = SharedImagesManagerEx.Instance.colorsRank1[1];
 
               break;
 
-        case PlayerTidRanks.SILVER:
+        case PlayerTidRanks.TID_RANK_2:
 
 				lblRank.GetComponent<Gradient>().topColor = SharedImagesManagerEx.Instance.colorsRank2[0];
 				lblRank.GetComponent<Gradient>().bottomColor = SharedImagesManagerEx.Instance.colorsRank2[1];
 
               break;
 
-        case PlayerTidRanks.GOLD:
+        case PlayerTidRanks.TID_RANK_3:
 
 				lblRank.GetComponent<Gradient>().topColor = SharedImagesManagerEx.Instance.colorsRank3[0];
 				lblRank.GetComponent<Gradient>().bottomColor = SharedImagesManagerEx.Instance.colorsRank3[1];
 
               break;
-            case PlayerTidRanks.PLATINIUM:
+            case PlayerTidRanks.TID_RANK_4:
 
 				lblRank.GetComponent<Gradient>().topColor = SharedImagesManagerEx.Instance.colorsRank4[0];
 				lblRank.GetComponent<Gradient>().bottomColor = SharedImagesManagerEx.Instance.colorsRank4[1];
@@ -274,7 +274,7 @@ int time = Utils.GetTimestamp();
 		GlobalVariables.PvP.LEVEL = _level;
 		GlobalVariables.PvP.ENEMY_PLAYER = enemyPlayer;
 		GlobalVariables.PvP.RANKING = ranking;
-		GlobalVariables.PvP.PVP_MODE = scout ? PvPMode.SCOUT : PvPMode.ATTACK;
+		GlobalVariables.PvP.PVP_MODE = scout ? PvPMode.SCOUT_BATTLE : PvPMode.ATTACK_BATTLE;
 		GlobalVariables.PvP.T = 0;
 		GlobalVariables.PvP.U = 0;
 		GlobalVariables.PvP.TROFIEZ = _trofiez;

@@ -17,7 +17,6 @@ public interface IChangableHangarControllerLogic
 
 	void ChangeStatusTutorial(HangarController hc, TitanCollectionData t, ITitanVisualizable hangarTitanVisualizer, ref ITitanVisualizable htTutorial);
 	void ChangeStatusTutorialEnd(HangarController hc, ITitanVisualizable htTutorial, List<ITitanVisualizable> titanPanels);
-	void ChangeStatusEnd(HangarController hc);
 
 	void ChangeSubStatusOuter(HangarController hc, HangarController.HangarSubStatus subStatus);
 

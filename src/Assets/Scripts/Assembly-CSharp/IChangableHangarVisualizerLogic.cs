@@ -11,7 +11,7 @@ public interface IChangableHangarVisualizerLogic
 	Titan GetTitanRT(HangarTitanVisualizer hangarVisualizer);
 	HangarBuilding GetAssembler(HangarTitanVisualizer hangarVisualizer);
 	void InitSetMaterialsLogic(HangarTitanVisualizer hangarVisualizer, Titan rt);
-	void InitEndLogic(HangarTitanVisualizer hangarVisualizer, bool delayShow);
+	void InitEndLogic(HangarTitanVisualizer hangarVisualizer, bool delayShow = false);
 
 	void RefreshDataPanelsLogic(HangarTitanVisualizer hangarVisualizer);
 

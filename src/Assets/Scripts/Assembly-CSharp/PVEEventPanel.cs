@@ -340,7 +340,7 @@ public partial class PVEEventPanel : MonoBehaviour
 				player.allianceData.icon,
 				position,
 				PlayerManager.Instance.GetPlayerName(),
-				player.totalPower,
+				(uint)player.totalPower,
 				player.PveEventPoints
 			);
 		}

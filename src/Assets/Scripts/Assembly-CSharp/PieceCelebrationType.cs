@@ -1,6 +1,7 @@
 public enum PieceCelebrationType
 {
 	NONE,
+	Normal = NONE,
 	NEW,
 	BETTER,
 	TITAN_COMPLETED

@@ -1,6 +1,7 @@
 public enum PilotCelebrationType
 {
 	NONE,
+	Normal = NONE,
 	NEW,
 	UPGRADE
 }

@@ -7,4 +7,5 @@ public enum PvPExitTarget
 	RANKINGS, 
 	ALLIANCE,
 	SELF_DEFENSES,
+	HQ = SELF_DEFENSES
 }

@@ -4,5 +4,7 @@ public enum TitanArm
 {
 	NONE,
 	LEFT,
+	Pu = NONE,
+	Met = LEFT,
 	RIGHT
 }

@@ -28,6 +28,8 @@ public static class GlobalVariables
     public const int BATTLE_MODE_03 = 3;
     public const int BATTLE_MODE_04 = 4;
     public const int BATTLE_MODE_05 = 5;    //Version from CraftStudio
+    public const int BATTLE_MODE_TUTORIAL = 3;
+    public const int BATTLE_MODE_PVP = 4;
     #endregion
 
 

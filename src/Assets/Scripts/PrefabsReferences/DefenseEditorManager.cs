@@ -237,7 +237,7 @@ public class DefenseEditorManager : MonoBehaviour {
 			}
 
 			selectTitanPopup.gameObject.SetActive(!selectTitanPopup.gameObject.activeSelf);
-			selectTitanPopup.Init();
+			selectTitanPopup.Init(null, null);
 		}
 
 		private void OnCompletedLoadingScreen() {
@@ -494,7 +494,7 @@ public class DefenseEditorManager : MonoBehaviour {
 		}
 
 		public void SaveScenario(Action callback) {
-			_currentScenarioXml = SaveLoadManager.saveScenarioXml();
+			_currentScenarioXml = SaveLoadManager.saveScenarioXml("", true);
 			PostTheDefenseScenario(callback);
 
 			foreach(var titan in instance.defendingTitans) {
@@ -757,7 +757,7 @@ public class DefenseEditorManager : MonoBehaviour {
 							var finalX = Mathf.RoundToInt(hit.point.x);
 							var finalZ = Mathf.RoundToInt(hit.point.z);
 
-							var obj = ObjectCreationManager.instance.createObject(GridControl.instance.GetDefensePrefab(getDefenseIDBasedOnName(_currentDeployingName)), getDefenseIDBasedOnName(_currentDeployingName), finalX, finalZ);
+							var obj = ObjectCreationManager.instance.createObject(GridControl.instance.GetDefensePrefab(getDefenseIDBasedOnName(_currentDeployingName)), getDefenseIDBasedOnName(_currentDeployingName), finalX, finalZ, true, false);
 							var objID = obj.GetComponent<ObjectID>();
 
 							if(GridControl.instance.registerMeOnGrid(objID.myID, obj, finalX, finalZ, true, obj.GetComponent<StatsControl>())) {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public static class GameObjectExtensions
 {
-    public static bool SafeSetActive( this GameObject go, bool value )
+    public static bool SafeSetActive( this GameObject go, bool value = true )
     {
         if(go.activeSelf != value)
         {

@@ -71,7 +71,7 @@ public class AllianceDefenseEditorManager : MonoBehaviour
 			}
 		}
 		selectTitanPopup.gameObject.SetActive(!selectTitanPopup.gameObject.activeSelf);
-		selectTitanPopup.Init();
+		selectTitanPopup.Init(null, null);
 	}
 
 	private void onCompletedLoadingScreen()

@@ -105,7 +105,7 @@ public class UITitanButton : MonoBehaviour
 		
 		sellectImageObject.SetActive(true);
 		
-		SkillsManager.instance.ClearAllSkillsInits(removePausedActions: false);
+		SkillsManager.instance.ClearAllSkillsInits(false);
 		SoundManager.instance.PlayClick(ButtonClicks.NORMAL);
 		
 		if (titanDeployed)
@@ -133,7 +133,7 @@ public class UITitanButton : MonoBehaviour
 					MoveAndSelectComponent.SELECTED_OBJECT.moveAndSelectComponent.myCollider.enabled = true;
 					MoveAndSelectComponent.SELECTED_OBJECT = null;
 					
-					SkillsManager.instance.ClearAllSkillsInits(removePausedActions: false);
+					SkillsManager.instance.ClearAllSkillsInits(false);
 				}
 				
 				if (TitanSelectButtonsManager.instance.skillPanelShown)

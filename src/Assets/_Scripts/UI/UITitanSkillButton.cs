@@ -70,7 +70,7 @@ public class UITitanSkillButton : MonoBehaviour
 		{
 			StartCoroutine(TitansPilotComponent.ResetThePopingButton());
 			
-			SkillsManager.instance.ClearAllSkillsInits(removePausedActions: false);
+			SkillsManager.instance.ClearAllSkillsInits(false);
 			myBattleComponent.currentSkillAura = ObjectsInstantiator.LoadObject(EffectsManager.instance.skillAura, myTitansPilotComponent.transform.position + Vector3.up * 0.14f, EffectsManager.instance.skillAura.transform.rotation);
 			myBattleComponent.currentSkillAura.transform.parent = myTitansPilotComponent.transform;
 			myBattleComponent.currentSkillAura.AddComponent<DestroyAfterSeconds>().destroyAfterSeconds = 1.5f;

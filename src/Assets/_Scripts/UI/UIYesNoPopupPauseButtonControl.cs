@@ -94,7 +94,7 @@ public class UIYesNoPopupPauseButtonControl : MonoBehaviour
 
 						PopupManager.Instance.ShowAlertPopup(LocalizationManager.Instance.GetText("tid_title_need_repair_titans"),
 							LocalizationManager.Instance.GetText("tid_desc_need_repair_titans"),
-							TurnOnTitans, hasCancelButton: true);
+							TurnOnTitans, true);
 					}
 					else
 					{

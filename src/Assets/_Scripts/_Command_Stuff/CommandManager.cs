@@ -511,7 +511,7 @@ public class CommandManager : MonoBehaviour, IRemoteDataSubscriber
         }
     }
 
-    public void SendOfferClaimCommand(string type, int titanId, List<int> pieces)
+    public void SendOfferClaimCommand(string type, int titanId, List<int> pieces = null)
     {
         try
         {
@@ -525,7 +525,7 @@ public class CommandManager : MonoBehaviour, IRemoteDataSubscriber
         }
     }    
 
-    public void SendTimeBoxClaimCommand(int boxId, PlayerTitanPart ptp)
+    public void SendTimeBoxClaimCommand(int boxId, PlayerTitanPart ptp = null)
     {       
         try
         {

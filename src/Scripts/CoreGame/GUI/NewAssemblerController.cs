@@ -189,7 +189,7 @@ public class NewAssemblerController : MonoBehaviour, IPilotsPanelReceiver {
         var scl = 140f;
         if(titanData.titanClass == TitanClass.RANGED) {
             scl = 160f;
-        } else if(titanData.titanClass == TitanClass.MELEE) {
+        } else if(titanData.titanClass == TitanClass.TANK) {
             scl = 180f;
         }
         rootTitan.transform.localScale = Vector3.one * scl;

@@ -41,7 +41,7 @@ public class ShowOffControllerLogic : IChangableHangarControllerLogic
 
     public void ChangeStatusTutorialEnd(HangarController hc, ITitanVisualizable htTutorial, List<ITitanVisualizable> titanPanels) {
         HangarController.enemyPlayer.modifiedCollections.Clear();
-        hc.snap.allianceHangarController = hc;
+        ((ScrollRectSnap)hc.snap).allianceHangarController = hc;
     }
 
     public void ChangeStatusEnd(HangarController hc) {}

@@ -721,7 +721,7 @@ public class MegaManagerBattle : MonoBehaviour
         if ( hasWon && !allTitansDestroyed )
         {
             EndSequenceManager.instance.moveAllTitansToDoorEntrance(TutorialManager.instance.active);
-            EndSequenceManager.instance.StartEndSequence();
+            EndSequenceManager.instance.StartEndSequence(true);
         }
         else
         {

@@ -44,7 +44,7 @@ public class UINewAcademyPilot : MonoBehaviour
         }
     }
 
-    public void Init(string aPilot, bool isAvailable, int pilotMedals, AcademyController aController)
+    public void Init(string aPilot, bool isAvailable, int pilotMedals, AcademyController aController = null)
     {
         _controller = aController;
         pilot = aPilot;

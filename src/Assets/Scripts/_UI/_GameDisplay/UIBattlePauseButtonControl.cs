@@ -43,7 +43,7 @@ public class UIBattlePauseButtonControl : BaseClosablePopup
     this.PauseGlowFx.SetActive(this._showGlow);
   }
 
-  public void startStopPause(bool isOn)
+  public void startStopPause(bool isOn = false)
   {
     GlobalVariables.PAUSE = isOn;
     if (GlobalVariables.PAUSE)
@@ -84,7 +84,7 @@ public class UIBattlePauseButtonControl : BaseClosablePopup
       foreach (BattleObject battleObject in ObjectCreationManager.ALL_TITANS_ON_GRID)
       {
         if (battleObject != null && (UnityEngine.Object) battleObject.obj != (UnityEngine.Object) null)
-          TaskManager.instance.removeActionsForThisTitan(battleObject.obj, (ISkill) null);
+          TaskManager.instance.removeActionsForThisTitan(battleObject.obj, (int[]) null);
       }
     }
     Time.timeScale = 1f;

@@ -1,5 +1,6 @@
 public enum ArtifactCelebrationType
 {
     NONE = 0,
+    Normal = NONE,
     RANK_UP
 }

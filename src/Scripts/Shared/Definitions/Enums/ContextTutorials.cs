@@ -16,5 +16,6 @@ public enum ContextTutorials
     HANGAR_3,
     FORGE_3,
     HANGAR_PRE_BATTLE_01,
+    NEWBIE_BATTLE_REMINDER_7,
     COUNT
 }

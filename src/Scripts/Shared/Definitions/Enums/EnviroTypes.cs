@@ -1,6 +1,7 @@
 public enum EnviroTypes
 {
     GRASS = 0,
+    NORMAL = GRASS,
     CRYSTAL,
     CRYSTAL_EVO_1,
     ALLIANCE,

@@ -177,7 +177,7 @@ public class PVPOponentColony : MonoBehaviour
 		GlobalVariables.PvP.ENEMY_PLAYER_NAME = lblName.text;
         GlobalVariables.PvP.ENEMY_USER_ID = _enemyId.ToString();
 		GlobalVariables.PvP.RANKING = ranking;
-		GlobalVariables.PvP.PVP_MODE = scout ? PvPMode.SCOUT : PvPMode.ATTACK;
+		GlobalVariables.PvP.PVP_MODE = scout ? PvPMode.SCOUT_BATTLE : PvPMode.ATTACK_BATTLE;
 		GlobalVariables.PvP.T = _t;
 		GlobalVariables.PvP.U = _u;
 		GlobalVariables.PvP.TROFIEZ = _trofiez;

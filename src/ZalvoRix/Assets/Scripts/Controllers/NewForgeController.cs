@@ -397,7 +397,7 @@ public class NewForgeController : MonoBehaviour
 					rewardsObjs.Add(newGoga);
 					container.button.name = "TutorialPieceButton_" + (idx + 1);
 
-					if ((int) ptp.rarity >= (int) PieceRarity.RARE_1 &&
+					if ((int) ptp.rarity >= (int) TitanSubCategory.RARE &&
 						!PlayerPrefs.HasKey("ShowedRatePopup") &&
 						TutorialManager.instance.activeBattleTutorial == 0 &&
 						TutorialManager.instance.activeContextTutorial == ContextTutorials.COUNT)
@@ -422,7 +422,7 @@ public class NewForgeController : MonoBehaviour
 
 					var data = PlayerManager.Instance.player.AddCards(card, 1, true);
 
-					if (data.celebrationType == CelebrationType.NONE) data = null;
+					if (data.celebrationType == PilotCelebrationType.NONE) data = null;
 
 					var newPilot = ObjectsInstantiator.LoadObject(pilotRoot);
 					newPilot.transform.SetParent(pilotRoot.transform.parent);
@@ -460,7 +460,7 @@ public class NewForgeController : MonoBehaviour
 
 					comp.Init(artifact, false, true, 0.3f, 0f);
 					
-					if (data != null && data.celebrationType != CelebrationType.NONE)
+					if (data != null && data.celebrationType != ArtifactCelebrationType.NONE)
                     {
 						comp.celebration = data;
 					}

@@ -127,7 +127,7 @@ public class GoalsData
 	{
 		if(!maxPower.ContainsKey(titanClass))
 		{
-			return PlayerManager.Instance.player.GetMaxTitanPower(titanClass);
+			return (int)PlayerManager.Instance.player.GetMaxTitanPower(titanClass);
 		}
 		return maxPower[titanClass];
 	}

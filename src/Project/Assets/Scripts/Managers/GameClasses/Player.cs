@@ -59,6 +59,7 @@ public class Player
 		allianceData.playerId = ConnectionManager.userID;
 		allianceData.playerName = ud["pvp_name"].Value;
 		allianceData.icon = ud["icon"].AsInt;
+		goals = new PlayerGoals(obj["goals"].AsObject);
 		JSONClass al = obj["alliance"].AsObject;
 		if (al.ContainsKey("id")) SetAllianceInfo(al);
 
@@ -101,9 +102,7 @@ public class Player
 		foreach (string id in titansDefenders) if (titans.ContainsKey(id)) titans[id].defender = true;
 		foreach (string id in titansDefendersAlliance) if (titans.ContainsKey(id)) titans[id].defenderAlliance = true;
 
-		goals = new PlayerGoals(obj["goals"].AsObject);
-		objTimestamps = obj["timestamps"].AsObject;
-		obj["timestamps"] = objTimestamps;
+		objTimestamps = Obj(obj, "timestamps");
 		foreach (JSONNode n in obj["context_tutorials"].AsArray) contextTutorials.Add(n.Value);
 		foreach (int k in GameDataManager.Instance.speedUps.Keys) speedUps[k] = 0;
 		foreach (KeyValuePair<string, JSONNode> kv in obj["speedups"].AsObject) speedUps[int.Parse(kv.Key)] = kv.Value.AsInt;
@@ -138,13 +137,11 @@ public class Player
 		return oc;
 	}
 
-	private static JSONClass Section(JSONClass parent, string key, System.Collections.ICollection keep)
+	private static JSONClass Section(JSONClass parent, string key, System.Collections.IDictionary keep)
 	{
-		JSONClass o = parent[key].AsObject;
-		if (!parent.ContainsKey(key) || ReferenceEquals(o, null) || !(o is JSONClass)) { o = new JSONClass(); }
-		parent[key] = o;
+		JSONClass o = Obj(parent, key);
 		List<string> gone = new List<string>();
-		foreach (string k in o.Keys) if (!((System.Collections.IDictionary)keep).Contains(k)) gone.Add(k);
+		foreach (string k in o.Keys) if (!keep.Contains(k)) gone.Add(k);
 		foreach (string k in gone) o.Remove(k);
 		return o;
 	}
@@ -177,7 +174,7 @@ public class Player
 		pd["pve_points"] = new JSONData(PveEventPoints);
 		pd["autobattle_ts"] = new JSONData(autoBattleTs);
 		pd["autobattle"] = new JSONData(autoBattleUnlocked);
-		ud["pvp_name"] = allianceData.playerName;
+		ud["pvp_name"] = allianceData.playerName ?? string.Empty;
 		ud["icon"] = new JSONData(allianceData.icon);
 		if (allianceData.allianceId != 0 || s.ContainsKey("alliance"))
 		{

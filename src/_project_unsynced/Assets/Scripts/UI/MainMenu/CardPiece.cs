@@ -273,7 +273,7 @@ public class CardPiece : MonoBehaviour
 
         yield return new WaitForSeconds(0.63f);
 
-        if (celebration != null && celebration.celebrationType != CelebrationType.NONE)
+        if (celebration != null && celebration.celebrationType != PieceCelebrationType.NONE)
             ShowCelebration();
         else if (controller != null)
             controller.PieceTurned();
@@ -281,7 +281,7 @@ public class CardPiece : MonoBehaviour
 
     public void ShowCelebration()
     {
-        if (celebration.celebrationType != CelebrationType.NONE)
+        if (celebration.celebrationType != PieceCelebrationType.NONE)
             PopupManager.Instance.ShowCelebrationPopup(celebration, transform.parent.gameObject, PieceTurned);
     }
 

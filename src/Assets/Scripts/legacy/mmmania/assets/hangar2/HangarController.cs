@@ -16,6 +16,8 @@ public interface IHangarController {
     void RefreshTitans(string id);
 	void ClearSelected();
 	void HideMainMenu();
+	void TitanPanelPressed(GameObject go);
+	bool GoToAssembler(HangarTitanVisualizer t);
 }
 
 public class HangarController : MenuPanelController, IHangarController

@@ -1,4 +1,4 @@
-// Stand-in setting for the game's server hosts: env GAME_SERVER_URL points them at a local server (used by the BestHTTP stand-in, reusable by WWW).
+// Stand-in setting for the game's server hosts: env GAME_SERVER_URL points them at a local server (used by WWW and the BestHTTP stand-in).
 using System;
 
 namespace BestHTTP

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// The planet panel of the battle UI (UIManager.planetControl).
+public class PlanetPanelControl : MonoBehaviour {
+}

@@ -1,0 +1,4 @@
+// TutorialManager.activeBattleTutorial values
+public static class BattleTutorial {
+	public const int NONE = 0;
+}

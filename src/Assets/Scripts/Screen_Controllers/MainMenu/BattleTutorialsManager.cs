@@ -1,0 +1,4 @@
+// TutorialManager.activeBattleTutorial values
+public static class BattleTutorialsManager {
+	public const int NONE = BattleTutorial.NONE;
+}

@@ -1,0 +1,7 @@
+public class PVPTitanData
+{
+	public string pilot;
+	public string titanClass;
+	public int power;
+	public int medals;
+}

@@ -1,0 +1,4 @@
+public static class TutorialID
+{
+	public const int NONE = 0;
+}
