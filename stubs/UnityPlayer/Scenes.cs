@@ -18,40 +18,17 @@ namespace UnityPlayer
 		static readonly Assembly engine = typeof(GameObject).Assembly;
 		const int MaxDepth = 3;
 
-		// Each scene: its objects (a path, then the scripts on it), in the order Unity starts them.
-		static readonly Dictionary<string, string[][]> scenes = new Dictionary<string, string[][]>
-		{
-			["LoginScene"] = new[]
-			{
-				new[] { "EventSystem", "UnityEngine.EventSystems.EventSystem" },
-				new[] { "CommandManager", "CommandManager" },
-				new[] { "CalvenoAnalytics", "CalvenoAnalytics" },
-				new[] { "ConnectionManager", "ConnectionManager" },
-				new[] { "MegaManager", "MegaManager" },
-				new[] { "Canvas/TopBar", "TopBarController" },
-				new[] { "TutorialManager", "TutorialManager" },
-				new[] { "GoalsManager", "GoalsManager" },
-				new[] { "SharedImagesManagerEx", "SharedImagesManagerEx" },
-				new[] { "SoundManager", "SoundManager" },
-				new[] { "Canvas/LoadingPanelText", "UILoadingPanelText" },
-				new[] { "Canvas/LoadingPanel", "UILoadingPanelControl" },
-				new[] { "PopupManager", "PopupManager" },
-			},
-			["ReloadingScene"] = new string[0][],
-			["MainMenuSceneAndroid"] = new[]
-			{
-				new[] { "EventSystem", "UnityEngine.EventSystems.EventSystem" },
-				new[] { "Canvas/MainMenu", "MainMenuController" },
-			},
-		};
-
 		public static void Build(string name)
 		{
-			if (!scenes.TryGetValue(name, out var objects))
+			// Each scene is a class of this namespace named after it: Objects (a path, then the scripts on it,
+			// in the order Unity starts them) and an optional Setup(made) for what the scene file sets beyond placeholders.
+			var scene = typeof(Scenes).Assembly.GetType("UnityPlayer." + name);
+			if (scene == null)
 			{
 				Debug.LogWarning("UnityPlayer: no scene named " + name);
 				return;
 			}
+			var objects = (string[][])scene.GetField("Objects").GetValue(null);
 			var made = new List<Component>();
 			var roots = new List<GameObject>();
 			foreach (var spec in objects)
@@ -65,16 +42,15 @@ namespace UnityPlayer
 				}
 			}
 			foreach (var c in made) Fill(c, made, 0);
-			if (name == "LoginScene") SetLogin(made);
+			scene.GetMethod("Setup")?.Invoke(null, new object[] { made });
 			foreach (var root in roots) root.SetActive(true);
 		}
 
-		// ConnectionManager's default game data: the texts shipped with the game.
-		static void SetLogin(List<Component> made)
-		{
-			var cm = made.FirstOrDefault(c => c.GetType().Name == "ConnectionManager");
-			cm?.GetType().GetField("defaultJSONS").SetValue(cm, new[] { Resources.Load<TextAsset>("texts") }.Where(t => t != null).ToArray());
-		}
+		// The component of the given type that the scene holds.
+		public static T Get<T>(List<Component> made) where T : Component => made.OfType<T>().FirstOrDefault();
+
+		// A button's persistent listener, as the scene file sets it in the inspector.
+		public static void OnClick(GameObject button, UnityAction action) => (button.GetComponent<UnityEngine.UI.Button>() ?? button.AddComponent<UnityEngine.UI.Button>()).onClick.AddListener(action);
 
 		static GameObject Path(string path, List<GameObject> roots)
 		{
@@ -132,6 +108,8 @@ namespace UnityPlayer
 				if (!references || t.IsAbstract || depth >= MaxDepth) return null;
 				var existing = made.FirstOrDefault(t.IsInstanceOfType);
 				if (existing != null && !prefab) return existing;
+				// Another script of the game is only there when the scene holds it.
+				if (t.Assembly == game && !prefab) return null;
 				var go = prefab ? PlayerLoop.Asset(() => new GameObject(name)) : Child(owner, name);
 				var c = t == typeof(Transform) ? go.transform : go.GetComponent(t) ?? go.AddComponent(t);
 				Fill(c, made, depth + 1);
