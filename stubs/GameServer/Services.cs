@@ -466,8 +466,10 @@ namespace GameServer
 			string channel = (string)msg["channel"], type = (string)msg["type"];
 			lock (_lock)
 			{
-				if (channel == "push_notification" && _players[playerId] is JsonObject p) { p["token"] = (string)msg["data"]?["token"]; Store(); }
-				if (channel != "chat" || !_players.ContainsKey(playerId)) return null;
+				if (channel == "push_notification" && _players[playerId] is JsonObject p) { p["token"] = (string)msg["data"]?["token"]; Store(); return null; }
+				// a message the server does not know is refused, as the commands server does
+				if (channel != "chat") return new JsonObject { ["status"] = "error", ["error"] = "unknown message" };
+				if (!_players.ContainsKey(playerId)) return null;
 				string aid = AllianceOf(playerId), allianceRoom = "alliance_" + aid;
 				var rooms = _world["chat"].AsObject();
 				if (type == "log")

@@ -69,7 +69,14 @@ namespace UnityPlayer
 			{
 				case "frames":
 					int n = words.Length > 1 ? int.Parse(words[1]) : 1;
-					for (int i = 0; i < n; i++) PlayerLoop.RunFrame();
+					// Frames last their real time, as on a device, so replies from the server arrive between them.
+					var next = DateTime.UtcNow;
+					for (int i = 0; i < n; i++)
+					{
+						PlayerLoop.RunFrame();
+						next += TimeSpan.FromSeconds(PlayerLoop.frameStep);
+						if (next > DateTime.UtcNow) System.Threading.Thread.Sleep(next - DateTime.UtcNow);
+					}
 					break;
 				case "click":
 					output.WriteLine(Click(line.Substring(6).Trim()) ? "clicked" : "no such active object, or nothing to click there");

@@ -20,6 +20,7 @@ namespace UnityPlayer
 
 		public static void Build(string name)
 		{
+			Prefabs(name);
 			// Each scene is a class of this namespace named after it: Objects (a path, then the scripts on it,
 			// in the order Unity starts them) and an optional Setup(made) for what the scene file sets beyond placeholders.
 			var scene = typeof(Scenes).Assembly.GetType("UnityPlayer." + name);
@@ -28,9 +29,23 @@ namespace UnityPlayer
 				Debug.LogWarning("UnityPlayer: no scene named " + name);
 				return;
 			}
-			var objects = (string[][])scene.GetField("Objects").GetValue(null);
-			var made = new List<Component>();
 			var roots = new List<GameObject>();
+			var made = Make((string[][])scene.GetField("Objects").GetValue(null), roots, name);
+			scene.GetMethod("Setup")?.Invoke(null, new object[] { made });
+			foreach (var root in roots) root.SetActive(true);
+		}
+
+		// A scene class's Prefabs (path under Resources -> objects, the first being the prefab's root) become prefab builders.
+		static void Prefabs(string name)
+		{
+			var prefabs = typeof(Scenes).Assembly.GetType("UnityPlayer." + name)?.GetField("Prefabs")?.GetValue(null) as Dictionary<string, string[][]>;
+			foreach (var p in prefabs ?? new Dictionary<string, string[][]>())
+				Resources.prefabBuilders[p.Key] = () => { var roots = new List<GameObject>(); Make(p.Value, roots, p.Key); roots[0].SetActive(true); return roots[0]; };
+		}
+
+		static List<Component> Make(string[][] objects, List<GameObject> roots, string name)
+		{
+			var made = new List<Component>();
 			foreach (var spec in objects)
 			{
 				var go = Path(spec[0], roots);
@@ -42,8 +57,7 @@ namespace UnityPlayer
 				}
 			}
 			foreach (var c in made) Fill(c, made, 0);
-			scene.GetMethod("Setup")?.Invoke(null, new object[] { made });
-			foreach (var root in roots) root.SetActive(true);
+			return made;
 		}
 
 		// The component of the given type that the scene holds.
@@ -55,12 +69,16 @@ namespace UnityPlayer
 		static GameObject Path(string path, List<GameObject> roots)
 		{
 			GameObject go = null;
+			bool ui = false;
 			foreach (var part in path.Split('/'))
 			{
+				ui |= part.IndexOf("canvas", StringComparison.OrdinalIgnoreCase) >= 0;
 				var child = go == null ? roots.FirstOrDefault(r => r.name == part) : go.transform.Find(part)?.gameObject;
 				if (child == null)
 				{
 					child = new GameObject(part);
+					// UI objects (a ...canvas... or under one, or under a RectTransform) have a RectTransform.
+					if (ui || go?.transform is RectTransform) child.AddComponent<RectTransform>();
 					if (go == null) { child.SetActive(false); roots.Add(child); }
 					else child.transform.SetParent(go.transform, false);
 				}
@@ -93,6 +111,7 @@ namespace UnityPlayer
 
 		static object Placeholder(Type t, string name, GameObject owner, bool references, List<Component> made, int depth)
 		{
+			name = name.TrimStart('_'); // the inspector shows "_panel" as "Panel": the scene's object is "panel"
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
@@ -106,11 +125,13 @@ namespace UnityPlayer
 			if (typeof(Component).IsAssignableFrom(t))
 			{
 				if (!references || t.IsAbstract || depth >= MaxDepth) return null;
+				var named = prefab ? null : Named(owner, name)?.GetComponent(t);
+				if (named != null) return named;
 				var existing = made.FirstOrDefault(t.IsInstanceOfType);
-				if (existing != null && !prefab) return existing;
+				if (existing != null && !prefab && t.Assembly == game) return existing;
 				// Another script of the game is only there when the scene holds it.
 				if (t.Assembly == game && !prefab) return null;
-				var go = prefab ? PlayerLoop.Asset(() => new GameObject(name)) : Child(owner, name);
+				var go = prefab ? PlayerLoop.Asset(() => new GameObject(name)) : Child(owner, name, t.Namespace == "UnityEngine.UI");
 				var c = t == typeof(Transform) ? go.transform : go.GetComponent(t) ?? go.AddComponent(t);
 				Fill(c, made, depth + 1);
 				return c;
@@ -131,9 +152,26 @@ namespace UnityPlayer
 			return null;
 		}
 
-		static GameObject Child(GameObject owner, string name)
+		// The nearest object of that name below the owner (the scene's link for a field named after it).
+		static GameObject Named(GameObject owner, string name)
 		{
+			var queue = new Queue<Transform>(new[] { owner.transform });
+			while (queue.Count > 0)
+				foreach (Transform c in queue.Dequeue())
+				{
+					if (c.name == name) return c.gameObject;
+					queue.Enqueue(c);
+				}
+			return null;
+		}
+
+		// The owner's child of that name: one the scene lists, else a new one (a UI object under a UI object).
+		static GameObject Child(GameObject owner, string name, bool ui = false)
+		{
+			var found = Named(owner, name);
+			if (found != null) return found;
 			var go = new GameObject(name);
+			if (ui || owner.transform is RectTransform) go.AddComponent<RectTransform>();
 			go.transform.SetParent(owner.transform, false);
 			return go;
 		}

@@ -45,7 +45,9 @@ namespace UnityEngine.SceneManagement
 			}
 			sceneBuilder?.Invoke(p.name);
 			if (p.op != null) p.op.isDone = true;
-			sceneLoaded?.Invoke(active.name == p.name ? active : new Scene { name = p.name, buildIndex = Array.IndexOf(buildScenes, p.name) }, p.mode);
+			var scene = active.name == p.name ? active : new Scene { name = p.name, buildIndex = Array.IndexOf(buildScenes, p.name) };
+			// Each handler runs on its own: one that throws is logged and the others still run, as in Unity.
+			foreach (var h in sceneLoaded?.GetInvocationList() ?? new Delegate[0]) MonoBehaviour.Run(() => ((Action<Scene, LoadSceneMode>)h)(scene, p.mode));
 		}
 
 		internal static void Reset()

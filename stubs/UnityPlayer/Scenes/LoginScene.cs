@@ -1,4 +1,5 @@
-// Stand-in for the scene file LoginScene (scene 0): the managers that log the player in and load the game.
+// Stand-in for the scene file LoginScene (scene 0): the managers that log the player in and load the game (kept across scenes
+// on ConnectionManager's object), the popups they show, and the loading panel every scene has.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -7,27 +8,96 @@ namespace UnityPlayer
 {
 	public static class LoginScene
 	{
-		public static readonly string[][] Objects =
+		static SoundManager.SoundInfo[] Sounds<T>() => Enumerable.Range(0, System.Enum.GetValues(typeof(T)).Cast<int>().Max() + 1)
+			.Select(_ => new SoundManager.SoundInfo { Clip = new AudioClip(), Volume = 1 }).ToArray();
+
+		// The event system and loading doors each scene holds.
+		public static readonly string[][] Loading =
 		{
 			new[] { "EventSystem", "UnityEngine.EventSystems.EventSystem" },
-			new[] { "CommandManager", "CommandManager" },
-			new[] { "CalvenoAnalytics", "CalvenoAnalytics" },
-			new[] { "ConnectionManager", "ConnectionManager" },
-			new[] { "MegaManager", "MegaManager" },
-			new[] { "Canvas/TopBar", "TopBarController" },
-			new[] { "TutorialManager", "TutorialManager" },
-			new[] { "GoalsManager", "GoalsManager" },
-			new[] { "SharedImagesManagerEx", "SharedImagesManagerEx" },
-			new[] { "SoundManager", "SoundManager" },
+			new[] { "Canvas/LoadingPanelText/panel", "UnityEngine.UI.Image" },
 			new[] { "Canvas/LoadingPanelText", "UILoadingPanelText" },
+			new[] { "Canvas/LoadingPanel/panel/DoorRight" },
+			new[] { "Canvas/LoadingPanel/panel/DoorLeft" },
 			new[] { "Canvas/LoadingPanel", "UILoadingPanelControl" },
-			new[] { "PopupManager", "PopupManager" },
+		};
+
+		public static readonly string[][] Objects = Loading.Concat(new[]
+		{
+			new[] { "ConnectionManager", "OnSceneLoadedHolder", "CommandManager", "CalvenoAnalytics", "ConnectionManager", "MegaManager", "GoalsManager", "SharedImagesManagerEx" },
+			new[] { "ConnectionManager/Canvas/errorPanel", "PopupAlert" },
+			new[] { "ConnectionManager/Canvas/commandErrorPanel", "PopupAlert" },
+			new[] { "ConnectionManager/Canvas/yesNoPanel", "PopupYesNo" },
+			new[] { "ConnectionManager/Canvas/popupAllGoals/goalsRoot" },
+			new[] { "ConnectionManager/Canvas/popupAllGoals/close", "UnityEngine.UI.Button" },
+			new[] { "ConnectionManager/Canvas/popupAllGoals/BATTLE/notification", "UnityEngine.UI.Text" },
+			new[] { "ConnectionManager/Canvas/popupAllGoals/TITANS/notification", "UnityEngine.UI.Text" },
+			new[] { "ConnectionManager/Canvas/popupAllGoals/UPGRADE/notification", "UnityEngine.UI.Text" },
+			new[] { "ConnectionManager/Canvas/popupAllGoals/DAILY/notification", "UnityEngine.UI.Text" },
+			new[] { "ConnectionManager/Canvas/popupAllGoals", "PopupAllGoalsControl" },
+			new[] { "ConnectionManager/topCanvas", "UnityEngine.Canvas" },
+			new[] { "ConnectionManager/topCanvas/TopBar", "TopBarController" },
+			new[] { "ConnectionManager/topCanvas/TopBar/buildingInfo", "BuildingInfo" },
+			new[] { "ConnectionManager/TutorialManager/canvas", "UnityEngine.Canvas" },
+			new[] { "ConnectionManager/TutorialManager/canvas/blocker/Button", "UnityEngine.UI.Button", "ButtonThroughControl" },
+			new[] { "ConnectionManager/TutorialManager/canvas/pilotPopupControl", "PilotPopupControl" },
+			new[] { "ConnectionManager/TutorialManager/canvas/pilotPopupLowControl", "PilotPopupControl" },
+			new[] { "ConnectionManager/TutorialManager/canvas/pilotPopupNewsControl", "PilotPopupNewsControl" },
+			new[] { "ConnectionManager/TutorialManager/canvas/arrowControl/myRectTransform/Arrow" },
+			new[] { "ConnectionManager/TutorialManager/canvas/arrowControl", "ArrowControl" },
+			new[] { "ConnectionManager/TutorialManager/canvas/dragFingerControl", "DragFingerControl" },
+			new[] { "ConnectionManager/TutorialManager/canvas/finger" },
+			new[] { "ConnectionManager/TutorialManager", "TutorialManager" },
+			new[] { "SoundManager", "SoundManager" },
+			new[] { "CanvasChat/chatController/roomPanel", "RoomChatPanel" },
+			new[] { "CanvasChat/chatController", "ChatController" },
+			new[] { "CanvasChat", "ChatManager" },
+			new[] { "CanvasPopups/canvas/back" },
+			new[] { "CanvasPopups/canvas/backSmall" },
+			new[] { "CanvasPopups/canvas/Blocker", "BlockerMessager" },
+			new[] { "CanvasPopups/canvas/popupDifferentAccounts", "PopupDifferentAccounts" },
+			new[] { "CanvasPopups", "PopupManager" },
+		}).ToArray();
+
+		// The popups PopupManager loads by the paths its inspector holds (Popups/<field name without Ref>).
+		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
+		{
+			["Popups/PopupAlert"] = new[] { new[] { "PopupAlert", "UnityEngine.RectTransform", "PopupAlert" } },
+			["Popups/PopupYesNo"] = new[] { new[] { "PopupYesNo", "UnityEngine.RectTransform", "PopupYesNo" } },
 		};
 
 		public static void Setup(List<Component> made)
 		{
 			// ConnectionManager's default game data: the texts shipped with the game.
 			Scenes.Get<ConnectionManager>(made).defaultJSONS = new[] { Resources.Load<TextAsset>("texts") }.Where(t => t != null).ToArray();
+			// The player icons the inspector lists (their art is blank here).
+			Scenes.Get<SharedImagesManagerEx>(made).playerIcons = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "icon_" + i, path = "PlayerIcons/icon_" + i }).ToArray();
+			// One sound a Music and a Sounds value, as the inspector lists them (the clips are blank here).
+			var sound = Scenes.Get<SoundManager>(made);
+			sound.MusicInfo = Sounds<Music>();
+			sound.FxInfo = Sounds<Sounds>();
+			// The tutorial's pieces wait hidden until a step shows them; a pilot's speech shows in the corner the step names.
+			var tutorial = Scenes.Get<TutorialManager>(made);
+			foreach (var pilot in made.OfType<PilotPopupControl>())
+				pilot.speachTexts = new[] { pilot.txtUL, pilot.txtUR, pilot.txtDL, pilot.txtDR }.Select(t => t.AddComponent<UnityEngine.UI.Text>()).ToArray();
+			foreach (var go in new[] { tutorial.blocker, tutorial.blockerAcademy, tutorial.finger, tutorial.panscan, tutorial.pilotPopupControl.gameObject, tutorial.pilotPopupLowControl.gameObject,
+				tutorial.pilotPopupNewsControl.gameObject, tutorial.arrowControl.gameObject, tutorial.dragFingerControl.gameObject })
+				go.SetActive(false);
+			// The goals popup: a tab a category (with its count of goals to claim), a close button, a row prefab (goal, progress, claim).
+			var goals = Scenes.Get<PopupAllGoalsControl>(made);
+			goals.gameObject.SetActive(false);
+			goals.categoryNotifications = System.Enum.GetNames(typeof(GoalCategory)).Select((n, i) =>
+			{
+				var tab = goals.transform.Find(n).gameObject;
+				Scenes.OnClick(tab, () => goals.CategoryPressed(i));
+				return tab.transform.Find("notification").GetComponent<UnityEngine.UI.Text>();
+			}).ToArray();
+			Scenes.OnClick(goals.transform.Find("close").gameObject, goals.ClosePressed);
+			PlayerLoop.Asset(() => new[] { "goal", "progress", "claim" }.Select(n =>
+				new GameObject(n, n == "claim" ? typeof(UnityEngine.UI.Button) : typeof(UnityEngine.UI.Text)).transform.parent = goals.goalPrefab.transform).ToArray());
+			var popups = Scenes.Get<PopupManager>(made);
+			foreach (var f in typeof(PopupManager).GetFields().Where(f => f.FieldType == typeof(GameObjectHolder)))
+				((GameObjectHolder)f.GetValue(popups)).path = "Popups/" + f.Name.Replace("Ref", "");
 		}
 	}
 }
