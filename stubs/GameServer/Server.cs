@@ -85,7 +85,7 @@ namespace GameServer
 				string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
 				var form = Form(ctx.Request.Url.Query.TrimStart('?'));
 				foreach (var kv in Form(body)) form[kv.Key] = kv.Value;
-				lock (_lock) Received.Add(host + path);
+				lock (Received) Received.Add(host + path);
 				if (host.StartsWith("config.")) { Reply(ctx, Config(path)); }
 				else if (host.Contains("login.")) { Reply(ctx, Login(path, form)); }
 				else { Reply(ctx, Service(host, path, ctx.Request.HttpMethod, form)); }
@@ -185,7 +185,7 @@ namespace GameServer
 					if (r.MessageType == WebSocketMessageType.Close) { await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None); return; }
 					text.Append(Encoding.UTF8.GetString(buffer, 0, r.Count));
 				} while (!r.EndOfMessage);
-				lock (_lock) Received.Add("ws " + text);
+				lock (Received) Received.Add("ws " + text);
 				JsonNode answer = Message(playerId, JsonNode.Parse(text.ToString()).AsObject());
 				if (answer != null)
 				{

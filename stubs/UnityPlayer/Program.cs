@@ -79,7 +79,7 @@ namespace UnityPlayer
 					}
 					break;
 				case "click":
-					output.WriteLine(Click(line.Substring(6).Trim()) ? "clicked" : "no such active object, or nothing to click there");
+					output.WriteLine(Find(line.Substring(6).Trim()) == null ? "no such active object" : Click(line.Substring(6).Trim()) ? "clicked" : "tapped (nothing there handles a click)");
 					break;
 				case "type":
 					var field = Find(words.Length > 1 ? words[1] : "")?.GetComponent<InputField>();
@@ -110,12 +110,17 @@ namespace UnityPlayer
 			return go != null && go.activeInHierarchy ? go : null;
 		}
 
-		// A tap: pointer down, up and click, each sent to the nearest object up the hierarchy that handles it, as Unity's event system does.
+		// A tap: a finger touches the object's screen position (a UI object's position is on the screen, else the main camera
+		// projects it), and pointer down, up and click go to the nearest object up the hierarchy that handles each, as Unity's event system does.
 		public static bool Click(string path)
 		{
 			var go = Find(path);
 			if (go == null) return false;
-			var pointer = new PointerEventData(EventSystem.current);
+			var at = go.transform is RectTransform || Camera.main == null ? go.transform.position : Camera.main.WorldToScreenPoint(go.transform.position);
+			Input.Tap(at);
+			// What the finger lands on gets Unity's mouse messages too (for 3D objects that scripts click by OnMouseUp...).
+			foreach (var m in new[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton" }) go.SendMessage(m, SendMessageOptions.DontRequireReceiver);
+			var pointer = new PointerEventData(EventSystem.current) { position = at };
 			bool handled = false;
 			handled |= Send<IPointerDownHandler>(go, h => h.OnPointerDown(pointer));
 			handled |= Send<IPointerUpHandler>(go, h => h.OnPointerUp(pointer));
@@ -129,7 +134,8 @@ namespace UnityPlayer
 			{
 				var handlers = t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
 				if (handlers.Length == 0) continue;
-				foreach (var h in handlers) call(h);
+				// Unity's event system logs a handler's exception and goes on.
+				foreach (var h in handlers) try { call(h); } catch (Exception e) { Debug.LogException(e); }
 				return true;
 			}
 			return false;

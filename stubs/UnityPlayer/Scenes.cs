@@ -21,6 +21,8 @@ namespace UnityPlayer
 		public static void Build(string name)
 		{
 			Prefabs(name);
+			// The panels and popups MainMenuPanels builds are there in every scene.
+			foreach (var p in MainMenuPanels.Prefabs) Resources.prefabBuilders[p.Key] = p.Value;
 			// Each scene is a class of this namespace named after it: Objects (a path, then the scripts on it,
 			// in the order Unity starts them) and an optional Setup(made) for what the scene file sets beyond placeholders.
 			var scene = typeof(Scenes).Assembly.GetType("UnityPlayer." + name);
@@ -32,15 +34,35 @@ namespace UnityPlayer
 			var roots = new List<GameObject>();
 			var made = Make((string[][])scene.GetField("Objects").GetValue(null), roots, name);
 			scene.GetMethod("Setup")?.Invoke(null, new object[] { made });
+			if (name == "MainMenuSceneAndroid") MainMenuPanels.Setup(made);
 			foreach (var root in roots) root.SetActive(true);
+		}
+
+		// A prefab built as a scene's objects are (the first is its root), then set up as its inspector holds.
+		public static GameObject Prefab(string[][] objects, Action<List<Component>> setup = null)
+		{
+			var roots = new List<GameObject>();
+			var made = Make(objects, roots, objects[0][0]);
+			setup?.Invoke(made);
+			roots[0].SetActive(true);
+			return roots[0];
 		}
 
 		// A scene class's Prefabs (path under Resources -> objects, the first being the prefab's root) become prefab builders.
 		static void Prefabs(string name)
 		{
-			var prefabs = typeof(Scenes).Assembly.GetType("UnityPlayer." + name)?.GetField("Prefabs")?.GetValue(null) as Dictionary<string, string[][]>;
+			// An optional PrefabSetup(path, made) sets what the prefab's inspector holds beyond placeholders.
+			var scene = typeof(Scenes).Assembly.GetType("UnityPlayer." + name);
+			var prefabs = scene?.GetField("Prefabs")?.GetValue(null) as Dictionary<string, string[][]>;
 			foreach (var p in prefabs ?? new Dictionary<string, string[][]>())
-				Resources.prefabBuilders[p.Key] = () => { var roots = new List<GameObject>(); Make(p.Value, roots, p.Key); roots[0].SetActive(true); return roots[0]; };
+				Resources.prefabBuilders[p.Key] = () =>
+				{
+					var roots = new List<GameObject>();
+					var made = Make(p.Value, roots, p.Key);
+					scene.GetMethod("PrefabSetup")?.Invoke(null, new object[] { p.Key, made });
+					roots[0].SetActive(true);
+					return roots[0];
+				};
 		}
 
 		static List<Component> Make(string[][] objects, List<GameObject> roots, string name)
@@ -64,7 +86,13 @@ namespace UnityPlayer
 		public static T Get<T>(List<Component> made) where T : Component => made.OfType<T>().FirstOrDefault();
 
 		// A button's persistent listener, as the scene file sets it in the inspector.
-		public static void OnClick(GameObject button, UnityAction action) => (button.GetComponent<UnityEngine.UI.Button>() ?? button.AddComponent<UnityEngine.UI.Button>()).onClick.AddListener(action);
+		// A method of an object is stored as the inspector does (persistent, so a prefab's copies call their own objects).
+		public static void OnClick(GameObject button, UnityAction action)
+		{
+			var click = (button.GetComponent<UnityEngine.UI.Button>() ?? button.AddComponent<UnityEngine.UI.Button>()).onClick;
+			if (action.Target is UnityEngine.Object target) click.AddPersistentListener(target, action.Method);
+			else click.AddListener(action);
+		}
 
 		static GameObject Path(string path, List<GameObject> roots)
 		{
@@ -113,7 +141,7 @@ namespace UnityPlayer
 		{
 			name = name.TrimStart('_'); // the inspector shows "_panel" as "Panel": the scene's object is "panel"
 			if (t == typeof(string)) return "";
-			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsArray) return t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null; // Unity serializes no multi-dimensional arrays
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
 			if (typeof(UnityEventBase).IsAssignableFrom(t)) return t.IsAbstract ? null : Activator.CreateInstance(t);
 			bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -127,6 +155,9 @@ namespace UnityPlayer
 				if (!references || t.IsAbstract || depth >= MaxDepth) return null;
 				var named = prefab ? null : Named(owner, name)?.GetComponent(t);
 				if (named != null) return named;
+				// A component the owner itself has (a button script's Button, a fader's CanvasGroup, a card's table) is the one it links.
+				var own = prefab || typeof(Transform).IsAssignableFrom(t) ? null : owner.GetComponent(t);
+				if (own != null) return own;
 				var existing = made.FirstOrDefault(t.IsInstanceOfType);
 				if (existing != null && !prefab && t.Assembly == game) return existing;
 				// Another script of the game is only there when the scene holds it.

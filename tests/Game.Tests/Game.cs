@@ -8,14 +8,16 @@ using Xunit;
 namespace Game.Tests
 {
 	// Starts the game as the console player does: a fresh data folder, the server stand-in with a player state, scene 0.
-	public sealed class Game : IDisposable
+	public sealed class Game : IDisposable, ILogHandler
 	{
+		// The exceptions the game's scripts threw (the engine logs them and goes on, as Unity does).
+		public readonly System.Collections.Generic.List<Exception> Exceptions = new System.Collections.Generic.List<Exception>();
 		public readonly string Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		IDisposable _server;
 
-		public Game(string state = "new_player.json")
+		public Game(string state = "new_player.json", bool server = true)
 		{
-			Start(state);
+			Start(state, server);
 		}
 
 		public void Start(string state, bool server = true)
@@ -23,19 +25,34 @@ namespace Game.Tests
 			_server?.Dispose();
 			PlayerLoop.ResetAll();
 			Environment.SetEnvironmentVariable("UNITY_LOG", "0");
+			Debug.unityLogger.logHandler = this;
 			_server = UnityPlayer.Program.Start(Data, server, state == null ? null : Path.Combine(GameServer.Server.StatesDir, state));
 		}
 
-		// Runs frames until done holds (true) or the frames run out (false).
-		public static bool RunUntil(Func<bool> done, int frames = 3000)
+		public GameServer.Server Server => (GameServer.Server)_server;
+
+		// What the server stand-in has received: "host/path" of each HTTP request, "ws TEXT" of each WebSocket message.
+		public string[] Received()
+		{
+			lock (Server.Received) return Server.Received.ToArray();
+		}
+
+		// Runs frames, each lasting its real time as on a device, until done holds (true) or the frames run out (false).
+		public static bool RunUntil(Func<bool> done, int frames = 900)
 		{
 			for (int i = 0; i < frames; i++)
 			{
 				if (done()) return true;
 				PlayerLoop.RunFrame();
+				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(PlayerLoop.frameStep));
 			}
 			return done();
 		}
+
+		public static string TextOf(string path) => GameObject.Find(path)?.GetComponent<UnityEngine.UI.Text>()?.text;
+
+		public void LogFormat(LogType logType, UnityEngine.Object context, string format, params object[] args) { }
+		public void LogException(Exception exception, UnityEngine.Object context) => Exceptions.Add(exception);
 
 		public void Dispose()
 		{

@@ -61,7 +61,8 @@ namespace SimpleJSON
 		public static JSONNode LoadFromBase64(string s) { return Parse(Encoding.UTF8.GetString(Convert.FromBase64String(s))); }
 
 		public static implicit operator JSONNode(string s) { return s == null ? null : new JSONData(s); }
-		public static implicit operator string(JSONNode n) { return ReferenceEquals(n, null) ? null : n.Value; }
+		// an object or array given where text is wanted is its JSON text (CommandManager parses its sent packets back so)
+		public static implicit operator string(JSONNode n) { return ReferenceEquals(n, null) ? null : n is JSONClass || n is JSONArray ? n.ToString() : n.Value; }
 
 		// what a parent stores: a missing node becomes a JSON null; an empty object from a missing key is no longer tied to it
 		internal static JSONNode Own(JSONNode n)

@@ -69,7 +69,12 @@ namespace UnityEngine
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
 			var t = v.GetType();
 			if (t.IsValueType || v is string) return v;
-			for (var b = t; b != null; b = b.BaseType) if (b.Name.StartsWith("UnityEvent")) return Activator.CreateInstance(t, true);
+			if (v is Events.UnityEventBase ev)
+			{
+				var r = (Events.UnityEventBase)Activator.CreateInstance(t, true);
+				foreach (var (target, m) in ev.persistent) r.AddPersistentListener(map.TryGetValue(target, out var mt) ? mt : target, m);
+				return r;
+			}
 			if (depth > 7) return Skip;
 			if (v is Array a)
 			{

@@ -32,6 +32,7 @@ namespace UnityEngine
 		public Shader shader;
 		public Material(Shader shader) { this.shader = shader; name = shader?.name; }
 		public Material(Material m) { shader = m.shader; name = m.name; props = new Dictionary<string, object>(m.props); }
+		Material() { } // a material asset loaded from Resources
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 		public void SetColor(string n, Color c) => props[n] = c;
@@ -89,7 +90,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		readonly List<Vector3> points = new List<Vector3>();
+		readonly List<Vector3> points = new List<Vector3> { Vector3.zero, Vector3.zero }; // a new line has two points, as in Unity
 		public void SetVertexCount(int n)
 		{
 			while (points.Count > n) points.RemoveAt(points.Count - 1);

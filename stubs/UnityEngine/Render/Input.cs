@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input and Handheld: no touch screen, mouse or keyboard is attached, so nothing is ever pressed.
+// Stand-in for UnityEngine.Input and Handheld: no keyboard; one simulated finger that the player's taps put down and lift.
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -15,10 +15,15 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool multiTouchEnabled = true;
-		public static Touch[] touches => new Touch[0];
-		public static int touchCount => 0;
+		static Vector2 tapAt;
+		static int tapFrame = -9;
+		// A quick tap at a screen position: the finger is down (Began) on the next frame and lifted (Ended) on the one after.
+		public static void Tap(Vector2 position) { tapAt = position; tapFrame = Time.frameCount + 1; }
+		static int tapPhase => Time.frameCount - tapFrame;
+		public static int touchCount => tapPhase == 0 || tapPhase == 1 ? 1 : 0;
+		public static Touch[] touches => touchCount == 0 ? new Touch[0] : new[] { new Touch { position = tapAt, phase = tapPhase == 0 ? TouchPhase.Began : TouchPhase.Ended } };
 		public static Touch GetTouch(int i) => touches[i];
-		public static Vector3 mousePosition => Vector3.zero;
+		public static Vector3 mousePosition => tapAt;
 		public static bool GetKey(KeyCode k) => false;
 		public static bool GetKeyDown(KeyCode k) => false;
 		public static bool GetButtonDown(string name) => false;

@@ -1,4 +1,7 @@
-// Stand-in for UnityEngine.Events: UnityEvent and UnityAction, listeners added in code and run by Invoke.
+// Stand-in for UnityEngine.Events: UnityEvent and UnityAction, listeners added in code and the inspector's persistent ones, run by Invoke.
+using System.Collections.Generic;
+using System.Reflection;
+
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
@@ -6,9 +9,19 @@ namespace UnityEngine.Events
 
 	public abstract class UnityEventBase
 	{
-		// Persistent listeners come from the inspector; scenes here are built in code, so there are none.
-		public int GetPersistentEventCount() => 0;
+		// Persistent listeners (an object and its method, as the inspector stores them); Instantiate points them at the copy's objects.
+		internal List<(Object target, MethodInfo method)> persistent = new List<(Object, MethodInfo)>();
+		public int GetPersistentEventCount() => persistent.Count;
+		public void AddPersistentListener(Object target, MethodInfo method) => persistent.Add((target, method));
 		public abstract void RemoveAllListeners();
+
+		protected void InvokePersistent(params object[] args)
+		{
+			foreach (var (t, m) in persistent.ToArray())
+				if (t)
+					try { m.Invoke(t, m.GetParameters().Length == 0 ? null : args); }
+					catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException); }
+		}
 	}
 
 	public class UnityEvent : UnityEventBase
@@ -17,7 +30,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) => calls += call;
 		public void RemoveListener(UnityAction call) => calls -= call;
 		public override void RemoveAllListeners() => calls = null;
-		public void Invoke() => calls?.Invoke();
+		public void Invoke() { InvokePersistent(); calls?.Invoke(); }
 	}
 
 	public class UnityEvent<T0> : UnityEventBase
@@ -26,6 +39,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) => calls += call;
 		public void RemoveListener(UnityAction<T0> call) => calls -= call;
 		public override void RemoveAllListeners() => calls = null;
-		public void Invoke(T0 arg0) => calls?.Invoke(arg0);
+		public void Invoke(T0 arg0) { InvokePersistent(arg0); calls?.Invoke(arg0); }
 	}
 }

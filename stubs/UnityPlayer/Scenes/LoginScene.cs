@@ -24,7 +24,7 @@ namespace UnityPlayer
 
 		public static readonly string[][] Objects = Loading.Concat(new[]
 		{
-			new[] { "ConnectionManager", "OnSceneLoadedHolder", "CommandManager", "CalvenoAnalytics", "ConnectionManager", "MegaManager", "GoalsManager", "SharedImagesManagerEx" },
+			new[] { "ConnectionManager", "OnSceneLoadedHolder", "CommandManager", "CalvenoAnalytics", "ConnectionManager", "MegaManager", "GoalsManager", "SharedImagesManagerEx", "SharedEffectsManager" },
 			new[] { "ConnectionManager/Canvas/errorPanel", "PopupAlert" },
 			new[] { "ConnectionManager/Canvas/commandErrorPanel", "PopupAlert" },
 			new[] { "ConnectionManager/Canvas/yesNoPanel", "PopupYesNo" },
@@ -51,6 +51,7 @@ namespace UnityPlayer
 			new[] { "SoundManager", "SoundManager" },
 			new[] { "CanvasChat/chatController/roomPanel", "RoomChatPanel" },
 			new[] { "CanvasChat/chatController", "ChatController" },
+			new[] { "CanvasChat/messagesController", "MessagesController" },
 			new[] { "CanvasChat", "ChatManager" },
 			new[] { "CanvasPopups/canvas/back" },
 			new[] { "CanvasPopups/canvas/backSmall" },
@@ -72,6 +73,15 @@ namespace UnityPlayer
 			Scenes.Get<ConnectionManager>(made).defaultJSONS = new[] { Resources.Load<TextAsset>("texts") }.Where(t => t != null).ToArray();
 			// The player icons the inspector lists (their art is blank here).
 			Scenes.Get<SharedImagesManagerEx>(made).playerIcons = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "icon_" + i, path = "PlayerIcons/icon_" + i }).ToArray();
+			// The alliance flags' colours and symbols, as the inspector lists them (sixteen colours, eight symbols a kind; blank art).
+			var images = Scenes.Get<SharedImagesManagerEx>(made);
+			images.flagColors = Enumerable.Range(0, 16).Select(i => new Color(i / 15f, 1 - i / 15f, (i % 4) / 3f, 1)).ToArray();
+			images.flagSymbols = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "flag_symbol_" + i, path = "Flags/symbol_" + i }).ToArray();
+			images.flagBackgroundSymbols = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "flag_back_" + i, path = "Flags/back_" + i }).ToArray();
+			// The other image lists the inspector holds: blank art, a few entries each (mini forge packages, bosses...).
+			foreach (var f in typeof(SharedImagesManagerEx).GetFields().Where(f => f.FieldType == typeof(SpriteHolder[])))
+				if (((SpriteHolder[])f.GetValue(Scenes.Get<SharedImagesManagerEx>(made))).Length == 0)
+					f.SetValue(Scenes.Get<SharedImagesManagerEx>(made), Enumerable.Range(0, 16).Select(i => new SpriteHolder { name = f.Name + "_" + i, path = f.Name + "/" + i }).ToArray());
 			// One sound a Music and a Sounds value, as the inspector lists them (the clips are blank here).
 			var sound = Scenes.Get<SoundManager>(made);
 			sound.MusicInfo = Sounds<Music>();
@@ -83,6 +93,7 @@ namespace UnityPlayer
 			foreach (var go in new[] { tutorial.blocker, tutorial.blockerAcademy, tutorial.finger, tutorial.panscan, tutorial.pilotPopupControl.gameObject, tutorial.pilotPopupLowControl.gameObject,
 				tutorial.pilotPopupNewsControl.gameObject, tutorial.arrowControl.gameObject, tutorial.dragFingerControl.gameObject })
 				go.SetActive(false);
+			Scenes.Get<MessagesController>(made).gameObject.SetActive(false); // the messages window waits closed
 			// The goals popup: a tab a category (with its count of goals to claim), a close button, a row prefab (goal, progress, claim).
 			var goals = Scenes.Get<PopupAllGoalsControl>(made);
 			goals.gameObject.SetActive(false);

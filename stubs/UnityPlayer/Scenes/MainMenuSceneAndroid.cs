@@ -1,4 +1,5 @@
-// Stand-in for the scene file MainMenuSceneAndroid: the base, with its building buttons, bars and top bar (the top bar is LoginScene's, kept).
+// Stand-in for the scene file MainMenuSceneAndroid: the base, with its building buttons, bars and top bar (the top bar is LoginScene's, kept),
+// and the building panels it loads (Buildings/<TYPE>: the hangar with its assembler and fuser, the academy).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -12,6 +13,8 @@ namespace UnityPlayer
 		public static readonly string[][] Objects = LoginScene.Loading.Concat(new[]
 		{
 			new[] { "Main Camera", "UnityEngine.Camera", "UnityEngine.AudioSource" },
+			new[] { "UICamera", "UnityEngine.Camera", "SetCameraController" },
+			new[] { "Canvas/MainMenu/mainPanel", "UnityEngine.CanvasGroup", "CanvasGroupFader" },
 			new[] { Buttons + "forge", "ForgeBuildingButton" },
 			new[] { Buttons + "hangar", "HangarBuildingButton" },
 			new[] { Buttons + "defense", "BuildingButton" },
@@ -30,9 +33,71 @@ namespace UnityPlayer
 			new[] { "Canvas/MainMenu", "MainMenuController" },
 		}).ToArray();
 
+		static string[] O(params string[] spec) => spec;
+
+		// A titan's stand in the hangar: its labels, bars and buttons (repair, speed up, assemble, claim), its pilot.
+		static IEnumerable<string[]> Titan(string p) => new[]
+		{
+			O(p + "/platform"), O(p + "/rootNode"),
+			O(p + "/name/lblTitanName", "UnityEngine.UI.Text"), O(p + "/nameCentered/lblNameCentered", "UnityEngine.UI.Text"),
+			O(p + "/lblDestroyed/lblDestroyed", "UnityEngine.UI.Text", "UILocalization"),
+			O(p + "/repairButton", "UnityEngine.UI.Button", "PayResourcesButton"),
+			O(p + "/speedButton/icon_cr"), O(p + "/speedButton/credits"), O(p + "/speedButton/Text", "UnityEngine.UI.Text"), O(p + "/speedButton", "UnityEngine.UI.Button", "PayCreditsButton"),
+			O(p + "/assembleSpeedUp/icon_cr"), O(p + "/assembleSpeedUp/credits"), O(p + "/assembleSpeedUp/Text", "UnityEngine.UI.Text"), O(p + "/assembleSpeedUp", "UnityEngine.UI.Button", "PayCreditsButton"),
+			O(p + "/assembleButton", "UnityEngine.UI.Button", "PayResourcesButton"),
+			O(p + "/claimAssembled", "UnityEngine.UI.Button"),
+			O(p + "/pilot", "UINewAcademyPilot"),
+			O(p, "UnityEngine.UI.Button", "UnityEngine.CanvasGroup", "HangarTitanVisualizer"),
+		};
+
+		// A piece's card: its stats table (armor and damage rows, the one its part has shown) and art.
+		static IEnumerable<string[]> Card(string p) => new[]
+		{
+			O(p + "/armor/lblArmor", "UnityEngine.UI.Text"), O(p + "/damage/lblDamage", "UnityEngine.UI.Text"), O(p, "UnityEngine.UI.Button", "PieceTable", "CardPiece"),
+		};
+
+		// The hangar's tabs: my titans, then a tab a category and modification (HangarController's filters, in its order).
+		static readonly string[] Filters = { "my", "basic_x", "basic_y", "basic_z", "pro_x", "pro_y", "pro_z", "elite" };
+
+		// The panels MainMenuController and the building buttons load (Buildings/<TYPE>, MainMenu/<field>); Scenes.Build adds MainMenuPanels' own.
+		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
+		{
+			["MainMenu/battlePanel"] = RadarScene.BattlePanel,
+			["MainMenu/backPanel"] = new[] { O("backPanel", "UnityEngine.RectTransform", "UnityEngine.UI.Image", "UnityEngine.CanvasGroup", "CanvasGroupFader") },
+			["Buildings/HANGAR"] = new[] { O("HANGAR", "UnityEngine.RectTransform", "UnityEngine.CanvasGroup", "CanvasGroupFader") }
+				.Concat(Enumerable.Range(0, 10).SelectMany(i => Titan("HANGAR/mainPanel/normalPanel/scroll/center/titan_" + i)))
+				.Concat(new[]
+				{
+					O("HANGAR/mainPanel/normalPanel/scroll", "UnityEngine.UI.ScrollRect", "SimpleRectSnap"),
+				})
+				.Concat(Filters.Select(f => O("HANGAR/mainPanel/filters/" + f, "UnityEngine.UI.Toggle", "BtnTgglSwitchOnOff")))
+				.Concat(new[] { "damage", "armor", "speed", "resE", "resB" }.Select(l => O("HANGAR/assembler/rootStats/lbl" + char.ToUpper(l[0]) + l.Substring(1), "UnityEngine.UI.Text")))
+				.Concat(new[] { "bodyPiece", "legsPiece", "armLPiece", "armRPiece" }.SelectMany(Card).Select(c => c.Select((x, i) => i == 0 ? "HANGAR/assembler/rootPieces/" + x : x).ToArray()))
+				.Concat(new[] { "body", "legs", "armR", "armL" }.Select(g => O("HANGAR/assembler/rootPieces/" + g + "GlowWhite", "UnityEngine.CanvasGroup", "CanvasGroupFader")))
+				.Concat(new[]
+				{
+					O("HANGAR/assembler/rootPilot/uiPilot", "UINewAcademyPilot"),
+					O("HANGAR/assembler/rootPilot/PilotDetailsBtn", "UnityEngine.UI.Button"),
+					O("HANGAR/assembler/btnFuser", "UnityEngine.UI.Button"),
+					O("HANGAR/assembler/btnBack", "UnityEngine.UI.Button"),
+					O("HANGAR/assembler", "UnityEngine.CanvasGroup", "CanvasGroupFader", "NewAssemblerController"),
+					O("HANGAR/fusion", "FusionController"),
+					O("HANGAR", "HangarController"),
+				}).ToArray(),
+		}.Concat(TitanModels()).ToDictionary(p => p.Key, p => p.Value);
+
+		// The titans' models (titans/<class>_<category>_<mod>_<attack>): an animated mech with its bone dummies.
+		static IEnumerable<KeyValuePair<string, string[][]>> TitanModels() =>
+			from c in System.Enum.GetNames(typeof(TitanClass)) from k in System.Enum.GetNames(typeof(TitanCategory))
+			from m in System.Enum.GetNames(typeof(TitanPartModification)) from a in System.Enum.GetNames(typeof(AttackType))
+			let name = string.Join("_", c, k, m, a).ToLower()
+			select new KeyValuePair<string, string[][]>("titans/" + name, new[] { O(name + "/mesh", "UnityEngine.BoxCollider"), O(name + "/GameObject", "UnityEngine.BoxCollider"), O(name, "UnityEngine.Animator", "Mech") });
+
 		public static void Setup(List<Component> made)
 		{
-			Scenes.Get<Camera>(made).tag = "MainCamera";
+			var camera = Scenes.Get<Camera>(made);
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(0, 0, -10); // in front of the canvas, which it sees whole
 			var menu = Scenes.Get<MainMenuController>(made);
 			menu.buildingButtons = made.OfType<BuildingButton>().ToArray();
 			foreach (var b in menu.buildingButtons)
@@ -42,8 +107,36 @@ namespace UnityPlayer
 				Scenes.OnClick(b.gameObject, b.OnButtonTouch);
 			}
 			Scenes.OnClick(menu.mainPanel.Find("battle").gameObject, menu.BattlePressed);
+			Scenes.OnClick(menu.mainPanel.Find("defense").gameObject, menu.LoadDefenseEditor); // the defense building opens the editor
 			foreach (var f in typeof(MainMenuController).GetFields().Where(f => f.FieldType == typeof(GameObjectHolder)))
 				((GameObjectHolder)f.GetValue(menu)).path = "MainMenu/" + f.Name.Replace("Ref", "").Replace("Prefab", "");
+		}
+
+		// What the panels' inspectors link beyond placeholders: the hangar's titan stands and snap, buttons calling their scripts.
+		public static void PrefabSetup(string path, List<Component> made)
+		{
+			if (path == "MainMenu/battlePanel") RadarScene.BattlePanelSetup(made);
+			if (path != "Buildings/HANGAR") return;
+			var hangar = Scenes.Get<HangarController>(made);
+			var scroll = hangar.transform.Find("mainPanel/normalPanel/scroll");
+			hangar.center = scroll.Find("center").gameObject;
+			hangar.scrollRect = scroll.GetComponent<UnityEngine.UI.ScrollRect>();
+			hangar.snap = scroll.GetComponent<SimpleRectSnap>();
+			hangar.filtersToggles = made.OfType<BtnTgglSwitchOnOff>().ToArray();
+			hangar.filtersToggles[0].GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+			var assembler = hangar.assemblerController;
+			Scenes.OnClick(assembler.PilotDetailsBtn.gameObject, assembler.OnPilotDetailsTouch);
+			Scenes.OnClick(assembler.transform.Find("btnFuser").gameObject, assembler.GoToFuser);
+			Scenes.OnClick(assembler.transform.Find("btnBack").gameObject, assembler.BackToHangar);
+			foreach (var t in made.OfType<HangarTitanVisualizer>())
+			{
+				Scenes.OnClick(t.gameObject, t.Clicked);
+				Scenes.OnClick(t.repairButton.gameObject, t.RepairPressed);
+				Scenes.OnClick(t.speedButton.gameObject, t.SpeedupRepairPressed);
+				Scenes.OnClick(t.assembleSpeedUp.gameObject, t.SpeedupAssemblePressed);
+				Scenes.OnClick(t.assembleButton.gameObject, t.AssembleButtonPressed);
+				Scenes.OnClick(t.claimAssembled.gameObject, t.ClaiMAssemblePressed);
+			}
 		}
 	}
 }
