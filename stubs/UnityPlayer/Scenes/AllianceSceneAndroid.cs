@@ -35,7 +35,9 @@ namespace UnityPlayer
 			// my alliance: header, members (a slot copied a member), message to the alliance or a member, leave
 			new[] { My + "myPanelHeader/lblAllianceName", "UnityEngine.UI.Text" },
 			new[] { My + "myPanelHeader/flag3D", "FlagConstructor3D" },
-			new[] { My + "myPanelHeader/btnEdit", "UnityEngine.UI.Button", "UILocalization" },
+			new[] { My + "myPanelHeader/btnEdit", "UnityEngine.UI.Button" },
+			new[] { My + "myPanelHeader/btnEdit/label", "UnityEngine.UI.Text", "UILocalization" },
+			new[] { My + "playersGrid/memberSlot/lblRank", "UnityEngine.UI.Text", "Gradient" },
 			new[] { My + "playersGrid/memberSlot", "AllianceMemberSlot" },
 			new[] { My + "allianceMessage/inputMsg", "UnityEngine.UI.InputField" },
 			new[] { My + "allianceMessage", "AllianceSendMessagePanel" },
@@ -103,6 +105,7 @@ namespace UnityPlayer
 			Scenes.OnClick(slot.btnDown.gameObject, slot.DownPressed);
 			Scenes.OnClick(slot.btnKick.gameObject, slot.KickPressed);
 			screen.memberSlot.SetActive(false);
+			screen.tooltipHangarDefense.gameObject.SetActive(false);
 		}
 	}
 }

@@ -20,6 +20,8 @@ namespace UnityPlayer
 			new[] { Team + "gridTitansFromHangar/Viewport/Grid/titan/assemblingSpeedupButton", "UnityEngine.UI.Button", "PayCreditsButton" },
 			new[] { Team + "gridTitansFromHangar/Viewport/Grid/titan/resourcesButton", "UnityEngine.UI.Button", "PayResourcesButton" },
 			new[] { Team + "gridTitansFromHangar/Viewport/Grid/titan/assembleButton", "UnityEngine.UI.Button", "PayResourcesButton" },
+			new[] { Team + "gridTitansFromHangar/Viewport/Grid/titan/textDestroyedObj", "UnityEngine.UI.Text" },
+			new[] { Team + "gridTitansFromHangar/Viewport/Grid/titan/textDefenderObj", "UnityEngine.UI.Text" },
 			new[] { Team + "gridTitansFromHangar/Viewport/Grid/titan", "UnityEngine.UI.Button", "TitanSelectTeamPopupControl_NEW" },
 			new[] { Team + "gridTitansSelected/place1", "UnityEngine.UI.Button", "SelectedTitanIcon_NEW" },
 			new[] { Team + "gridTitansSelected/place2", "UnityEngine.UI.Button", "SelectedTitanIcon_NEW" },
@@ -47,10 +49,24 @@ namespace UnityPlayer
 			Scenes.OnClick(popup.transform.Find("close").gameObject, popup.ClosePressed);
 		}
 
+		// A slot of the battlefield (a 15x6 band: its ground meshes), a defense (a turret on the grid: its mesh, shooting dummies and the
+		// battle scripts the game looks up), the door that ends a battle when destroyed.
+		static string[][] Slot(string n) => new[] { new[] { n + "/mesh", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer", "UnityEngine.BoxCollider" },
+			new[] { n + "/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" }, new[] { n, "SlotControl" } };
+
+		static string[][] Defense(string n) => new[] { new[] { n + "/mesh", "UnityEngine.MeshRenderer", "UnityEngine.BoxCollider" },
+			new[] { n + "/mesh/ShootRightDummy" }, new[] { n + "/mesh/ShootLeftDummy" },
+			new[] { n, "UnityEngine.Animator", "ObjectID", "StatsControl", "DefensesAnimationControl", "DefensesBehaviour", "BattleComponent" } };
+
+		// The grid's defense ids (ObjectCreationManager's constants) with a prefab each.
+		static readonly int[] DefenseIds = { 1, 2, 3, 4, 7, 8, 9, 10, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23 };
+
 		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
 		{
 			["NewUI/PopupSelectTeam"] = SelectTeam,
-		};
+			["BattleEditor/slot"] = Slot("slot"),
+			["BattleEditor/unwalkable"] = new[] { new[] { "unwalkable", "UnityEngine.MeshRenderer" } },
+		}.Concat(DefenseIds.Select(i => new KeyValuePair<string, string[][]>("BattleEditor/defense" + i, Defense("defense" + i)))).ToDictionary(p => p.Key, p => p.Value);
 
 		public static void PrefabSetup(string path, List<Component> made)
 		{
@@ -80,6 +96,15 @@ namespace UnityPlayer
 		{
 			Scenes.Get<Camera>(made).tag = "MainCamera";
 			Scenes.Get<SelectRandomAmbient>(made).randomAmbients = Enumerable.Range(1, 3).Select(i => Scenes.Get<SelectRandomAmbient>(made).transform.Find("ambient" + i).gameObject).ToArray();
+			var grid = Scenes.Get<GridControl>(made);
+			var ui = Scenes.Get<UIAndCreationControl>(made);
+			grid.backSlotPrefab = ui.slotPrefab = Resources.Load<GameObject>("BattleEditor/slot");
+			ui.unwalkablePrefab = Resources.Load<GameObject>("BattleEditor/unwalkable");
+			grid.slot01Mesh.name = "Slot_1"; grid.slot02Mesh.name = "Slot_2"; grid.slot03Mesh.name = "Slot_3";
+			var objects = Scenes.Get<ObjectCreationManager>(made);
+			objects.objects = new GameObject[24];
+			foreach (var i in DefenseIds) objects.objects[i] = Resources.Load<GameObject>("BattleEditor/defense" + i);
+			objects.doors = new[] { 7, 7, 7, 7 }.Select(i => objects.objects[i]).ToArray();
 		}
 	}
 }

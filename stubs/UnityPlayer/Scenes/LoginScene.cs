@@ -24,7 +24,7 @@ namespace UnityPlayer
 
 		public static readonly string[][] Objects = Loading.Concat(new[]
 		{
-			new[] { "ConnectionManager", "OnSceneLoadedHolder", "CommandManager", "CalvenoAnalytics", "ConnectionManager", "MegaManager", "GoalsManager", "SharedImagesManagerEx", "SharedEffectsManager" },
+			new[] { "ConnectionManager", "OnSceneLoadedHolder", "CommandManager", "CalvenoAnalytics", "ConnectionManager", "MegaManager", "GoalsManager", "SharedImagesManagerEx", "SharedEffectsManager", "StoreManager" },
 			new[] { "ConnectionManager/Canvas/errorPanel", "PopupAlert" },
 			new[] { "ConnectionManager/Canvas/commandErrorPanel", "PopupAlert" },
 			new[] { "ConnectionManager/Canvas/yesNoPanel", "PopupYesNo" },
@@ -64,8 +64,17 @@ namespace UnityPlayer
 		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
 		{
 			["Popups/PopupAlert"] = new[] { new[] { "PopupAlert", "UnityEngine.RectTransform", "PopupAlert" } },
-			["Popups/PopupYesNo"] = new[] { new[] { "PopupYesNo", "UnityEngine.RectTransform", "PopupYesNo" } },
+			["Popups/PopupYesNo"] = new[] { new[] { "PopupYesNo", "UnityEngine.RectTransform", "PopupYesNo" }, new[] { "PopupYesNo/btnYes", "UnityEngine.UI.Button" }, new[] { "PopupYesNo/btnNo", "UnityEngine.UI.Button" } },
 		};
+
+		// The yes/no popup's buttons, as its inspector sets them.
+		public static void PrefabSetup(string path, List<Component> made)
+		{
+			var yesNo = Scenes.Get<PopupYesNo>(made);
+			if (yesNo == null) return;
+			Scenes.OnClick(yesNo.transform.Find("btnYes").gameObject, yesNo.YesPressed);
+			Scenes.OnClick(yesNo.transform.Find("btnNo").gameObject, yesNo.NoPressed);
+		}
 
 		public static void Setup(List<Component> made)
 		{
@@ -73,15 +82,19 @@ namespace UnityPlayer
 			Scenes.Get<ConnectionManager>(made).defaultJSONS = new[] { Resources.Load<TextAsset>("texts") }.Where(t => t != null).ToArray();
 			// The player icons the inspector lists (their art is blank here).
 			Scenes.Get<SharedImagesManagerEx>(made).playerIcons = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "icon_" + i, path = "PlayerIcons/icon_" + i }).ToArray();
-			// The alliance flags' colours and symbols, as the inspector lists them (sixteen colours, eight symbols a kind; blank art).
+			// The alliance flags' colours and symbols and the ranks' label colours, as the inspector lists them (sixteen colours, eight symbols a kind; blank art).
 			var images = Scenes.Get<SharedImagesManagerEx>(made);
 			images.flagColors = Enumerable.Range(0, 16).Select(i => new Color(i / 15f, 1 - i / 15f, (i % 4) / 3f, 1)).ToArray();
 			images.flagSymbols = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "flag_symbol_" + i, path = "Flags/symbol_" + i }).ToArray();
+			images.colorsRank1 = images.colorsRank2 = images.colorsRank3 = images.colorsRank4 = new[] { Color.white, Color.gray };
 			images.flagBackgroundSymbols = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "flag_back_" + i, path = "Flags/back_" + i }).ToArray();
 			// The other image lists the inspector holds: blank art, a few entries each (mini forge packages, bosses...).
 			foreach (var f in typeof(SharedImagesManagerEx).GetFields().Where(f => f.FieldType == typeof(SpriteHolder[])))
 				if (((SpriteHolder[])f.GetValue(Scenes.Get<SharedImagesManagerEx>(made))).Length == 0)
 					f.SetValue(Scenes.Get<SharedImagesManagerEx>(made), Enumerable.Range(0, 16).Select(i => new SpriteHolder { name = f.Name + "_" + i, path = f.Name + "/" + i }).ToArray());
+			// The card reveal effects are particle prefabs (hidden until a card shows one).
+			var fx = Scenes.Get<SharedEffectsManager>(made);
+			foreach (var go in new[] { fx.revealCardCommon, fx.revealCardUncommon, fx.revealCardRare, fx.revealCardEpic, fx.revealCardLegendary }) { go.AddComponent<ParticleSystem>(); go.SetActive(false); }
 			// One sound a Music and a Sounds value, as the inspector lists them (the clips are blank here).
 			var sound = Scenes.Get<SoundManager>(made);
 			sound.MusicInfo = Sounds<Music>();

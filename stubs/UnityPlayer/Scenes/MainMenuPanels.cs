@@ -17,6 +17,23 @@ namespace UnityPlayer
 		// A card turning face up in the forge: its back, its face (data).
 		static IEnumerable<string[]> Turnable(string p) => new[] { O(p + "/background"), O(p + "/data"), O(p, "TurnableForgeElement") };
 
+		// The cards a forge roll turns: a titan piece, a pilot card, an artifact (the face, its button and the info frame).
+		static IEnumerable<string[]> PieceCard(string p) => new[] { O(p + "/card/pieceTable", "PieceTable"), O(p + "/card", "CardPiece"), O(p + "/button", "UnityEngine.UI.Button"),
+			O(p, "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullCardPiece") };
+		static IEnumerable<string[]> PilotCard(string p) => new[] { O(p + "/card", "PilotCardUI"), O(p + "/btn", "UnityEngine.UI.Button"), O(p, "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullPilotCard") };
+		static IEnumerable<string[]> ArtifactCard(string p) => new[] { O(p + "/card", "ArtifactCard"), O(p + "/btn", "UnityEngine.UI.Button"), O(p, "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullCardArtifact") };
+
+		// A celebration of a new or better card: the card sliding in over a fading background, a full-screen button to go on.
+		static Func<UnityEngine.Object> Celebration(string name, IEnumerable<string[]> card, string script) => () => Scenes.Prefab(new[] { O(name, "UnityEngine.RectTransform") }.Concat(card).Concat(new[]
+		{
+			O(name + "/bgCanvas", "UnityEngine.CanvasGroup", "CanvasGroupFader"), O(name + "/dataCanvas", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
+			O(name + "/fullscreenButton", "UnityEngine.UI.Button"), O(name, script),
+		}).ToArray(), made =>
+		{
+			var c = made.Last();
+			Click(c, "fullscreenButton", (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, "Clicked"));
+		});
+
 		// A forge package: its button, and the box content that slides out (the rewards it may give, the claim button).
 		static GameObject ForgeBox() => Scenes.Prefab(new[]
 		{
@@ -42,6 +59,18 @@ namespace UnityPlayer
 			Scenes.OnClick(box.boxContentController.btnReset.gameObject, box.boxContentController.ResetPressed);
 		});
 
+		// A black market offer: a tile the player taps (a piece, a pilot's cards, resources or an artifact) and its price.
+		static GameObject MarketElement() => Scenes.Prefab(new[]
+		{
+			O("element", "UnityEngine.RectTransform", "UnityEngine.UI.Image", "UnityEngine.UI.Button"),
+			O("element/card/pieceTable", "PieceTable"), O("element/card", "CardPiece"), O("element/uiPilot", "UIPilotCard"),
+			O("element/cost", "UnityEngine.UI.Button", "PayResourcesButton"), O("element/costCredits", "UnityEngine.UI.Button", "PayCreditsButton"),
+			O("element", "UIMarketElement"),
+		}, made => Scenes.OnClick(made[0].gameObject, Get<UIMarketElement>(made).BuyPressed));
+
+		// A glow that fades out over a bought offer.
+		static string[] Glow(string p, params string[] more) => new[] { p, "UnityEngine.CanvasGroup", "CanvasGroupFader" }.Concat(more).ToArray();
+
 		// The prefabs by their Resources path: MainMenuController's panels (MainMenu/<field>) and PopupManager's popups (Popups/<field>).
 		public static readonly Dictionary<string, Func<UnityEngine.Object>> Prefabs = new Dictionary<string, Func<UnityEngine.Object>>
 		{
@@ -49,16 +78,9 @@ namespace UnityPlayer
 			{
 				O("forge", "UnityEngine.RectTransform"),
 				O("forge/mainPanel/scrollMain/buttonsRoot"), O("forge/mainPanel/scrollMain", "UnityEngine.UI.ScrollRect"),
-				O("forge/detailPanel/scroll/rootToMove/pieceRoot/card/pieceTable", "PieceTable"),
-				O("forge/detailPanel/scroll/rootToMove/pieceRoot/card", "CardPiece"),
-				O("forge/detailPanel/scroll/rootToMove/pieceRoot/button", "UnityEngine.UI.Button"),
-				O("forge/detailPanel/scroll/rootToMove/pieceRoot", "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullCardPiece"),
-				O("forge/detailPanel/scroll/rootToMove/pilotRoot/card", "PilotCardUI"),
-				O("forge/detailPanel/scroll/rootToMove/pilotRoot/btn", "UnityEngine.UI.Button"),
-				O("forge/detailPanel/scroll/rootToMove/pilotRoot", "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullPilotCard"),
-				O("forge/detailPanel/scroll/rootToMove/artifactRoot/card", "ArtifactCard"),
-				O("forge/detailPanel/scroll/rootToMove/artifactRoot/btn", "UnityEngine.UI.Button"),
-				O("forge/detailPanel/scroll/rootToMove/artifactRoot", "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullCardArtifact"),
+			}.Concat(PieceCard("forge/detailPanel/scroll/rootToMove/pieceRoot")).Concat(PilotCard("forge/detailPanel/scroll/rootToMove/pilotRoot"))
+				.Concat(ArtifactCard("forge/detailPanel/scroll/rootToMove/artifactRoot")).Concat(new[]
+			{
 				O("forge/detailPanel/scroll", "UnityEngine.UI.ScrollRect", "SimpleRectSnap"),
 				O("forge/detailPanel/btnShowAll", "UnityEngine.UI.Button"),
 				O("forge/detailPanel/btnBuyNext/Text", "UnityEngine.UI.Text", "UILocalization"),
@@ -66,7 +88,7 @@ namespace UnityPlayer
 				O("forge/detailPanel/btnCollect", "UnityEngine.UI.Button"),
 				O("forge/btnHome", "UnityEngine.UI.Button"),
 				O("forge", "NewForgeController"),
-			}, made =>
+			}).ToArray(), made =>
 			{
 				var forge = Get<NewForgeController>(made);
 				forge.boxButtonPrefab = ForgeBox();
@@ -92,6 +114,38 @@ namespace UnityPlayer
 				Click(popup, "create", popup.CreatePressed);
 				Click(popup, "close", popup.Close);
 			}),
+			["MainMenu/market"] = () => Scenes.Prefab(new[]
+			{
+				O("market", "UnityEngine.RectTransform"),
+				O("market/scrollRect/tableRoot"), O("market/scrollRect", "UnityEngine.UI.ScrollRect"),
+				O("market/progressBarTime", "UnityEngine.UI.Slider"), O("market/btnClose", "UnityEngine.UI.Button"),
+				Glow("market/marketBuyPopup/resourcesElement/glow"), O("market/marketBuyPopup/resourcesElement", "MarketResourcesElement"),
+				Glow("market/marketBuyPopup/artifactElement/glow"), O("market/marketBuyPopup/artifactElement", "MarketArtifactElement"),
+				Glow("market/marketBuyPopup/pieceElement/Glow", "GlowSprite"),
+			}.Concat(PieceCard("market/marketBuyPopup/pieceElement/PieceCard")).Concat(new[]
+			{
+				O("market/marketBuyPopup/pieceElement", "MarketPieceElement"),
+				Glow("market/marketBuyPopup/pilotElement/glow"), O("market/marketBuyPopup/pilotElement/pilotCard", "UIPilotCard"), O("market/marketBuyPopup/pilotElement", "MarketPilotElement"),
+				Glow("market/marketBuyPopup/boughtSprite"),
+				O("market/marketBuyPopup/boughtPanel/okButton", "UnityEngine.UI.Button"), O("market/marketBuyPopup/boughtPanel/goButton", "UnityEngine.UI.Button"),
+				O("market/marketBuyPopup/btnCost", "UnityEngine.UI.Button", "PayResourcesButton"), O("market/marketBuyPopup/btnCostCredits", "UnityEngine.UI.Button", "PayCreditsButton"),
+				O("market/marketBuyPopup", "MarketBuyPopup"),
+				O("market", "MarketController"),
+			}).ToArray(), made =>
+			{
+				var market = Get<MarketController>(made);
+				var buy = market.marketBuyPopup;
+				market.marketElementPrefab = MarketElement();
+				market.tableRoot = market.scrollRect.content = (RectTransform)market.scrollRect.transform.Find("tableRoot");
+				Click(market, "btnClose", market.ClosePressed);
+				Scenes.OnClick(buy.btnCost.gameObject, buy.ConfirmPressed);
+				Scenes.OnClick(buy.btnCostCredits.gameObject, buy.ConfirmPressed);
+				Scenes.OnClick(buy.okButton, buy.ClosePressed);
+				Scenes.OnClick(buy.goButton, buy.GOPressed);
+			}),
+			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
+			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
+			["Popups/PopupArtifactCelebration"] = Celebration("PopupArtifactCelebration", ArtifactCard("PopupArtifactCelebration/root/fullCard"), "ArtifactCelebration"),
 		};
 
 		// The main menu's buttons that open these panels, as the inspector sets them.

@@ -81,6 +81,23 @@ namespace UnityPlayer
 					O("HANGAR/assembler/btnFuser", "UnityEngine.UI.Button"),
 					O("HANGAR/assembler/btnBack", "UnityEngine.UI.Button"),
 					O("HANGAR/assembler", "UnityEngine.CanvasGroup", "CanvasGroupFader", "NewAssemblerController"),
+					O("HANGAR/fusion/piecesPanel/inventory", "InventoryPage"),
+					O("HANGAR/fusion/piecesPanel/slot_0", "UnityEngine.UI.Button", "PieceButtonController"),
+					O("HANGAR/fusion/piecesPanel/slot_1", "UnityEngine.UI.Button", "PieceButtonController"),
+					O("HANGAR/fusion/piecesPanel/slot_2", "UnityEngine.UI.Button", "PieceButtonController"),
+					O("HANGAR/fusion/statsTable/rootStats/armor", "TitanFuserStatsLine"), O("HANGAR/fusion/statsTable/rootStats/damage", "TitanFuserStatsLine"),
+					O("HANGAR/fusion/statsTable/rootStats/resB", "TitanFuserStatsLine"), O("HANGAR/fusion/statsTable/rootStats/resE", "TitanFuserStatsLine"),
+					O("HANGAR/fusion/statsTable/levelPanel/lineLevel", "TitanFuserStatsLine"), O("HANGAR/fusion/statsTable/rankPanel/lineRank", "TitanFuserStatsLine"),
+					O("HANGAR/fusion/statsTable/btnGoToRank", "UnityEngine.UI.Button"),
+					O("HANGAR/fusion/statsTable", "UnityEngine.CanvasGroup", "CanvasGroupFader", "TitanFuserStatsTable"),
+					O("HANGAR/fusion/artifactsPanel/btnRankUp", "UnityEngine.UI.Button", "PayResourcesButton"),
+					O("HANGAR/fusion/artifactsPanel/bg", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
+					O("HANGAR/fusion/artifactsPanel", "FusionArtifactsPanel"),
+					O("HANGAR/fusion/fuseButton", "UnityEngine.UI.Button", "PayResourcesButton"),
+					O("HANGAR/fusion/togglePieces", "UnityEngine.UI.Button", "SwitchableButton"),
+					O("HANGAR/fusion/toggleArtifacts", "UnityEngine.UI.Button", "SwitchableButton"),
+					O("HANGAR/fusion/fusionAnimation", "FusionAnimation"),
+					O("HANGAR/fusion/rankAnimation", "RankAnimation"),
 					O("HANGAR/fusion", "FusionController"),
 					O("HANGAR", "HangarController"),
 				}).ToArray(),
@@ -128,6 +145,19 @@ namespace UnityPlayer
 			Scenes.OnClick(assembler.PilotDetailsBtn.gameObject, assembler.OnPilotDetailsTouch);
 			Scenes.OnClick(assembler.transform.Find("btnFuser").gameObject, assembler.GoToFuser);
 			Scenes.OnClick(assembler.transform.Find("btnBack").gameObject, assembler.BackToHangar);
+			var fusion = hangar.fusionController;
+			fusion.materialSlots = made.OfType<PieceButtonController>().ToArray();
+			fusion.inventory.PieceCardPrefab = Scenes.Prefab(Card("pieceCard/card").Prepend(O("pieceCard", "UnityEngine.RectTransform")).Append(O("pieceCard", "UnityEngine.UI.Button", "FullCardPiece")).ToArray());
+			Scenes.OnClick(fusion.fuseButton.gameObject, fusion.Fuse);
+			Scenes.OnClick(fusion.togglePieces, fusion.PiecesTogglePressed);
+			Scenes.OnClick(fusion.toggleArtifacts, fusion.ArtifactsTogglePressed);
+			Scenes.OnClick(fusion.artifactsPanel.btnRankUp.gameObject, fusion.RankUp);
+			var table = fusion.statsTable;
+			Scenes.OnClick(table.btnGoToRank.gameObject, table.GoToRankUpPressed);
+			table.lines = table.GetComponentsInChildren<TitanFuserStatsLine>(true);
+			foreach (var l in table.lines)
+				l.titanStat = l.name == "armor" ? TitanStatsType.ARMOR : l.name == "damage" ? TitanStatsType.MELEE_DAMAGE : l.name == "resB" ? TitanStatsType.BALISTIC_RESISTANCE
+					: l.name == "resE" ? TitanStatsType.ENERGY_RESISTANCE : l.name == "lineLevel" ? TitanStatsType.LEVEL : TitanStatsType.RANK;
 			foreach (var t in made.OfType<HangarTitanVisualizer>())
 			{
 				Scenes.OnClick(t.gameObject, t.Clicked);
