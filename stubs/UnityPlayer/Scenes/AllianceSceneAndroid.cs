@@ -44,6 +44,7 @@ namespace UnityPlayer
 			new[] { My + "alliancePlayerMessage", "AlliancePlayerSendMessagePanel" },
 			new[] { My + "tooltipHangarDefense", "AllianceTooltipHangarDefense" },
 			new[] { C + "my/panelMy", "MyAllianceScreen" },
+			new[] { C + "my/panelWars/map", "AllianceWarMapManager" },
 			new[] { C + "my/panelWars", "AllianceWarsPanel" },
 			new[] { C + "my/panelFunds", "AllianceFundsPanel" },
 			new[] { C + "my/panelRankings", "AllianceRankingsPanel" },

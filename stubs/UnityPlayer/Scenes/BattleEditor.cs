@@ -58,15 +58,17 @@ namespace UnityPlayer
 			new[] { n + "/mesh/ShootRightDummy" }, new[] { n + "/mesh/ShootLeftDummy" },
 			new[] { n, "UnityEngine.Animator", "ObjectID", "StatsControl", "DefensesAnimationControl", "DefensesBehaviour", "BattleComponent" } };
 
-		// The grid's defense ids (ObjectCreationManager's constants) with a prefab each.
-		static readonly int[] DefenseIds = { 1, 2, 3, 4, 7, 8, 9, 10, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23 };
+		// The turrets' models (defense.json's prefabs).
+		static readonly string[] Turrets = { "wall", "canon", "mortar", "missile", "tesla", "ghost", "mine", "dps", "shield", "laser" };
 
 		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
 		{
 			["NewUI/PopupSelectTeam"] = SelectTeam,
 			["BattleEditor/slot"] = Slot("slot"),
 			["BattleEditor/unwalkable"] = new[] { new[] { "unwalkable", "UnityEngine.MeshRenderer" } },
-		}.Concat(DefenseIds.Select(i => new KeyValuePair<string, string[][]>("BattleEditor/defense" + i, Defense("defense" + i)))).ToDictionary(p => p.Key, p => p.Value);
+			["BattleEditor/barSlider"] = new[] { new[] { "barSlider", "UnityEngine.RectTransform", "UnityEngine.UI.Slider", "ArmorShieldBarControl" }, new[] { "barSlider/Fill", "UnityEngine.UI.Image" } },
+			["BattleEditor/door"] = Defense("door").Append(new[] { "door", "DoorsControl" }).ToArray(),
+		}.Concat(Turrets.Select(t => new KeyValuePair<string, string[][]>("turrets/models/" + t, Defense(t)))).ToDictionary(p => p.Key, p => p.Value);
 
 		public static void PrefabSetup(string path, List<Component> made)
 		{
@@ -92,6 +94,17 @@ namespace UnityPlayer
 			new[] { "MegaManagerBattle", "MegaManagerBattle" },
 		}).ToArray();
 
+		static GameObject TitanBattleScripts(GameObject model)
+		{
+			if (model.GetComponent<ObjectID>() != null) return model;
+			var animation = model.name.StartsWith("tank") ? typeof(TitanTankAnimationControl) : model.name.StartsWith("ranged") ? typeof(TitanRangedAnimationControl) : typeof(TitanSupportAnimationControl);
+			foreach (var t in new[] { typeof(ObjectID), typeof(StatsControl), typeof(MoveAndSelectComponent), typeof(TitansPilotComponent), animation, typeof(BattleComponent) })
+				((Behaviour)model.AddComponent(t)).enabled = false;
+			foreach (var n in new[] { "FX_Energy_Shield", "mesh/ShootRightDummy", "mesh/ShootLeftDummy" })
+				new GameObject(n.Substring(n.IndexOf('/') + 1)).transform.SetParent(n.Contains('/') ? model.transform.Find("mesh") : model.transform, false);
+			return model;
+		}
+
 		public static void Setup(List<Component> made)
 		{
 			Scenes.Get<Camera>(made).tag = "MainCamera";
@@ -102,9 +115,14 @@ namespace UnityPlayer
 			ui.unwalkablePrefab = Resources.Load<GameObject>("BattleEditor/unwalkable");
 			grid.slot01Mesh.name = "Slot_1"; grid.slot02Mesh.name = "Slot_2"; grid.slot03Mesh.name = "Slot_3";
 			var objects = Scenes.Get<ObjectCreationManager>(made);
-			objects.objects = new GameObject[24];
-			foreach (var i in DefenseIds) objects.objects[i] = Resources.Load<GameObject>("BattleEditor/defense" + i);
-			objects.doors = new[] { 7, 7, 7, 7 }.Select(i => objects.objects[i]).ToArray();
+			// A titan's model carries its battle scripts (off until the battle's CreateTitan turns them on) and its charge shield.
+			foreach (var uri in Resources.prefabBuilders.Keys.Where(k => k.StartsWith("titans/")).ToArray())
+				PlayerLoop.Asset(() => TitanBattleScripts(Resources.Load<GameObject>(uri)));
+			var ui2 = Scenes.Get<UIManager>(made);
+			ui2.barSlider = Resources.Load<GameObject>("BattleEditor/barSlider");
+			objects.objects = new GameObject[8];
+			objects.objects[7] = Resources.Load<GameObject>("BattleEditor/door");
+			objects.doors = Enumerable.Repeat(objects.objects[7], 4).ToArray();
 		}
 	}
 }

@@ -49,7 +49,8 @@ namespace UnityPlayer
 			new[] { "ConnectionManager/TutorialManager/canvas/finger" },
 			new[] { "ConnectionManager/TutorialManager", "TutorialManager" },
 			new[] { "SoundManager", "SoundManager" },
-			new[] { "CanvasChat/chatController/roomPanel", "RoomChatPanel" },
+			new[] { "CanvasChat/chatController/window/roomPanel", "RoomChatPanel" },
+			new[] { "CanvasChat/chatController/btnChat", "UnityEngine.UI.Button" },
 			new[] { "CanvasChat/chatController", "ChatController" },
 			new[] { "CanvasChat/messagesController", "MessagesController" },
 			new[] { "CanvasChat", "ChatManager" },
@@ -107,6 +108,13 @@ namespace UnityPlayer
 				tutorial.pilotPopupNewsControl.gameObject, tutorial.arrowControl.gameObject, tutorial.dragFingerControl.gameObject })
 				go.SetActive(false);
 			Scenes.Get<MessagesController>(made).gameObject.SetActive(false); // the messages window waits closed
+			// The chat: a button opens its window, whose room panel sends what is typed; a line shows the writer's icon, name, text and time.
+			var chat = Scenes.Get<ChatController>(made);
+			chat.window.SetActive(false);
+			Scenes.OnClick(chat.transform.Find("btnChat").gameObject, chat.MainPressed);
+			Scenes.OnClick(chat.roomPanel.btnSend.gameObject, chat.roomPanel.SendPressed);
+			chat.roomPanel.ChatLinePrefab = PlayerLoop.Asset(() => Scenes.Prefab(new[] { new[] { "line", "UnityEngine.RectTransform" },
+				new[] { "line/playerIcon", "UnityEngine.UI.Button", "PlayerIconChat" }, new[] { "line", "ChatLine" } }));
 			// The goals popup: a tab a category (with its count of goals to claim), a close button, a row prefab (goal, progress, claim).
 			var goals = Scenes.Get<PopupAllGoalsControl>(made);
 			goals.gameObject.SetActive(false);

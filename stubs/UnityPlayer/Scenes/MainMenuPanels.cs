@@ -143,6 +143,37 @@ namespace UnityPlayer
 				Scenes.OnClick(buy.okButton, buy.ClosePressed);
 				Scenes.OnClick(buy.goButton, buy.GOPressed);
 			}),
+			["MainMenu/optionsController"] = () => Scenes.Prefab(new[]
+			{
+				O("options", "UnityEngine.RectTransform"),
+				O("options/panelSettings/btnLanguage", "UnityEngine.UI.Button"), O("options/panelSettings/imgFlag", "UnityEngine.UI.Image"),
+				O("options/panelLanguage/Scroll/content"), O("options/panelLanguage/Scroll", "UnityEngine.UI.ScrollRect"),
+				O("options/panelLanguage/btnSet", "UnityEngine.UI.Button"), O("options/panelLanguage/btnClose", "UnityEngine.UI.Button"),
+				O("options/panelLanguage", "OptionsLanguageChooser"),
+				O("options/btnClose", "UnityEngine.UI.Button"),
+				O("options", "OptionsController"),
+			}, made =>
+			{
+				var options = Get<OptionsController>(made);
+				var chooser = options.languageChooser;
+				chooser.Scroll.content = (RectTransform)chooser.Scroll.transform.Find("content");
+				chooser.flagPrefab = Scenes.Prefab(new[] { O("flag", "UnityEngine.RectTransform", "UnityEngine.UI.Button"), O("flag", "OptionsLanguageFlag") },
+					flag => Scenes.OnClick(flag[0].gameObject, Get<OptionsLanguageFlag>(flag).Pressed));
+				Click(options, "panelSettings/btnLanguage", options.ChangeLanguagePressed);
+				Click(options, "btnClose", options.Close);
+				Click(chooser, "btnSet", chooser.SetPressed);
+				Click(chooser, "btnClose", chooser.Close);
+			}),
+			// The credits store: its own top bar, a tile a credits package (the real-money purchase), the current offer.
+			["Popups/PopupStore"] = () => Scenes.Prefab(new[] { O("PopupStore", "UnityEngine.RectTransform"), O("PopupStore/Scroll/content"), O("PopupStore/Scroll", "UnityEngine.UI.ScrollRect") }
+				.Concat(Enumerable.Range(1, 4).Select(i => O("PopupStore/Scroll/content/package_" + i, "UnityEngine.UI.Image", "UnityEngine.UI.Button", "StoreElement")))
+				.Concat(new[] { O("PopupStore/topBar", "TopBarController"), O("PopupStore/offer", "OfferInStore"), O("PopupStore/topBar/btnBack", "UnityEngine.UI.Button"), O("PopupStore", "PopupStore") }).ToArray(), made =>
+			{
+				var store = Get<PopupStore>(made);
+				store.elements = made.OfType<StoreElement>().ToArray();
+				foreach (var e in store.elements) Scenes.OnClick(e.gameObject, e.Pressed);
+				Click(store, "topBar/btnBack", store.topBar.BackPressedForUI);
+			}),
 			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
 			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
 			["Popups/PopupArtifactCelebration"] = Celebration("PopupArtifactCelebration", ArtifactCard("PopupArtifactCelebration/root/fullCard"), "ArtifactCelebration"),
@@ -154,6 +185,10 @@ namespace UnityPlayer
 			var menu = Get<MainMenuController>(made);
 			Click(menu, "mainPanel/forge", menu.OpenForge);
 			Click(menu, "mainPanel/market", menu.OpenMarket);
+			Click(menu, "mainPanel/main_base", menu.OnMainBaseTouch);
+			var options = new GameObject("btnOptions", typeof(RectTransform));
+			options.transform.SetParent(menu.transform, false);
+			Scenes.OnClick(options, menu.ShowOptions);
 		}
 	}
 }

@@ -56,6 +56,10 @@ namespace UnityPlayer
 			O(p + "/armor/lblArmor", "UnityEngine.UI.Text"), O(p + "/damage/lblDamage", "UnityEngine.UI.Text"), O(p, "UnityEngine.UI.Button", "PieceTable", "CardPiece"),
 		};
 
+		// An animation's glows (a fading image a slot) and the paths its particles fly (four points each).
+		static IEnumerable<string[]> Glows(string p, int n) => Enumerable.Range(0, n).SelectMany(i =>
+			Enumerable.Range(0, 4).Select(k => O(p + "/animationRoot/path_" + i + "/p" + k)).Append(O(p + "/animationRoot/glow_" + i, "UnityEngine.UI.Image", "ImageFader")));
+
 		// The hangar's tabs: my titans, then a tab a category and modification (HangarController's filters, in its order).
 		static readonly string[] Filters = { "my", "basic_x", "basic_y", "basic_z", "pro_x", "pro_y", "pro_z", "elite" };
 
@@ -96,12 +100,35 @@ namespace UnityPlayer
 					O("HANGAR/fusion/fuseButton", "UnityEngine.UI.Button", "PayResourcesButton"),
 					O("HANGAR/fusion/togglePieces", "UnityEngine.UI.Button", "SwitchableButton"),
 					O("HANGAR/fusion/toggleArtifacts", "UnityEngine.UI.Button", "SwitchableButton"),
+					O("HANGAR/fusion/artifactsPanel/slot_1", "FusionArtifact"), O("HANGAR/fusion/artifactsPanel/slot_2", "FusionArtifact"),
+				}).Concat(System.Enum.GetNames(typeof(ArtifactRarity)).Take((int)ArtifactRarity.COUNT).Select(r => O("HANGAR/fusion/rightArtifactsPanel/" + r.ToLower() + "/lblAmount", "UnityEngine.UI.Text")))
+				.Concat(Glows("HANGAR/fusion/fusionAnimation", 3)).Concat(Glows("HANGAR/fusion/rankAnimation", 2))
+				.Concat(new[]
+				{
+					O("HANGAR/fusion/fusionAnimation/glowSliderImg", "UnityEngine.UI.Image", "ImageFader"),
 					O("HANGAR/fusion/fusionAnimation", "FusionAnimation"),
 					O("HANGAR/fusion/rankAnimation", "RankAnimation"),
 					O("HANGAR/fusion", "FusionController"),
 					O("HANGAR", "HangarController"),
 				}).ToArray(),
+			["Buildings/ACADEMY"] = new[]
+			{
+				O("ACADEMY", "UnityEngine.RectTransform", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
+				O("ACADEMY/skillPoints/buyButton", "UnityEngine.UI.Button", "PayCreditsButton"), O("ACADEMY/skillPoints", "SkillPointsPanel"),
+				O("ACADEMY/pilotsRoot"), O("ACADEMY/minitut"),
+			}.Concat(Enumerable.Range(0, 4).SelectMany(i => new[]
+			{
+				O("ACADEMY/skillsPanel/skill_" + i + "/cost", "UnityEngine.UI.Button", "PayResourcesButton"),
+				O("ACADEMY/skillsPanel/skill_" + i + "/gradientLevelNormal", "Gradient"),
+				O("ACADEMY/skillsPanel/skill_" + i + "/img", "UnityEngine.UI.Image", "UIAcademySkillImage"),
+				O("ACADEMY/skillsPanel/skill_" + i, "UIAcademySkill"),
+			})).Concat(new[] { O("ACADEMY/skillsPanel", "UISkillsPanel"), O("ACADEMY", "AcademyController") }).ToArray(),
 		}.Concat(TitanModels()).ToDictionary(p => p.Key, p => p.Value);
+
+		// An academy pilot's card: photo, medals (one a medal count), the button that selects it.
+		static readonly string[][] Pilot = new[] { O("pilot", "UnityEngine.RectTransform"), O("pilot/root/img", "UnityEngine.UI.Image") }
+			.Concat(Enumerable.Range(1, 3).Select(m => O("pilot/root/medal_" + m, "UnityEngine.UI.Image")))
+			.Append(O("pilot", "UnityEngine.UI.Button", "UINewAcademyPilot")).ToArray();
 
 		// The titans' models (titans/<class>_<category>_<mod>_<attack>): an animated mech with its bone dummies.
 		static IEnumerable<KeyValuePair<string, string[][]>> TitanModels() =>
@@ -123,16 +150,39 @@ namespace UnityPlayer
 				b.BuildingPanelPrefab.path = "Buildings/" + b.Type;
 				Scenes.OnClick(b.gameObject, b.OnButtonTouch);
 			}
+			var academy = menu.buildingButtons.First(b => b.Type == BuildingType.ACADEMY);
+			Scenes.OnClick(academy.gameObject, academy.OpenBuildingInstant); // a plain building button opens its panel by the inspector's listener
 			Scenes.OnClick(menu.mainPanel.Find("battle").gameObject, menu.BattlePressed);
 			Scenes.OnClick(menu.mainPanel.Find("defense").gameObject, menu.LoadDefenseEditor); // the defense building opens the editor
 			foreach (var f in typeof(MainMenuController).GetFields().Where(f => f.FieldType == typeof(GameObjectHolder)))
 				((GameObjectHolder)f.GetValue(menu)).path = "MainMenu/" + f.Name.Replace("Ref", "").Replace("Prefab", "");
 		}
 
+		// The academy: its pilots' card prefab, skill slots with their level colours and buttons.
+		static void AcademySetup(List<Component> made)
+		{
+			var academy = Scenes.Get<AcademyController>(made);
+			academy.pilotPrefab = PlayerLoop.Asset(() => Scenes.Prefab(Pilot, m =>
+			{
+				var p = Scenes.Get<UINewAcademyPilot>(m);
+				p.medals = Enumerable.Range(1, 3).Select(i => p.root.transform.Find("medal_" + i).gameObject).ToArray();
+				Scenes.OnClick(p.gameObject, p.Pressed);
+			})).GetComponent<UINewAcademyPilot>();
+			academy.skillsPanel.skills = made.OfType<UIAcademySkill>().ToArray();
+			foreach (var s in made.OfType<UIAcademySkill>())
+			{
+				s.notMaxColorsGradient = new[] { Color.white, Color.grey };
+				s.maxColorsGradient = new[] { new Color(1, .6f, 0), Color.red };
+				Scenes.OnClick(s.cost.gameObject, s.LevelUpPressed);
+			}
+			Scenes.OnClick(academy.skillsPointPanel.buyButton.gameObject, () => academy.skillsPointPanel.RefillSkillPoints());
+		}
+
 		// What the panels' inspectors link beyond placeholders: the hangar's titan stands and snap, buttons calling their scripts.
 		public static void PrefabSetup(string path, List<Component> made)
 		{
 			if (path == "MainMenu/battlePanel") RadarScene.BattlePanelSetup(made);
+			if (path == "Buildings/ACADEMY") AcademySetup(made);
 			if (path != "Buildings/HANGAR") return;
 			var hangar = Scenes.Get<HangarController>(made);
 			var scroll = hangar.transform.Find("mainPanel/normalPanel/scroll");
@@ -152,6 +202,17 @@ namespace UnityPlayer
 			Scenes.OnClick(fusion.togglePieces, fusion.PiecesTogglePressed);
 			Scenes.OnClick(fusion.toggleArtifacts, fusion.ArtifactsTogglePressed);
 			Scenes.OnClick(fusion.artifactsPanel.btnRankUp.gameObject, fusion.RankUp);
+			fusion.ArtifactsInventory = fusion.rightArtifactsPanel.GetComponentsInChildren<UnityEngine.UI.Text>(true);
+			fusion.artifactsPanel.artifacts = fusion.artifactsPanel.GetComponentsInChildren<FusionArtifact>(true);
+			var particle = PlayerLoop.Asset(() => Scenes.Prefab(new[] { O("particle", "UnityEngine.ParticleSystem") }));
+			Transform root = fusion.fusionAnimation.animationRoot.transform;
+			fusion.fusionAnimation.glows = root.GetComponentsInChildren<UnityEngine.UI.Image>(true);
+			fusion.fusionAnimation.paths = Enumerable.Range(0, 3).Select(i => root.Find("path_" + i).gameObject).ToArray();
+			fusion.fusionAnimation.particlePrefab = particle;
+			root = fusion.rankAnimation.animationRoot.transform;
+			fusion.rankAnimation.glows = root.GetComponentsInChildren<UnityEngine.UI.Image>(true);
+			fusion.rankAnimation.paths = Enumerable.Range(0, 2).Select(i => root.Find("path_" + i).gameObject).ToArray();
+			fusion.rankAnimation.particlePrefab = particle;
 			var table = fusion.statsTable;
 			Scenes.OnClick(table.btnGoToRank.gameObject, table.GoToRankUpPressed);
 			table.lines = table.GetComponentsInChildren<TitanFuserStatsLine>(true);
