@@ -104,9 +104,14 @@ namespace UnityPlayer
 		}
 
 		// A path is a chain of object names from a root ("Canvas/Panel/Button"); a name alone finds the first active object so named.
+		// "a/b#2/c": b#2 is the third active child of a named b (a prefab's copies share their name).
 		public static GameObject Find(string path)
 		{
-			var go = GameObject.Find(path);
+			var parts = path.Split('/');
+			int k = parts.TakeWhile(p => !p.Contains('#')).Count();
+			var go = GameObject.Find(string.Join("/", parts.Take(k)));
+			foreach (var s in parts.Skip(k).Select(p => p.Split('#')))
+				go = go?.transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == s[0] && g.activeInHierarchy).ElementAtOrDefault(s.Length > 1 ? int.Parse(s[1]) : 0);
 			return go != null && go.activeInHierarchy ? go : null;
 		}
 

@@ -76,9 +76,16 @@ public class SetStatsManager : MonoBehaviour
 		sc.movementSpeed = s.movementSpeed;
 		sc.energyResistance = s.energyResistance;
 		sc.balisticResistance = s.balisticResistance;
+		pilot = pilot ?? t.pilot; // an attacker is flown by its own pilot
 		if (pilot == null) return;
 		sc.pilotName = pilot.name;
 		if (ADD_ALL_SKILLS && pilot.skills != null)
 			foreach (string k in GameDataManager.Instance.skills.Keys) pilot.skills[k] = 1;
+		// the titan's pilot flies it with his skills at their levels
+		Pilot p = new Pilot { name = pilot.name };
+		if (pilot.skills != null)
+			foreach (KeyValuePair<string, int> k in pilot.skills)
+				if (GameDataManager.Instance.skills.ContainsKey(k.Key)) p.skills.Add(SkillsManager.GetTheSkill(k.Key, k.Value));
+		sc.GetComponent<TitansPilotComponent>().myPilot = p;
 	}
 }

@@ -88,7 +88,9 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = (target as GameObject) ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.dontDestroy = true;
+			// Unity keeps only root objects (a child's call is warned about and does nothing).
+			if (go != null && go.transform.parent == null) go.dontDestroy = true;
+			else if (go != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
 		}
 
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();

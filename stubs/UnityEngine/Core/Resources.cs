@@ -70,7 +70,7 @@ namespace UnityEngine
 				return type == typeof(GameObject) ? go : go.GetComponent(type) ?? go.AddComponent(type);
 			}
 			if (type.IsAbstract) return null;
-			var o = (Object)Activator.CreateInstance(type, true);
+			var o = type == typeof(Texture2D) ? new Texture2D(1, 1) : (Object)Activator.CreateInstance(type, true);
 			o.name = name;
 			return o;
 		});

@@ -54,9 +54,9 @@ namespace UnityPlayer
 		static string[][] Slot(string n) => new[] { new[] { n + "/mesh", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer", "UnityEngine.BoxCollider" },
 			new[] { n + "/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" }, new[] { n, "SlotControl" } };
 
-		static string[][] Defense(string n) => new[] { new[] { n + "/mesh", "UnityEngine.MeshRenderer", "UnityEngine.BoxCollider" },
-			new[] { n + "/mesh/ShootRightDummy" }, new[] { n + "/mesh/ShootLeftDummy" },
-			new[] { n, "UnityEngine.Animator", "ObjectID", "StatsControl", "DefensesAnimationControl", "DefensesBehaviour", "BattleComponent" } };
+		static string[][] Defense(string n) => new[] { new[] { n + "/mesh", "UnityEngine.MeshRenderer", "UnityEngine.BoxCollider", "DragControl" },
+			new[] { n + "/mesh/ShootRightDummy" }, new[] { n + "/mesh/ShootLeftDummy" }, new[] { n + "/Turret" },
+			new[] { n, "UnityEngine.Animator", "ObjectID", "StatsControl", "MoveAndSelectComponent", "DefensesAnimationControl", "DefensesBehaviour", "BattleComponent" } };
 
 		// The turrets' models (defense.json's prefabs).
 		static readonly string[] Turrets = { "wall", "canon", "mortar", "missile", "tesla", "ghost", "mine", "dps", "shield", "laser" };
@@ -67,6 +67,8 @@ namespace UnityPlayer
 			["BattleEditor/slot"] = Slot("slot"),
 			["BattleEditor/unwalkable"] = new[] { new[] { "unwalkable", "UnityEngine.MeshRenderer" } },
 			["BattleEditor/barSlider"] = new[] { new[] { "barSlider", "UnityEngine.RectTransform", "UnityEngine.UI.Slider", "ArmorShieldBarControl" }, new[] { "barSlider/Fill", "UnityEngine.UI.Image" } },
+			["BattleEditor/slotFlash"] = new[] { new[] { "slotFlash/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" } },
+			["BattleEditor/skillsPanelTitans"] = new[] { new[] { "skillsPanelTitans", "UnityEngine.RectTransform", "SkillsPanelOverTitansControl" } },
 			["BattleEditor/door"] = Defense("door").Append(new[] { "door", "DoorsControl" }).ToArray(),
 		}.Concat(Turrets.Select(t => new KeyValuePair<string, string[][]>("turrets/models/" + t, Defense(t)))).ToDictionary(p => p.Key, p => p.Value);
 
@@ -84,15 +86,31 @@ namespace UnityPlayer
 			new[] { "Ambients/ambient2", "LevelAmbient" },
 			new[] { "Ambients/ambient3", "LevelAmbient" },
 			new[] { "Ambients", "SelectRandomAmbient" },
-			new[] { "Managers", "TaskManager", "ObjectCreationManager", "GridControl", "SetStatsManager", "EffectsManager", "SkillsManager", "DropsManager", "OptimizationManager", "EndSequenceManager", "IntroControl" },
+			new[] { "Managers", "TaskManager", "ObjectCreationManager", "GridControl", "SetStatsManager", "EffectsManager", "SkillsManager", "DropsManager", "OptimizationManager", "EndSequenceManager" },
+			new[] { "IntroCamera", "UnityEngine.Camera", "IntroControl" },
+			new[] { "BattleCanvas/playMode/timerTextRectTransform", "UnityEngine.UI.Text" },
 			new[] { "BattleCanvas/playMode", "PlayModeUIControl" },
 			new[] { "BattleCanvas/moveTarget", "MoveTargetControl" },
+		}).Concat(DefensePanels()).Concat(new[]
+		{
 			new[] { "BattleCanvas/infoPanel", "InfoBattlePanelManager" },
 			new[] { "BattleCanvas/pilotBubble", "PilotBubbleControl" },
+			new[] { "BattleCanvas/titanButtons/titan0", "UnityEngine.UI.Button", "UITitanButton" },
+			new[] { "BattleCanvas/titanButtons/titan1", "UnityEngine.UI.Button", "UITitanButton" },
+			new[] { "BattleCanvas/titanButtons/titan2", "UnityEngine.UI.Button", "UITitanButton" },
 			new[] { "BattleCanvas/titanButtons", "TitanSelectButtonsManager" },
 			new[] { "BattleCanvas", "UIManager", "UIAndCreationControl" },
 			new[] { "MegaManagerBattle", "MegaManagerBattle" },
 		}).ToArray();
+
+		// The info panel's two "new defense" cards: icon, attack type, texts and four power bars of four cells.
+		static IEnumerable<string[]> DefensePanels() =>
+			from i in new[] { 0, 1 }
+			let p = "BattleCanvas/infoPanel/newDefensesPanel/defense" + i + "/PanelDefensesStats/"
+			from o in new[] { new[] { p + "Icon", "UnityEngine.UI.Image" }, new[] { p + "IconAttack", "UnityEngine.UI.Image" }, new[] { p + "Name", "UnityEngine.UI.Text" },
+				new[] { p + "TypeEdit", "UnityEngine.UI.Text" }, new[] { p + "Desc", "UnityEngine.UI.Text" } }
+				.Concat(from bar in new[] { "Damage", "Range", "Cadency", "Armor" } from c in Enumerable.Range(0, 4) select new[] { p + bar + "/Grid/cell" + c + "/Back/Fill" })
+			select o;
 
 		static GameObject TitanBattleScripts(GameObject model)
 		{
@@ -100,6 +118,9 @@ namespace UnityPlayer
 			var animation = model.name.StartsWith("tank") ? typeof(TitanTankAnimationControl) : model.name.StartsWith("ranged") ? typeof(TitanRangedAnimationControl) : typeof(TitanSupportAnimationControl);
 			foreach (var t in new[] { typeof(ObjectID), typeof(StatsControl), typeof(MoveAndSelectComponent), typeof(TitansPilotComponent), animation, typeof(BattleComponent) })
 				((Behaviour)model.AddComponent(t)).enabled = false;
+			model.GetComponent<BattleComponent>().attacker = true;
+			model.transform.Find("mesh").gameObject.AddComponent<DragControl>().enabled = false;
+			new GameObject("Pfb_FX_Dust_Loop").AddComponent<ParticleSystem>().transform.SetParent(model.transform, false);
 			foreach (var n in new[] { "FX_Energy_Shield", "mesh/ShootRightDummy", "mesh/ShootLeftDummy" })
 				new GameObject(n.Substring(n.IndexOf('/') + 1)).transform.SetParent(n.Contains('/') ? model.transform.Find("mesh") : model.transform, false);
 			return model;
@@ -118,8 +139,15 @@ namespace UnityPlayer
 			// A titan's model carries its battle scripts (off until the battle's CreateTitan turns them on) and its charge shield.
 			foreach (var uri in Resources.prefabBuilders.Keys.Where(k => k.StartsWith("titans/")).ToArray())
 				PlayerLoop.Asset(() => TitanBattleScripts(Resources.Load<GameObject>(uri)));
+			var buttons = made.OfType<UITitanButton>().ToArray();
+			Scenes.Get<TitanSelectButtonsManager>(made).buttonsTitans = buttons.Select(b => b.gameObject).ToArray();
+			foreach (var b in buttons) Scenes.OnClick(b.gameObject, b.OnClick);
+			var info = Scenes.Get<InfoBattlePanelManager>(made);
+			info.defensesPanels = Enumerable.Range(0, 2).Select(i => info.transform.Find("newDefensesPanel/defense" + i).gameObject).ToArray();
 			var ui2 = Scenes.Get<UIManager>(made);
 			ui2.barSlider = Resources.Load<GameObject>("BattleEditor/barSlider");
+			ui2.skillsPanelTitans = Resources.Load<GameObject>("BattleEditor/skillsPanelTitans");
+			Scenes.Get<EffectsManager>(made).slotFlash = Resources.Load<GameObject>("BattleEditor/slotFlash");
 			objects.objects = new GameObject[8];
 			objects.objects[7] = Resources.Load<GameObject>("BattleEditor/door");
 			objects.doors = Enumerable.Repeat(objects.objects[7], 4).ToArray();

@@ -95,7 +95,9 @@ namespace UnityPlayer
 				forge.buttonsRoot = forge.scrollMain.transform.Find("buttonsRoot");
 				forge.scrollMain.content = (RectTransform)forge.buttonsRoot;
 				forge.snap = forge.scroll.GetComponent<SimpleRectSnap>();
-				forge.scroll.content = (RectTransform)((SimpleRectSnap)forge.snap).rootToMove;
+				var snap = (SimpleRectSnap)forge.snap;
+				snap.snapSpeed = 2000;
+				forge.scroll.content = (RectTransform)snap.rootToMove;
 				foreach (var root in new[] { forge.pieceRoot, forge.pilotRoot, forge.artifactRoot }) root.SetActive(false);
 				foreach (var card in made.OfType<IFullCard>())
 					Scenes.OnClick(card.transform.Find(card is FullCardPiece ? "button" : "btn").gameObject, card.Pressed);

@@ -162,6 +162,10 @@ namespace UnityPlayer
 		static void AcademySetup(List<Component> made)
 		{
 			var academy = Scenes.Get<AcademyController>(made);
+			// The skill icons the login scene's SharedImagesManagerEx lists: one a SkillType value (up to Tremble), blank art.
+			var images = SharedImagesManagerEx.Instance;
+			if (images.skills.Length <= SkillType.Tremble)
+				images.skills = Enumerable.Range(0, SkillType.Tremble + 1).Select(i => new SpriteHolder { name = "skills_" + i, path = "skills/" + i }).ToArray();
 			academy.pilotPrefab = PlayerLoop.Asset(() => Scenes.Prefab(Pilot, m =>
 			{
 				var p = Scenes.Get<UINewAcademyPilot>(m);
