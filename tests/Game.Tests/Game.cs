@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +49,17 @@ namespace Game.Tests
 			}
 			return done();
 		}
+
+		// A person's tap on the object at path, then the frames that follow it.
+		public static void Tap(string path, int frames = 15)
+		{
+			Assert.True(UnityPlayer.Program.Find(path) != null, "no object " + path);
+			UnityPlayer.Program.Click(path);
+			RunUntil(() => false, frames);
+		}
+
+		// Whether the server stand-in got a WebSocket message or an HTTP request holding text.
+		public bool Got(string text) => Received().Any(r => r.Contains(text));
 
 		public static string TextOf(string path) => GameObject.Find(path)?.GetComponent<UnityEngine.UI.Text>()?.text;
 

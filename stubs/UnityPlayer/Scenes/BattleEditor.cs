@@ -49,6 +49,10 @@ namespace UnityPlayer
 			Scenes.OnClick(popup.transform.Find("close").gameObject, popup.ClosePressed);
 		}
 
+		// The offer of a damage booster for watching an ad, before the team is picked: yes (watch) or no.
+		public static readonly string[][] AdBooster = { new[] { "PopupVideoAdsBooster", "UnityEngine.RectTransform" }, new[] { "PopupVideoAdsBooster/yes", "UnityEngine.UI.Button" },
+			new[] { "PopupVideoAdsBooster/no", "UnityEngine.UI.Button" }, new[] { "PopupVideoAdsBooster", "VideoAdsBoosterPopup" } };
+
 		// A slot of the battlefield (a 15x6 band: its ground meshes), a defense (a turret on the grid: its mesh, shooting dummies and the
 		// battle scripts the game looks up), the door that ends a battle when destroyed.
 		static string[][] Slot(string n) => new[] { new[] { n + "/mesh", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer", "UnityEngine.BoxCollider" },
@@ -64,9 +68,12 @@ namespace UnityPlayer
 		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
 		{
 			["NewUI/PopupSelectTeam"] = SelectTeam,
+			["Popups/PopupVideoAdsBooster"] = AdBooster,
 			["BattleEditor/slot"] = Slot("slot"),
 			["BattleEditor/unwalkable"] = new[] { new[] { "unwalkable", "UnityEngine.MeshRenderer" } },
 			["BattleEditor/barSlider"] = new[] { new[] { "barSlider", "UnityEngine.RectTransform", "UnityEngine.UI.Slider", "ArmorShieldBarControl" }, new[] { "barSlider/Fill", "UnityEngine.UI.Image" } },
+			["BattleEditor/shieldSphere"] = new[] { new[] { "shieldSphere", "UnityEngine.MeshRenderer" } },
+			["BattleEditor/empDurationText"] = new[] { new[] { "empDurationText", "UnityEngine.RectTransform", "UnityEngine.UI.Text", "UISkillDurationControl" } },
 			["BattleEditor/slotFlash"] = new[] { new[] { "slotFlash/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" } },
 			["BattleEditor/skillsPanelTitans"] = new[] { new[] { "skillsPanelTitans", "UnityEngine.RectTransform", "SkillsPanelOverTitansControl" } },
 			["BattleEditor/door"] = Defense("door").Append(new[] { "door", "DoorsControl" }).ToArray(),
@@ -74,18 +81,31 @@ namespace UnityPlayer
 
 		public static void PrefabSetup(string path, List<Component> made)
 		{
-			if (path == "NewUI/PopupSelectTeam") SelectTeamSetup(made);
+			// A slot's ground (the grid's layer 9, where titans are dropped) covers its 15x6 tiles.
+			// A defense's mesh is on the defenses' layer (8), where a tap picks the titans' target.
+			if (made.OfType<DefensesBehaviour>().FirstOrDefault() is DefensesBehaviour defense) defense.transform.Find("mesh").gameObject.layer = 8;
+			if (path == "BattleEditor/slot")
+			{
+				var ground = made.OfType<BoxCollider>().First();
+				ground.gameObject.layer = 9;
+				ground.center = new Vector3(7, 0, 2.5f);
+				ground.size = new Vector3(15, 0.1f, 6);
+			}
+			if (path == "NewUI/PopupSelectTeam" || path == "Popups/PopupVideoAdsBooster") RadarScene.PrefabSetup(path, made);
 		}
 
 		// The battle's managers (grid, objects, tasks, skills, effects, intro, drops, end sequence) and its UI, the manager that starts it last.
 		public static readonly string[][] Objects = LoginScene.Loading.Concat(new[]
 		{
-			new[] { "Main Camera", "UnityEngine.Camera", "UnityEngine.AudioSource", "CameraControl" },
+			new[] { "Main Camera", "UnityEngine.Camera", "UnityEngine.AudioSource", "CameraControl", "SetCameraController" },
 			new[] { "UICamera", "UnityEngine.Camera", "SetCameraController" },
 			new[] { "Ambients/ambient1", "LevelAmbient" },
 			new[] { "Ambients/ambient2", "LevelAmbient" },
 			new[] { "Ambients/ambient3", "LevelAmbient" },
 			new[] { "Ambients", "SelectRandomAmbient" },
+			// The battlefield's static ground: slots beside and below the grid, whose ground art follows the map's environment.
+			new[] { "Pfb_Background_Objects/Slot_side/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" },
+			new[] { "Pfb_Background_Objects/Bottom/Slot_bottom/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" },
 			new[] { "Managers", "TaskManager", "ObjectCreationManager", "GridControl", "SetStatsManager", "EffectsManager", "SkillsManager", "DropsManager", "OptimizationManager", "EndSequenceManager" },
 			new[] { "IntroCamera", "UnityEngine.Camera", "IntroControl" },
 			new[] { "BattleCanvas/playMode/timerTextRectTransform", "UnityEngine.UI.Text" },
@@ -94,10 +114,14 @@ namespace UnityPlayer
 		}).Concat(DefensePanels()).Concat(new[]
 		{
 			new[] { "BattleCanvas/infoPanel", "InfoBattlePanelManager" },
+			new[] { "BattleCanvas/pilotBubble/arrow0" }, new[] { "BattleCanvas/pilotBubble/arrow1" }, new[] { "BattleCanvas/pilotBubble/arrow2" }, new[] { "BattleCanvas/pilotBubble/arrow3" },
 			new[] { "BattleCanvas/pilotBubble", "PilotBubbleControl" },
 			new[] { "BattleCanvas/titanButtons/titan0", "UnityEngine.UI.Button", "UITitanButton" },
 			new[] { "BattleCanvas/titanButtons/titan1", "UnityEngine.UI.Button", "UITitanButton" },
 			new[] { "BattleCanvas/titanButtons/titan2", "UnityEngine.UI.Button", "UITitanButton" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01", "UnityEngine.UI.Button", "UITitanSkillButton" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/skill_button02", "UnityEngine.UI.Button", "UITitanSkillButton" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/skill_button", "UnityEngine.UI.Button", "UITitanSkillButton" },
 			new[] { "BattleCanvas/titanButtons", "TitanSelectButtonsManager" },
 			new[] { "BattleCanvas", "UIManager", "UIAndCreationControl" },
 			new[] { "MegaManagerBattle", "MegaManagerBattle" },
@@ -129,6 +153,7 @@ namespace UnityPlayer
 		public static void Setup(List<Component> made)
 		{
 			Scenes.Get<Camera>(made).tag = "MainCamera";
+			Scenes.Get<SetCameraController>(made).cameraType = CameraType.SCENE;
 			Scenes.Get<SelectRandomAmbient>(made).randomAmbients = Enumerable.Range(1, 3).Select(i => Scenes.Get<SelectRandomAmbient>(made).transform.Find("ambient" + i).gameObject).ToArray();
 			var grid = Scenes.Get<GridControl>(made);
 			var ui = Scenes.Get<UIAndCreationControl>(made);
@@ -140,14 +165,46 @@ namespace UnityPlayer
 			foreach (var uri in Resources.prefabBuilders.Keys.Where(k => k.StartsWith("titans/")).ToArray())
 				PlayerLoop.Asset(() => TitanBattleScripts(Resources.Load<GameObject>(uri)));
 			var buttons = made.OfType<UITitanButton>().ToArray();
-			Scenes.Get<TitanSelectButtonsManager>(made).buttonsTitans = buttons.Select(b => b.gameObject).ToArray();
-			foreach (var b in buttons) Scenes.OnClick(b.gameObject, b.OnClick);
+			var titanButtons = Scenes.Get<TitanSelectButtonsManager>(made);
+			titanButtons.buttonsTitans = buttons.Select(b => b.gameObject).ToArray();
+			titanButtons.buttonsSkills = made.OfType<UITitanSkillButton>().Select(b => b.transform.parent.gameObject).ToArray();
+			foreach (var b in made.OfType<UITitanSkillButton>()) Scenes.OnClick(b.gameObject, b.OnClick);
+			var bubble = Scenes.Get<PilotBubbleControl>(made);
+			bubble.arrows = Enumerable.Range(0, 4).Select(i => bubble.transform.Find("arrow" + i).gameObject).ToArray();
+			foreach (var b in buttons)
+			{
+				Scenes.OnClick(b.gameObject, b.OnClick);
+				// A titan button's small skill icons: a masked image each.
+				b.mySmallSkillsIcons = Enumerable.Range(0, 3).Select(i => Scenes.Prefab(new[] { new[] { "skillIcon" + i, "UnityEngine.RectTransform" },
+					new[] { "skillIcon" + i + "/ButtonSkill/SkillMask/SkillImage", "UnityEngine.UI.Image" } })).ToArray();
+				foreach (var icon in b.mySmallSkillsIcons) icon.transform.SetParent(b.transform, false);
+			}
+			// The skill icons, one a SkillType value (as the academy's setup lists them).
+			var images = SharedImagesManagerEx.Instance;
+			if (images.skills.Length <= SkillType.Tremble)
+				images.skills = Enumerable.Range(0, SkillType.Tremble + 1).Select(i => new SpriteHolder { name = "skills_" + i, path = "skills/" + i }).ToArray();
 			var info = Scenes.Get<InfoBattlePanelManager>(made);
 			info.defensesPanels = Enumerable.Range(0, 2).Select(i => info.transform.Find("newDefensesPanel/defense" + i).gameObject).ToArray();
+			// Each info panel's "ok" closes it and shows the next.
+			foreach (var panel in new[] { info.welcomePanel, info.titansControlsPanel, info.reachTheFinalDoorPanel, info.accesingMoreThenOneTitansPanel, info.tacticalPausePanel, info.newDefensesPanel, info.deployTitansPanel })
+			{
+				var ok = new GameObject("ok", typeof(RectTransform));
+				ok.transform.SetParent(panel.transform, false);
+				Scenes.OnClick(ok, () => info.finishThisPanel(panel));
+			}
 			var ui2 = Scenes.Get<UIManager>(made);
 			ui2.barSlider = Resources.Load<GameObject>("BattleEditor/barSlider");
+			ui2.pausePopupRectTransform.gameObject.SetActive(false); // the pause popup opens on pause only
+			Scenes.OnClick(ui2.pvpAttackButton, ui2.SelectTeamPvPSwitch); // PvP: pick the team to attack with
+			Object.Destroy(ui2.selectTeamPopup); // the team popup is made when opened
+			ui2.selectTeamPopup = null;
 			ui2.skillsPanelTitans = Resources.Load<GameObject>("BattleEditor/skillsPanelTitans");
+			ui2.empDurationText = Resources.Load<GameObject>("BattleEditor/empDurationText");
 			Scenes.Get<EffectsManager>(made).slotFlash = Resources.Load<GameObject>("BattleEditor/slotFlash");
+			Scenes.Get<EffectsManager>(made).shieldSpherePrefab = Resources.Load<GameObject>("BattleEditor/shieldSphere");
+			// A ground texture and its normal map an environment (EnviroTypes).
+			objects.groundTexturesHolder = Enumerable.Range(0, 7).Select(i => new TextureHolder { path = "Ground/ground_" + i }).ToArray();
+			objects.groundTexturesNormalHolder = Enumerable.Range(0, 7).Select(i => new TextureHolder { path = "Ground/ground_normal_" + i }).ToArray();
 			objects.objects = new GameObject[8];
 			objects.objects[7] = Resources.Load<GameObject>("BattleEditor/door");
 			objects.doors = Enumerable.Repeat(objects.objects[7], 4).ToArray();

@@ -76,9 +76,7 @@ namespace UnityPlayer
 		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
 		{
 			["NewUI/PopupSelectTeam"] = BattleEditor.SelectTeam,
-			// The offer of a damage booster for watching an ad, before the team is picked: yes (watch) or no.
-			["Popups/PopupVideoAdsBooster"] = new[] { new[] { "PopupVideoAdsBooster", "UnityEngine.RectTransform" }, new[] { "PopupVideoAdsBooster/yes", "UnityEngine.UI.Button" },
-				new[] { "PopupVideoAdsBooster/no", "UnityEngine.UI.Button" }, new[] { "PopupVideoAdsBooster", "VideoAdsBoosterPopup" } },
+			["Popups/PopupVideoAdsBooster"] = BattleEditor.AdBooster,
 			["RadarScene/ruin"] = new[] { new[] { "ruin", "UnityEngine.LineRenderer", "RuinInfo" } },
 			["RadarScene/ruinName"] = new[] { new[] { "ruinName", "UnityEngine.RectTransform" }, new[] { "ruinName/RuinTxt", "UnityEngine.UI.Text" }, new[] { "ruinName", "RuinName" } },
 			["RadarScene/bossIcon"] = new[] { new[] { "bossIcon", "UnityEngine.RectTransform" }, new[] { "bossIcon/Back/Lights", "UnityEngine.UI.Image" }, new[] { "bossIcon/Back", "UnityEngine.UI.Image" }, new[] { "bossIcon", "BossIcon" } },

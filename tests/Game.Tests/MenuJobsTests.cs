@@ -1,0 +1,139 @@
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The base's jobs, a player past the tutorial clicking through them from the main menu.
+	public class MenuJobsTests
+	{
+		static Game InMainMenu()
+		{
+			var game = new Game("veteran.json");
+			Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && Game.TextOf("TopBar/lblPlayerName") == "Veteran"));
+			Game.Tap("ConnectionManager/Canvas/popupAllGoals/close", 60);
+			return game;
+		}
+
+		[Fact]
+		public void TheHangarRepairsADamagedTitanForItsCost()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_2/repairButtonTitan", 30);
+				Assert.Equal("4,000", Game.TextOf("TopBar/lblTitanium"));
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"repair_start\"")));
+			}
+		}
+
+		[Fact]
+		public void TheFuserFusesTwoPiecesIntoATitan()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1", 10);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1", 30);
+				Game.Tap("HANGAR(Clone)/assembler/btnFuser", 30);
+				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)#1", 10);
+				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)", 10);
+				Game.Tap("HANGAR(Clone)/fusion/fuseButton", 30);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"fuser_fuse\"")));
+			}
+		}
+
+		[Fact]
+		public void TheAcademyUpgradesAPilotsSkill()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/academy", 30);
+				Game.Tap("ACADEMY(Clone)/pilotsRoot/pilot(Clone)#1");
+				Game.Tap("ACADEMY(Clone)/skillsPanel/skill_0/cost", 30);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"skill_upgrade\",\"pilot\":\"sergio\"")));
+				Assert.Equal(2, PlayerManager.Instance.player.pilots["sergio"].skills["grace_shot"]);
+			}
+		}
+
+		[Fact]
+		public void APlayerJoinsAnAllianceAndLeavesIt()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
+				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
+				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply");
+				Assert.True(Game.RunUntil(() => game.Got("/alliance/join") && UnityPlayer.Program.Find("Canvas/Alliance/my/panelMy/btnLeaveAlliance") != null), string.Join(" ", game.Received()));
+				Game.Tap("Canvas/Alliance/my/panelMy/btnLeaveAlliance");
+				Game.Tap("CanvasPopups/canvas/PopupYesNo(Clone)/btnYes");
+				Assert.True(Game.RunUntil(() => game.Got("/alliance/leave")));
+			}
+		}
+
+		[Fact]
+		public void TheForgeOpensTheFreePackage()
+		{
+			using (var game = InMainMenu())
+			{
+				const string box = "Canvas/MainMenu/renderCanvas/forge(Clone)/mainPanel/scrollMain/buttonsRoot/box(Clone)";
+				Game.Tap("Canvas/MainMenu/mainPanel/forge", 30);
+				Game.Tap(box + "/SpecialForgeTutorialBattle03Free", 30);
+				Game.Tap(box + "/boxContent/tutorial_02_forge_package_id_claim", 30);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"forge_package\"")));
+			}
+		}
+
+		[Fact]
+		public void TheMarketSellsPilotCardsForTitanium()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/market", 30);
+				Game.Tap("element(Clone)/uiPilot");
+				Game.Tap("market(Clone)/marketBuyPopup/btnCost", 30);
+				Assert.Equal("1,200", Game.TextOf("TopBar/lblTitanium"));
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"market_claim\"")));
+			}
+		}
+
+		[Fact]
+		public void AClaimedGoalPaysItsReward()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/main_base", 30);
+				Game.Tap("popupAllGoals/goalsRoot/goalPrefab(Clone)/claim", 30);
+				Assert.Equal(310, PlayerManager.Instance.player.GetCredits());
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"goal_claim\"")));
+			}
+		}
+
+		[Fact]
+		public void ChangingTheLanguageReloadsTheGameInIt()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/btnOptions", 30);
+				Game.Tap("options(Clone)/panelSettings/btnLanguage");
+				Game.Tap("options(Clone)/panelLanguage/Scroll/content/es");
+				Game.Tap("options(Clone)/panelLanguage/btnSet");
+				Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && LocalizationManager.Instance.GetText("tid_options_user_id") == "Usuario id"));
+				Assert.Equal(2, game.Received().Count(r => r.Contains("login.game-backend.example")));
+			}
+		}
+
+		[Fact]
+		public void AChatLineIsSentAndShownInTheRoom()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("CanvasChat/chatController/btnChat");
+				UnityPlayer.Program.Execute("type CanvasChat/chatController/window/roomPanel/input Hello from the veteran", System.IO.TextWriter.Null);
+				Game.Tap("CanvasChat/chatController/window/roomPanel/btnSend", 30);
+				Assert.True(Game.RunUntil(() => System.Linq.Enumerable.Any(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == "Hello from the veteran")));
+				Assert.True(game.Got("Hello from the veteran"));
+			}
+		}
+	}
+}
