@@ -16,6 +16,38 @@ namespace Game.Tests
 		public readonly string Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		IDisposable _server;
 
+		// The game's static fields as a fresh process has them: each Start restores them, as a new run of the app would.
+		static readonly System.Collections.Generic.List<(System.Reflection.FieldInfo field, object value)> statics = Snapshot();
+
+		static System.Collections.Generic.List<(System.Reflection.FieldInfo, object)> Snapshot()
+		{
+			var all = new System.Collections.Generic.List<(System.Reflection.FieldInfo, object)>();
+			foreach (var type in typeof(ConnectionManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			{
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+				foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly) all.Add((f, Copy(f.GetValue(null))));
+			}
+			return all;
+		}
+
+		static object Copy(object value)
+		{
+			switch (value)
+			{
+				case Array array: return array.Clone();
+				case System.Collections.IDictionary dict:
+					var d = (System.Collections.IDictionary)Activator.CreateInstance(value.GetType());
+					foreach (System.Collections.DictionaryEntry e in dict) d[e.Key] = e.Value;
+					return d;
+				case System.Collections.IList list when value.GetType().IsGenericType:
+					var l = (System.Collections.IList)Activator.CreateInstance(value.GetType());
+					foreach (var item in list) l.Add(item);
+					return l;
+				default: return value;
+			}
+		}
+
 		public Game(string state = "new_player.json", bool server = true)
 		{
 			Start(state, server);
@@ -25,6 +57,7 @@ namespace Game.Tests
 		{
 			_server?.Dispose();
 			PlayerLoop.ResetAll();
+			foreach (var (field, value) in statics) field.SetValue(null, Copy(value));
 			Environment.SetEnvironmentVariable("UNITY_LOG", "0");
 			Debug.unityLogger.logHandler = this;
 			_server = UnityPlayer.Program.Start(Data, server, state == null ? null : Path.Combine(GameServer.Server.StatesDir, state));

@@ -108,6 +108,8 @@ namespace UnityPlayer
 			new[] { "Pfb_Background_Objects/Bottom/Slot_bottom/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" },
 			new[] { "Managers", "TaskManager", "ObjectCreationManager", "GridControl", "SetStatsManager", "EffectsManager", "SkillsManager", "DropsManager", "OptimizationManager", "EndSequenceManager" },
 			new[] { "IntroCamera", "UnityEngine.Camera", "IntroControl" },
+		}).Concat(EndScreen()).Concat(new[]
+		{
 			new[] { "BattleCanvas/playMode/timerTextRectTransform", "UnityEngine.UI.Text" },
 			new[] { "BattleCanvas/playMode", "PlayModeUIControl" },
 			new[] { "BattleCanvas/moveTarget", "MoveTargetControl" },
@@ -123,6 +125,13 @@ namespace UnityPlayer
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/skill_button02", "UnityEngine.UI.Button", "UITitanSkillButton" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/skill_button", "UnityEngine.UI.Button", "UITitanSkillButton" },
 			new[] { "BattleCanvas/titanButtons", "TitanSelectButtonsManager" },
+			new[] { "BattleCanvas/boosterTimer", "BoosterTimer" },
+			// Exit opens the pause popup: retreat (the battle is lost) or resume; the pause button.
+			new[] { "BattleCanvas/buttonExit", "UnityEngine.UI.Button", "UIButtonExit" },
+			new[] { "BattleCanvas/pauseButton", "UnityEngine.UI.Image", "UnityEngine.UI.Button", "UIBattlePauseButtonControl" },
+			new[] { "BattleCanvas/pausePopupRectTransform/retreat", "UnityEngine.UI.Button", "UIYesNoPopupPauseButtonControl" },
+			new[] { "BattleCanvas/pausePopupRectTransform/resume", "UnityEngine.UI.Button", "UIYesNoPopupPauseButtonControl" },
+			new[] { "BattleCanvas/canvas3D", "UnityEngine.Canvas" },
 			new[] { "BattleCanvas", "UIManager", "UIAndCreationControl" },
 			new[] { "MegaManagerBattle", "MegaManagerBattle" },
 		}).ToArray();
@@ -135,6 +144,17 @@ namespace UnityPlayer
 				new[] { p + "TypeEdit", "UnityEngine.UI.Text" }, new[] { p + "Desc", "UnityEngine.UI.Text" } }
 				.Concat(from bar in new[] { "Damage", "Range", "Cadency", "Armor" } from c in Enumerable.Range(0, 4) select new[] { p + bar + "/Grid/cell" + c + "/Back/Fill" })
 			select o;
+
+		// The end screen (victory or defeat): a place a titan, its pilot's xp card and new skill, the rewards' cards.
+		static IEnumerable<string[]> EndScreen() =>
+			(from i in Enumerable.Range(0, 3)
+			from o in new[] { new[] { "Managers/canvasVictory/pilotsGrid/slot" + i + "/pilot", "UINewEndScreenPilot" },
+				new[] { "Managers/canvasVictory/titanPlaces/place" + i, "TitanPlaceEndScreen" }, new[] { "Managers/canvasVictory/newSkills/skill" + i, "NewSkillEndScreen" },
+				new[] { "Managers/canvasVictory/rewardsPanel/piece" + i, "CardPiece" }, new[] { "Managers/canvasVictory/rewardsPanel/artifact" + i, "UIReward" } }
+			select o).Concat(new[] { new[] { "Managers/canvasVictory/collectButton", "UnityEngine.UI.Button" },
+				// the way out: the map (or the menu after PvP), and again
+				new[] { "Managers/canvasVictory/homeButtonBase", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" },
+				new[] { "Managers/canvasVictory/tryAgain", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" } });
 
 		static GameObject TitanBattleScripts(GameObject model)
 		{
@@ -183,6 +203,18 @@ namespace UnityPlayer
 			var images = SharedImagesManagerEx.Instance;
 			if (images.skills.Length <= SkillType.Tremble)
 				images.skills = Enumerable.Range(0, SkillType.Tremble + 1).Select(i => new SpriteHolder { name = "skills_" + i, path = "skills/" + i }).ToArray();
+			var end = Scenes.Get<EndSequenceManager>(made);
+			end.pilots = made.OfType<UINewEndScreenPilot>().ToArray();
+			end.titanPlaces = made.OfType<TitanPlaceEndScreen>().ToArray();
+			end.newSkills = made.OfType<NewSkillEndScreen>().ToArray();
+			end.rewardsPieces = made.OfType<CardPiece>().ToArray();
+			end.rewardsArtifacts = made.OfType<UIReward>().ToArray();
+			foreach (var b in made.OfType<BaseOrMapEndScreenButton>())
+			{
+				b.sceneToLoad = "RadarScene";
+				b.tryAgain = b.name == "tryAgain";
+				Scenes.OnClick(b.gameObject, b.OnClick);
+			}
 			var info = Scenes.Get<InfoBattlePanelManager>(made);
 			info.defensesPanels = Enumerable.Range(0, 2).Select(i => info.transform.Find("newDefensesPanel/defense" + i).gameObject).ToArray();
 			// Each info panel's "ok" closes it and shows the next.
@@ -195,7 +227,15 @@ namespace UnityPlayer
 			var ui2 = Scenes.Get<UIManager>(made);
 			ui2.barSlider = Resources.Load<GameObject>("BattleEditor/barSlider");
 			ui2.pausePopupRectTransform.gameObject.SetActive(false); // the pause popup opens on pause only
+			Scenes.OnClick(ui2.buttonExit, Scenes.Get<UIButtonExit>(made).OnClick);
+			Scenes.OnClick(Scenes.Get<UIBattlePauseButtonControl>(made).gameObject, Scenes.Get<UIBattlePauseButtonControl>(made).OnClick);
+			foreach (var b in made.OfType<UIYesNoPopupPauseButtonControl>())
+			{
+				b.yes = b.name == "retreat";
+				Scenes.OnClick(b.gameObject, b.OnClick);
+			}
 			Scenes.OnClick(ui2.pvpAttackButton, ui2.SelectTeamPvPSwitch); // PvP: pick the team to attack with
+			ui2.canvas3D.GetComponent<Canvas>().worldCamera = Scenes.Get<Camera>(made);
 			Object.Destroy(ui2.selectTeamPopup); // the team popup is made when opened
 			ui2.selectTeamPopup = null;
 			ui2.skillsPanelTitans = Resources.Load<GameObject>("BattleEditor/skillsPanelTitans");
