@@ -74,16 +74,25 @@ namespace UnityPlayer
 			["BattleEditor/barSlider"] = new[] { new[] { "barSlider", "UnityEngine.RectTransform", "UnityEngine.UI.Slider", "ArmorShieldBarControl" }, new[] { "barSlider/Fill", "UnityEngine.UI.Image" } },
 			["BattleEditor/shieldSphere"] = new[] { new[] { "shieldSphere", "UnityEngine.MeshRenderer" } },
 			["BattleEditor/empDurationText"] = new[] { new[] { "empDurationText", "UnityEngine.RectTransform", "UnityEngine.UI.Text", "UISkillDurationControl" } },
+			// A titan's order marks: the attack arrows over the target, the line it drags in the world.
+			["BattleEditor/attackArrow"] = new[] { new[] { "attackArrow", "UnityEngine.RectTransform", "UIAttackArrowControl" } },
+			["BattleEditor/attackMeeleArrow"] = new[] { new[] { "attackMeeleArrow/arrowRoot", "UnityEngine.RectTransform" }, new[] { "attackMeeleArrow", "UnityEngine.RectTransform", "UIAttackMeeleArrowControl" } },
+			["BattleEditor/lineForDragging"] = new[] { new[] { "lineForDragging", "UnityEngine.LineRenderer" } },
+			["BattleEditor/floatingDamageNumber"] = new[] { new[] { "floatingDamageNumber", "UnityEngine.RectTransform", "UnityEngine.UI.Text", "UIFloatingDamageNumberControl" } },
 			["BattleEditor/slotFlash"] = new[] { new[] { "slotFlash/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" } },
 			["BattleEditor/skillsPanelTitans"] = new[] { new[] { "skillsPanelTitans", "UnityEngine.RectTransform", "SkillsPanelOverTitansControl" } },
 			["BattleEditor/door"] = Defense("door").Append(new[] { "door", "DoorsControl" }).ToArray(),
-		}.Concat(Turrets.Select(t => new KeyValuePair<string, string[][]>("turrets/models/" + t, Defense(t)))).ToDictionary(p => p.Key, p => p.Value);
+		}.Concat(Turrets.Select(t => new KeyValuePair<string, string[][]>("turrets/models/" + t, Defense(t))))
+			// The shots BattleComponent loads by name: a bullet that flies to its target and hurts it.
+			.Concat(new[] { "bullet", "bullet02", "bullet02_BIG" }.Select(b => new KeyValuePair<string, string[][]>(b, new[] { new[] { b, "BulletComponent" } })))
+			.ToDictionary(p => p.Key, p => p.Value);
 
 		public static void PrefabSetup(string path, List<Component> made)
 		{
 			// A slot's ground (the grid's layer 9, where titans are dropped) covers its 15x6 tiles.
 			// A defense's mesh is on the defenses' layer (8), where a tap picks the titans' target.
 			if (made.OfType<DefensesBehaviour>().FirstOrDefault() is DefensesBehaviour defense) defense.transform.Find("mesh").gameObject.layer = 8;
+			if (made.OfType<UIAttackMeeleArrowControl>().FirstOrDefault() is UIAttackMeeleArrowControl arrow) arrow.targetTile = new int[2];
 			if (path == "BattleEditor/slot")
 			{
 				var ground = made.OfType<BoxCollider>().First();
@@ -152,6 +161,12 @@ namespace UnityPlayer
 				new[] { "Managers/canvasVictory/titanPlaces/place" + i, "TitanPlaceEndScreen" }, new[] { "Managers/canvasVictory/newSkills/skill" + i, "NewSkillEndScreen" },
 				new[] { "Managers/canvasVictory/rewardsPanel/piece" + i, "CardPiece" }, new[] { "Managers/canvasVictory/rewardsPanel/artifact" + i, "UIReward" } }
 			select o).Concat(new[] { new[] { "Managers/canvasVictory/collectButton", "UnityEngine.UI.Button" },
+				new[] { "Managers/canvasVictory/textTrofiezWon", "UnityEngine.UI.Text", "UILocalization" },
+				// the level-up panel's cards: resources, unlocks, speedup, building, forge
+				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpUranium", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpTitanium", "FullResourcesCard" },
+				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpCredits", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpUnlock", "FullUnlockCard" },
+				new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpSpeedup", "FullSpeedUpCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpBuilding", "FullBuildingCard" },
+				new[] { "Managers/canvasVictory/rootLvlUpForges/lvlUpForgeCard", "MapForgeReward" },
 				// the way out: the map (or the menu after PvP), and again
 				new[] { "Managers/canvasVictory/homeButtonBase", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" },
 				new[] { "Managers/canvasVictory/tryAgain", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" } });
@@ -161,9 +176,15 @@ namespace UnityPlayer
 			if (model.GetComponent<ObjectID>() != null) return model;
 			var animation = model.name.StartsWith("tank") ? typeof(TitanTankAnimationControl) : model.name.StartsWith("ranged") ? typeof(TitanRangedAnimationControl) : typeof(TitanSupportAnimationControl);
 			foreach (var t in new[] { typeof(ObjectID), typeof(StatsControl), typeof(MoveAndSelectComponent), typeof(TitansPilotComponent), animation, typeof(BattleComponent) })
-				((Behaviour)model.AddComponent(t)).enabled = false;
+			{
+				var c = (Behaviour)model.AddComponent(t);
+				c.enabled = false;
+				// Unity deserializes a script's arrays empty, not null.
+				foreach (var f in t.GetFields().Where(f => f.FieldType.IsArray && f.GetValue(c) == null && !f.IsStatic))
+					f.SetValue(c, System.Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			}
 			model.GetComponent<BattleComponent>().attacker = true;
-			model.transform.Find("mesh").gameObject.AddComponent<DragControl>().enabled = false;
+			model.transform.Find("mesh").gameObject.AddComponent<DragControl>();
 			new GameObject("Pfb_FX_Dust_Loop").AddComponent<ParticleSystem>().transform.SetParent(model.transform, false);
 			foreach (var n in new[] { "FX_Energy_Shield", "mesh/ShootRightDummy", "mesh/ShootLeftDummy" })
 				new GameObject(n.Substring(n.IndexOf('/') + 1)).transform.SetParent(n.Contains('/') ? model.transform.Find("mesh") : model.transform, false);
@@ -187,6 +208,8 @@ namespace UnityPlayer
 			var buttons = made.OfType<UITitanButton>().ToArray();
 			var titanButtons = Scenes.Get<TitanSelectButtonsManager>(made);
 			titanButtons.buttonsTitans = buttons.Select(b => b.gameObject).ToArray();
+			Object.Destroy(titanButtons.panelInfotoShow); // the info panel queued after the first drop, none until then
+			titanButtons.panelInfotoShow = null;
 			titanButtons.buttonsSkills = made.OfType<UITitanSkillButton>().Select(b => b.transform.parent.gameObject).ToArray();
 			foreach (var b in made.OfType<UITitanSkillButton>()) Scenes.OnClick(b.gameObject, b.OnClick);
 			var bubble = Scenes.Get<PilotBubbleControl>(made);
@@ -204,6 +227,7 @@ namespace UnityPlayer
 			if (images.skills.Length <= SkillType.Tremble)
 				images.skills = Enumerable.Range(0, SkillType.Tremble + 1).Select(i => new SpriteHolder { name = "skills_" + i, path = "skills/" + i }).ToArray();
 			var end = Scenes.Get<EndSequenceManager>(made);
+			end.popupImproveArmy.SetActive(false); // the "improve your army" popup opens on a defeat's tap only
 			end.pilots = made.OfType<UINewEndScreenPilot>().ToArray();
 			end.titanPlaces = made.OfType<TitanPlaceEndScreen>().ToArray();
 			end.newSkills = made.OfType<NewSkillEndScreen>().ToArray();
@@ -220,6 +244,7 @@ namespace UnityPlayer
 			// Each info panel's "ok" closes it and shows the next.
 			foreach (var panel in new[] { info.welcomePanel, info.titansControlsPanel, info.reachTheFinalDoorPanel, info.accesingMoreThenOneTitansPanel, info.tacticalPausePanel, info.newDefensesPanel, info.deployTitansPanel })
 			{
+				panel.SetActive(false); // shown one at a time, when the battle tells
 				var ok = new GameObject("ok", typeof(RectTransform));
 				ok.transform.SetParent(panel.transform, false);
 				Scenes.OnClick(ok, () => info.finishThisPanel(panel));
@@ -240,6 +265,10 @@ namespace UnityPlayer
 			ui2.selectTeamPopup = null;
 			ui2.skillsPanelTitans = Resources.Load<GameObject>("BattleEditor/skillsPanelTitans");
 			ui2.empDurationText = Resources.Load<GameObject>("BattleEditor/empDurationText");
+			ui2.attackArrow = ui2.attackArrowSmall = Resources.Load<GameObject>("BattleEditor/attackArrow");
+			ui2.attackMeeleArrow = Resources.Load<GameObject>("BattleEditor/attackMeeleArrow");
+			ui2.floatingDamageNumber = Resources.Load<GameObject>("BattleEditor/floatingDamageNumber");
+			Scenes.Get<EffectsManager>(made).lineForDragging = Resources.Load<GameObject>("BattleEditor/lineForDragging");
 			Scenes.Get<EffectsManager>(made).slotFlash = Resources.Load<GameObject>("BattleEditor/slotFlash");
 			Scenes.Get<EffectsManager>(made).shieldSpherePrefab = Resources.Load<GameObject>("BattleEditor/shieldSphere");
 			// A ground texture and its normal map an environment (EnviroTypes).

@@ -7,6 +7,6 @@ public static class Const
 		WAR_TITAN_JUGGERNAUT = ObjectCreationManager.TITAN_SUPPORT_ID,
 		BUILDING_ENERGY_1 = ObjectCreationManager.ENERGY_GENERATOR_ID,
 		DEFENSES_EDITOR_SPAWN_AREA_INVALID = ObjectCreationManager.UNWALKABLE_CUSTOM_ID,
-		DEFENSES_EDITOR_SPAWN_AREA = ObjectCreationManager.TOWERS_AREA_ID
+		DEFENSES_EDITOR_SPAWN_AREA = ObjectCreationManager.DOOR_ID
 	}
 }
