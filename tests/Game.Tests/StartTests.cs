@@ -14,13 +14,13 @@ namespace Game.Tests
 		{
 			using (var game = new Game("new_player.json"))
 			{
-				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "TutorialHangarScene" && game.Received().Any(r => r.Contains("\"cmd\":\"init_state\""))));
+				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "TutorialHangarScene" && game.Received().Any(r => r.Contains("\"cmd\":\"init_state\"")), 1800));
 				Assert.False(string.IsNullOrEmpty(PlayerPrefs.GetString("userId")));
 				Assert.Contains(game.Received(), r => r.EndsWith("/tw/"));
 				Assert.Equal(1, PlayerManager.Instance.player.Level);
 				// The tutorial's first dialog shows, and taps on the pilot carry it to its end.
 				const string pilot = "ConnectionManager/TutorialManager/canvas/pilotPopupControl";
-				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == "Let me show you: go to academy."));
+				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == "Let me show you: go to academy.", 1800));
 				var done = PlayerManager.Instance.player.contextTutorials;
 				for (int tap = 0; tap < 5 && !done.Contains("go_to_academy"); tap++)
 				{
