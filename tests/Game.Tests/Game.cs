@@ -26,7 +26,7 @@ namespace Game.Tests
 			{
 				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 				foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-					if (!f.IsLiteral && !f.IsInitOnly) all.Add((f, Copy(f.GetValue(null))));
+					if (!f.IsLiteral) all.Add((f, Copy(f.GetValue(null))));
 			}
 			return all;
 		}
@@ -57,7 +57,12 @@ namespace Game.Tests
 		{
 			_server?.Dispose();
 			PlayerLoop.ResetAll();
-			foreach (var (field, value) in statics) field.SetValue(null, Copy(value));
+			foreach (var (field, value) in statics)
+			{
+				if (!field.IsInitOnly) field.SetValue(null, Copy(value));
+				else if (field.GetValue(null) is System.Collections.IDictionary dict) { dict.Clear(); foreach (System.Collections.DictionaryEntry e in (System.Collections.IDictionary)value) dict[e.Key] = e.Value; }
+				else if (field.GetValue(null) is System.Collections.IList list && !list.IsFixedSize) { list.Clear(); foreach (var item in (System.Collections.IList)value) list.Add(item); }
+			}
 			Environment.SetEnvironmentVariable("UNITY_LOG", "0");
 			Debug.unityLogger.logHandler = this;
 			_server = UnityPlayer.Program.Start(Data, server, state == null ? null : Path.Combine(GameServer.Server.StatesDir, state));

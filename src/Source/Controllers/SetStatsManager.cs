@@ -30,13 +30,18 @@ public class SetStatsManager : MonoBehaviour
 	{
 		string n = DefenseEditorManager.getDefenseNameBasedOnID(id);
 		StatsControl sc = obj.GetComponent<StatsControl>();
-		if (sc == null || !GameDataManager.Instance.defensesStats.ContainsKey(n)) return;
-		DefenseStats d = GameDataManager.Instance.defensesStats[n];
+		GameDataManager m = GameDataManager.Instance;
 		GridControl g = GridControl.instance;
 		SimpleJSON.JSONClass a = MegaManagerAllianceDefense.allianceInfo;
 		int lvl = g.isAllianceEditor ? Mathf.Max(a["level"].AsInt, a["alliance"]["level"].AsInt)
 			: g.isDefenseEditor ? PlayerManager.Instance.GetBuildingByBuldingType(BuildingType.DEFENSE).currentLevel
 			: MegaManagerBattle.instance.isPvP ? GlobalVariables.PvP.LEVEL : 0;
+		// the door holds out with the armor of the base's defense level (a PvE map's own)
+		if (id == 7 && sc != null)
+			sc.armor = g.isAllianceEditor ? m.allianceData.defenseBuildingData[lvl].doorArmor : lvl > 0 ? m.defenseBuildingData[lvl].doorArmor
+				: m.levelGeneratorData[GlobalVariables.Map.PVE_MODE][MegaManagerBattle.LEVEL_TYPE].doorArmor;
+		if (sc == null || !m.defensesStats.ContainsKey(n)) return;
+		DefenseStats d = m.defensesStats[n];
 		System.Func<float, float, float, float> v = (a, b, c) => Utils.GetValue(lvl, d.max_level, a, b, c);
 		sc.armor = lvl > 0 ? v(d.armor_min, d.armor_max, d.armor_last) : d.GetArmor(MegaManagerBattle.LEVEL, MegaManagerBattle.LEVEL_TYPE);
 		sc.energyDPS = lvl > 0 ? v(d.energyDPS_min, d.energyDPS_max, d.energyDPS_last) : d.GetDPS(MegaManagerBattle.LEVEL, MegaManagerBattle.LEVEL_TYPE);

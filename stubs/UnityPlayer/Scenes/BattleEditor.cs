@@ -184,6 +184,8 @@ namespace UnityPlayer
 					f.SetValue(c, System.Array.CreateInstance(f.FieldType.GetElementType(), 0));
 			}
 			model.GetComponent<BattleComponent>().attacker = true;
+			model.AddComponent<AnimationEvents>();
+			model.AddComponent<StatisticsTitans>(); // counts the turrets it destroys
 			model.transform.Find("mesh").gameObject.AddComponent<DragControl>();
 			new GameObject("Pfb_FX_Dust_Loop").AddComponent<ParticleSystem>().transform.SetParent(model.transform, false);
 			foreach (var n in new[] { "FX_Energy_Shield", "mesh/ShootRightDummy", "mesh/ShootLeftDummy" })
@@ -277,6 +279,31 @@ namespace UnityPlayer
 			objects.objects = new GameObject[8];
 			objects.objects[7] = Resources.Load<GameObject>("BattleEditor/door");
 			objects.doors = Enumerable.Repeat(objects.objects[7], 4).ToArray();
+		}
+	}
+
+	// Stands in for a titan's shot and blow clips: the clip its trigger starts calls the clip's event (the hit) on the model's
+	// scripts at its hit frame, as the clips' animation events do.
+	public class AnimationEvents : MonoBehaviour
+	{
+		static readonly string[][] Clips = { new[] { "IsShootingMeleeLeft", "attackMeleeFromAnimation" }, new[] { "IsShootingMeleeRight", "attackMeleeFromAnimation" },
+			new[] { "IsShootingRangeLeft", "shootLeftRanged" }, new[] { "IsShootingRangeRight", "shootRightRanged" } };
+		Animator animator;
+
+		void Update()
+		{
+			animator = animator ?? GetComponent<Animator>();
+			foreach (var c in Clips.Where(c => animator.GetBool(c[0])))
+			{
+				animator.ResetTrigger(c[0]); // the state machine takes the trigger
+				StartCoroutine(Hit(c[1]));
+			}
+		}
+
+		System.Collections.IEnumerator Hit(string message)
+		{
+			yield return new WaitForSeconds(0.3f / Mathf.Max(animator.speed, 0.1f));
+			SendMessage(message);
 		}
 	}
 }

@@ -1,0 +1,83 @@
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The jobs that leave the base: the PvE map and a battle, a PvP attack, the defense editor.
+	public class BattleJobsTests
+	{
+		static Game InMainMenu()
+		{
+			var game = new Game("veteran.json");
+			Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && Game.TextOf("TopBar/lblPlayerName") == "Veteran"));
+			Game.RunUntil(() => false, 60);
+			return game;
+		}
+
+		static void Retreat()
+		{
+			Game.Tap("BattleCanvas/buttonExit", 10);
+			Game.Tap("BattleCanvas/pausePopupRectTransform/retreat", 10);
+			Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Managers/canvasVictory/collectButton") != null));
+			Game.Tap("Managers/canvasVictory/collectButton", 10);
+		}
+
+		[Fact]
+		public void ABattleOnTheMapIsFoughtAndLeft()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/battle", 10);
+				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/campaignButton", 10);
+				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "RadarScene"));
+				Game.Tap("Canvas/Radar/speach", 60);
+				Game.Tap("Canvas/Radar/btnBattle", 10);
+				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
+				Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
+				Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/attackButton", 10);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_start\"") && UnityPlayer.Program.Find("BattleCanvas/infoPanel/newDefensesPanel/ok") != null));
+				Game.Tap("BattleCanvas/infoPanel/newDefensesPanel/ok", 60);
+				Game.Tap("slot(Clone)/mesh", 60);
+				Retreat();
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_end\"") && SceneManager.GetActiveScene().name == "RadarScene"));
+			}
+		}
+
+		[Fact]
+		public void APvPAttackPostsItsResultAndMovesTheTrophies()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/battle", 30);
+				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/pvpButton", 60);
+				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/pvpPanel/connectedPanel/colony1/attack");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("BattleCanvas/pvpAttackButton") != null));
+				Game.Tap("BattleCanvas/pvpAttackButton", 10);
+				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
+				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
+				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/attackButton", 200);
+				Game.Tap("slot(Clone)/mesh", 60);
+				Retreat();
+				Assert.True(Game.RunUntil(() => game.Got("/pvp/result") && SceneManager.GetActiveScene().name == "MainMenuSceneAndroid"));
+				Assert.Equal(605, PlayerManager.Instance.player.trophies);
+			}
+		}
+
+		[Fact]
+		public void TheDefenseEditorPlacesADefenseAndSavesTheMap()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("ConnectionManager/Canvas/popupAllGoals/close", 10);
+				Game.Tap("Canvas/MainMenu/mainPanel/defense");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/DefenseEditor/newOptionsPopup/close") != null));
+				Game.Tap("Canvas/DefenseEditor/newOptionsPopup/close", 5);
+				Game.Tap("Canvas/DefenseEditor/bottomPanel/defenses/missile", 5);
+				Game.Tap("Managers/mainRoot/slot(Clone)#0/SlotTurretsTarget", 10);
+				Assert.NotNull(UnityEngine.GameObject.Find("missile(Clone)"));
+				Game.Tap("ConnectionManager/topCanvas/TopBar/btnBack");
+				Assert.True(Game.RunUntil(() => game.Got("/player/map") && SceneManager.GetActiveScene().name == "MainMenuSceneAndroid"));
+			}
+		}
+	}
+}
