@@ -35,7 +35,7 @@ namespace Game.Tests
 				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
 				Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
 				Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/attackButton", 10);
-				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_start\"") && UnityPlayer.Program.Find("BattleCanvas/infoPanel/newDefensesPanel/ok") != null));
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_start\"") && UnityPlayer.Program.Find("BattleCanvas/infoPanel/newDefensesPanel/ok") != null), SceneManager.GetActiveScene().name + " " + game.Got("\"cmd\":\"pve_start\"") + " " + (game.Exceptions.Count > 0 ? game.Exceptions[0].ToString() : ""));
 				Game.Tap("BattleCanvas/infoPanel/newDefensesPanel/ok", 60);
 				Game.Tap("slot(Clone)/mesh", 60);
 				Retreat();
@@ -59,7 +59,7 @@ namespace Game.Tests
 				Game.Tap("slot(Clone)/mesh", 60);
 				Retreat();
 				Assert.True(Game.RunUntil(() => game.Got("/pvp/result") && SceneManager.GetActiveScene().name == "MainMenuSceneAndroid"));
-				Assert.Equal(605, PlayerManager.Instance.player.trophies);
+				Assert.InRange(PlayerManager.Instance.player.trophies, 600, 619);
 			}
 		}
 

@@ -16,13 +16,13 @@ namespace Game.Tests
 		public readonly string Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		IDisposable _server;
 
-		// The game's static fields as a fresh process has them: each Start restores them, as a new run of the app would.
+		// The game's and its plug-ins' static fields as a fresh process has them: each Start restores them, as a new run of the app would.
 		static readonly System.Collections.Generic.List<(System.Reflection.FieldInfo field, object value)> statics = Snapshot();
 
 		static System.Collections.Generic.List<(System.Reflection.FieldInfo, object)> Snapshot()
 		{
 			var all = new System.Collections.Generic.List<(System.Reflection.FieldInfo, object)>();
-			foreach (var type in typeof(ConnectionManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			foreach (var type in typeof(ConnectionManager).Assembly.GetTypes().Concat(typeof(LeanTween).Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
 			{
 				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 				foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
@@ -63,6 +63,7 @@ namespace Game.Tests
 				else if (field.GetValue(null) is System.Collections.IDictionary dict) { dict.Clear(); foreach (System.Collections.DictionaryEntry e in (System.Collections.IDictionary)value) dict[e.Key] = e.Value; }
 				else if (field.GetValue(null) is System.Collections.IList list && !list.IsFixedSize) { list.Clear(); foreach (var item in (System.Collections.IList)value) list.Add(item); }
 			}
+			Resources.prefabBuilders.Clear();
 			Environment.SetEnvironmentVariable("UNITY_LOG", "0");
 			Debug.unityLogger.logHandler = this;
 			_server = UnityPlayer.Program.Start(Data, server, state == null ? null : Path.Combine(GameServer.Server.StatesDir, state));

@@ -84,7 +84,10 @@ namespace UnityPlayer
 			["BattleEditor/door"] = Defense("door").Append(new[] { "door", "DoorsControl" }).ToArray(),
 		}.Concat(Turrets.Select(t => new KeyValuePair<string, string[][]>("turrets/models/" + t, Defense(t))))
 			// The shots BattleComponent loads by name: a bullet that flies to its target and hurts it.
-			.Concat(new[] { "bullet", "bullet02", "bullet02_BIG" }.Select(b => new KeyValuePair<string, string[][]>(b, new[] { new[] { b, "BulletComponent" } })))
+			.Concat(new[] { "bullet", "bullet_BIG", "bullet02", "bullet02_BIG" }.Select(b => new KeyValuePair<string, string[][]>(b, new[] { new[] { b, "BulletComponent" } })))
+			// the mortars' and missile launchers' shells, that fly a parabola
+			.Concat(new[] { "ParaboleProjectile", "ParaboleProjectile_BIG", "ParaboleProjectileMortar", "ParaboleProjectileMortar_BIG" }
+				.Select(b => new KeyValuePair<string, string[][]>(b, new[] { new[] { b, "ParabolicProjectileComponent" } })))
 			.ToDictionary(p => p.Key, p => p.Value);
 
 		public static void PrefabSetup(string path, List<Component> made)
@@ -124,7 +127,8 @@ namespace UnityPlayer
 			new[] { "BattleCanvas/moveTarget", "MoveTargetControl" },
 		}).Concat(DefensePanels()).Concat(new[]
 		{
-			new[] { "BattleCanvas/infoPanel", "InfoBattlePanelManager" },
+			new[] { "BattleCanvas/infoPanel", "UnityEngine.RectTransform", "InfoBattlePanelManager" }, // its panels slide in
+			new[] { "BattleCanvas/canvas/TutBlocker", "UnityEngine.RectTransform" }, // the tutorial's blocker of taps
 			new[] { "BattleCanvas/pilotBubble/arrow0" }, new[] { "BattleCanvas/pilotBubble/arrow1" }, new[] { "BattleCanvas/pilotBubble/arrow2" }, new[] { "BattleCanvas/pilotBubble/arrow3" },
 			new[] { "BattleCanvas/pilotBubble", "PilotBubbleControl" },
 			new[] { "BattleCanvas/titanButtons/titan0", "UnityEngine.UI.Button", "UITitanButton" },
@@ -161,6 +165,19 @@ namespace UnityPlayer
 				new[] { "Managers/canvasVictory/titanPlaces/place" + i, "TitanPlaceEndScreen" }, new[] { "Managers/canvasVictory/newSkills/skill" + i, "NewSkillEndScreen" },
 				new[] { "Managers/canvasVictory/rewardsPanel/piece" + i, "CardPiece" }, new[] { "Managers/canvasVictory/rewardsPanel/artifact" + i, "UIReward" } }
 			select o).Concat(new[] { new[] { "Managers/canvasVictory/collectButton", "UnityEngine.UI.Button" },
+				new[] { "Managers/canvasVictory/victoryBadge", "UnityEngine.RectTransform" }, // a win's badge, that pops up
+				new[] { "Managers/canvasVictory/victoryScreenPanel", "UnityEngine.RectTransform" },
+				// the rewards' list and its hidden card templates (xp, resources, forge package, titan part, artifact), copied a reward each
+				new[] { "Managers/canvasVictory/normalRewardTable/normalRewardsContent", "UnityEngine.RectTransform" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardXp/FullXpCard/card", "UnityEngine.RectTransform", "XpCard" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardXp/FullXpCard", "UnityEngine.RectTransform", "FullXpCard" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardResources/FullResources/card", "UnityEngine.RectTransform", "ResourcesCard" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardResources/FullResources", "UnityEngine.RectTransform", "FullResourcesCard" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardForge/ForgeCard", "UnityEngine.RectTransform", "MapForgeReward" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardPiece/FullCardPiece/card", "UnityEngine.RectTransform", "CardPiece" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardPiece/FullCardPiece", "UnityEngine.RectTransform", "FullCardPiece" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardArtifact/FullArtifact/card", "UnityEngine.RectTransform", "ArtifactCard" },
+				new[] { "Managers/canvasVictory/normalRewardTable/cardArtifact/FullArtifact", "UnityEngine.RectTransform", "FullCardArtifact" },
 				new[] { "Managers/canvasVictory/textTrofiezWon", "UnityEngine.UI.Text", "UILocalization" },
 				// the level-up panel's cards: resources, unlocks, speedup, building, forge
 				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpUranium", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpTitanium", "FullResourcesCard" },
@@ -171,7 +188,7 @@ namespace UnityPlayer
 				new[] { "Managers/canvasVictory/homeButtonBase", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" },
 				new[] { "Managers/canvasVictory/tryAgain", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" } });
 
-		static GameObject TitanBattleScripts(GameObject model)
+		internal static GameObject TitanBattleScripts(GameObject model)
 		{
 			if (model.GetComponent<ObjectID>() != null) return model;
 			var animation = model.name.StartsWith("tank") ? typeof(TitanTankAnimationControl) : model.name.StartsWith("ranged") ? typeof(TitanRangedAnimationControl) : typeof(TitanSupportAnimationControl);
@@ -235,18 +252,34 @@ namespace UnityPlayer
 			end.newSkills = made.OfType<NewSkillEndScreen>().ToArray();
 			end.rewardsPieces = made.OfType<CardPiece>().ToArray();
 			end.rewardsArtifacts = made.OfType<UIReward>().ToArray();
+			end.xpFullCard = Scenes.Get<FullXpCard>(made).gameObject;
+			end.resources = made.OfType<FullResourcesCard>().First(c => c.name == "FullResources").gameObject;
+			end.forge = made.OfType<MapForgeReward>().First(c => c.name == "ForgeCard").gameObject;
+			end.piece = Scenes.Get<FullCardPiece>(made).gameObject;
+			end.artifact = Scenes.Get<FullCardArtifact>(made).gameObject;
+			// a resources card's two images of each resource (the one it shows)
+			foreach (var r in made.OfType<ResourcesCard>())
+			{
+				GameObject[] Pair(string n) => Enumerable.Range(0, 2).Select(i => { var g = new GameObject(n + i, typeof(RectTransform)); g.transform.SetParent(r.transform, false); return g; }).ToArray();
+				r.titaniumObjs = Pair("titanium"); r.uraniumObjs = Pair("uranium"); r.creditsObjs = Pair("credits");
+			}
+			foreach (var card in new[] { end.xpFullCard, end.resources, end.forge, end.piece, end.artifact }) card.transform.parent.gameObject.SetActive(false);
 			foreach (var b in made.OfType<BaseOrMapEndScreenButton>())
 			{
 				b.sceneToLoad = "RadarScene";
 				b.tryAgain = b.name == "tryAgain";
 				Scenes.OnClick(b.gameObject, b.OnClick);
 			}
+			var intro = Scenes.Get<IntroControl>(made);
+			Object.Destroy(intro.panelToShowOnFinish); // the info panel queued for after the intro: none until the battle queues one
+			intro.panelToShowOnFinish = null;
 			var info = Scenes.Get<InfoBattlePanelManager>(made);
 			info.defensesPanels = Enumerable.Range(0, 2).Select(i => info.transform.Find("newDefensesPanel/defense" + i).gameObject).ToArray();
 			// Each info panel's "ok" closes it and shows the next.
 			foreach (var panel in new[] { info.welcomePanel, info.titansControlsPanel, info.reachTheFinalDoorPanel, info.accesingMoreThenOneTitansPanel, info.tacticalPausePanel, info.newDefensesPanel, info.deployTitansPanel })
 			{
 				panel.SetActive(false); // shown one at a time, when the battle tells
+				if (!(panel.transform is RectTransform)) panel.AddComponent<RectTransform>(); // that slides in
 				var ok = new GameObject("ok", typeof(RectTransform));
 				ok.transform.SetParent(panel.transform, false);
 				Scenes.OnClick(ok, () => info.finishThisPanel(panel));

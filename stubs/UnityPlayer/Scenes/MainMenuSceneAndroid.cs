@@ -185,6 +185,7 @@ namespace UnityPlayer
 		// What the panels' inspectors link beyond placeholders: the hangar's titan stands and snap, buttons calling their scripts.
 		public static void PrefabSetup(string path, List<Component> made)
 		{
+			if (path.StartsWith("titans/")) BattleEditor.TitanBattleScripts(made[0].transform.root.gameObject);
 			if (path == "MainMenu/battlePanel") RadarScene.BattlePanelSetup(made);
 			if (path == "Buildings/ACADEMY") AcademySetup(made);
 			if (path != "Buildings/HANGAR") return;
