@@ -92,6 +92,7 @@ namespace UnityEngine
 			roots.Clear(); behaviours.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			while (posted.TryDequeue(out _)) { }
 			Time.Reset();
+			Input.tapFrame = -9;
 			PlayerPrefs.cache = null;
 			Resources.cache.Clear();
 			SceneManagement.SceneManager.Reset();

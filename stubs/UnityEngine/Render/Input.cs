@@ -16,7 +16,7 @@ namespace UnityEngine
 	{
 		public static bool multiTouchEnabled = true;
 		static Vector2 tapAt;
-		static int tapFrame = -9;
+		internal static int tapFrame = -9;
 		// A quick tap at a screen position: the finger is down (Began) on the next frame and lifted (Ended) on the one after.
 		public static void Tap(Vector2 position) { tapAt = position; tapFrame = Time.frameCount + 1; }
 		static int tapPhase => Time.frameCount - tapFrame;
