@@ -23,6 +23,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTutorialsFirstBattleIsWonAndItsCheckpointSaved()
+		{
+			using (var game = new Game("new_player.json"))
+			{
+				const string pilot = "ConnectionManager/TutorialManager/canvas/pilotPopupControl";
+				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == "Let me show you: go to academy.", 1800));
+				for (int tap = 0; tap < 3; tap++) Game.Tap(pilot, 10);
+				Game.Tap("Canvas/MainMenu/mainPanel/battle", 30);
+				for (int tap = 0; tap < 3; tap++) Game.Tap(pilot, 10);
+				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/campaignButton");
+				Assert.True(Game.RunUntil(() => UnityEngine.GameObject.Find("ruin_01") != null));
+				Game.Tap("ruin_01", 60);
+				Game.Tap("Canvas/Radar/btnBattle");
+				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == "Commander! Enemy colony ahead. Let us attack."));
+				Game.Tap(pilot, 60);
+				// The tutorial points at the first titan's button, then waits for it on the field.
+				Game.Tap("ConnectionManager/TutorialManager/canvas/blocker/Button", 30);
+				Game.Tap("last_left_slot/mesh", 60);
+				Assert.Equal("Destroy every turret!", Game.TextOf(pilot + "/txtDL"));
+				Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+				Game.Tap("canon(Clone)/mesh");
+				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == null));
+				Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+				Game.Tap("doors/mesh");
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"checkpoint\",\"id\":1") && Game.TextOf(pilot + "/txtDL") == "Great win! Here are your rewards.", 1800));
+				Assert.Contains(game.Received(), r => r.Contains("\"cmd\":\"pve_end\"") && r.Contains("\"win\":true"));
+			}
+		}
+
+		[Fact]
 		public void ABattleOnTheMapIsFoughtAndLeft()
 		{
 			using (var game = InMainMenu())

@@ -131,9 +131,9 @@ namespace UnityPlayer
 			new[] { "BattleCanvas/canvas/TutBlocker", "UnityEngine.RectTransform" }, // the tutorial's blocker of taps
 			new[] { "BattleCanvas/pilotBubble/arrow0" }, new[] { "BattleCanvas/pilotBubble/arrow1" }, new[] { "BattleCanvas/pilotBubble/arrow2" }, new[] { "BattleCanvas/pilotBubble/arrow3" },
 			new[] { "BattleCanvas/pilotBubble", "PilotBubbleControl" },
-			new[] { "BattleCanvas/titanButtons/titan0", "UnityEngine.UI.Button", "UITitanButton" },
-			new[] { "BattleCanvas/titanButtons/titan1", "UnityEngine.UI.Button", "UITitanButton" },
-			new[] { "BattleCanvas/titanButtons/titan2", "UnityEngine.UI.Button", "UITitanButton" },
+			new[] { "BattleCanvas/titanButtons/select_titan_button_01", "UnityEngine.UI.Button", "UITitanButton" },
+			new[] { "BattleCanvas/titanButtons/select_titan_button_02", "UnityEngine.UI.Button", "UITitanButton" },
+			new[] { "BattleCanvas/titanButtons/select_titan_button_03", "UnityEngine.UI.Button", "UITitanButton" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01", "UnityEngine.UI.Button", "UITitanSkillButton" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/skill_button02", "UnityEngine.UI.Button", "UITitanSkillButton" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/skill_button", "UnityEngine.UI.Button", "UITitanSkillButton" },
