@@ -20,6 +20,8 @@ namespace UnityPlayer
 
 		public static void Build(string name)
 		{
+			// Every scene's prefabs are there from the start, as Unity's assets are; the scene's own come last.
+			foreach (var other in BuildOrder) Prefabs(other);
 			Prefabs(name);
 			// The panels and popups MainMenuPanels builds are there in every scene.
 			foreach (var p in MainMenuPanels.Prefabs) Resources.prefabBuilders[p.Key] = p.Value;
