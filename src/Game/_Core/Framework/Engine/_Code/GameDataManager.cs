@@ -340,6 +340,43 @@ public class GameDataManager
 		warPiecesDefinition = new ObmelorDictionary<int, JSONClass>();
 		allianceData.defenseBuildingData = new ObmelorDictionary<int, DefenseBuildingData>();
 		allianceData.joinWarCosts = new ObmelorDictionary<int, ForgeResources>();	
+		foreach (KeyValuePair<string, JSONNode> war in mainNode["wars"].AsObject)
+		{
+			int id = int.Parse(war.Key);
+			allianceData.warsSteps[id] = new AllianceWarsSteps { step01 = war.Value["step01"].AsInt, step02 = war.Value["step02"].AsInt, step03 = war.Value["step03"].AsInt };
+			allianceData.joinWarCosts[id] = new ForgeResources { t = war.Value["join"]["t"].AsInt, u = war.Value["join"]["u"].AsInt };
+			allianceData.warRewards[id] = new ObmelorDictionary<int, AllianceWarsRewardsData>();
+			foreach (KeyValuePair<string, JSONNode> r in war.Value["rewards"].AsObject)
+				allianceData.warRewards[id][int.Parse(r.Key)] = new AllianceWarsRewardsData { c = r.Value["c"].AsInt, pieces = r.Value["pieces"].AsArray, pilots = r.Value["pilots"].AsArray };
+		}
+		foreach (KeyValuePair<string, JSONNode> p in mainNode["war_pieces"].AsObject)
+			warPiecesDefinition[int.Parse(p.Key)] = p.Value.AsObject;
+		warPilotsDefinition = new ObmelorDictionary<int, KeyValuePair<string, int>>();
+		foreach (KeyValuePair<string, JSONNode> p in mainNode["war_pilots"].AsObject)
+			warPilotsDefinition[int.Parse(p.Key)] = new KeyValuePair<string, int>(p.Value["pilot"].Value, p.Value["amount"].AsInt);
+		allianceData.attacksDefends = new ObmelorDictionary<int, ObmelorDictionary<int, AllianceAttacksDefends>>();
+		foreach (KeyValuePair<string, JSONNode> rank in mainNode["attacks"].AsObject)
+		{
+			allianceData.attacksDefends[int.Parse(rank.Key)] = new ObmelorDictionary<int, AllianceAttacksDefends>();
+			foreach (KeyValuePair<string, JSONNode> l in rank.Value.AsObject)
+				allianceData.attacksDefends[int.Parse(rank.Key)][int.Parse(l.Key)] = new AllianceAttacksDefends { attacks = l.Value["attacks"].AsInt, defends = l.Value["defends"].AsInt };
+		}
+		allianceData.attacksReloadTime = constNode["attacks_reload"].AsInt;
+		allianceData.warsMarginTime = constNode["margin"].AsInt;
+		allianceData.attackingTime = constNode["attacking"].AsInt;
+		allianceData.editingTime = constNode["editing"].AsInt;
+		allianceData.flagsPerMinute = constNode["flags_minute"].AsInt;
+		allianceData.updateTime = constNode["update"].AsInt;
+		foreach (KeyValuePair<string, JSONNode> l in mainNode["defense"].AsObject)
+		{
+			JSONClass info = l.Value.AsObject;
+			DefenseBuildingData b = new DefenseBuildingData { points = info["points"].AsInt, slot_turrets = info["slot_turrets"].AsInt, doorArmor = info["door"].AsInt, max_turrets = info["max_turrets"].AsInt, maxTitans = info["titans"].AsInt, repairCostT = info["repair_t"].AsInt, slots = new int[info["slots"].Count], turrets = new ObmelorDictionary<string, int>() };
+			for (int i = 0; i < b.slots.Length; i++)
+				b.slots[i] = info["slots"][i].AsInt;
+			foreach (string t in new[] { "canon", "dps", "ghost", "laser", "mine", "missile", "mortar", "shield", "tesla", "wall" })
+				b.turrets[t] = info[t].AsInt;
+			allianceData.defenseBuildingData[int.Parse(l.Key)] = b;
+		}
 	}
 	
 	void GetGoalReward( JSONClass obj, out string type, out uint value ) {
