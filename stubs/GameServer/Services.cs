@@ -32,6 +32,8 @@ namespace GameServer
 			_world = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)).AsObject() : new JsonObject();
 			foreach (string k in new[] { "alliances", "maps", "chat", "lock" }) if (!_world.ContainsKey(k)) _world[k] = new JsonObject();
 			foreach (string k in new[] { "messages", "logs", "stats" }) if (!_world.ContainsKey(k)) _world[k] = new JsonArray();
+			// the world's war (alliances.json's war 1) begins with the world, its joining days behind it: the alliances gather flags, then fight for the wonder
+			if (!_world.ContainsKey("war")) _world["war"] = new JsonObject { ["war"] = 1, ["start"] = Now - 86400 * Int(JsonNode.Parse(File.ReadAllText(Path.Combine(_resourcesDir, "alliances.json")))["wars"]["1"]["step01"]) };
 			if (Directory.Exists(StatesDir))
 				foreach (string f in Directory.GetFiles(StatesDir, "enemy_*.json"))
 				{
@@ -352,6 +354,9 @@ namespace GameServer
 				mres["t"] = Int(mres["t"]) + t;
 				mres["u"] = Int(mres["u"]) + u;
 			}
+			// a win over another alliance's member is a flag for the winner's alliance on the war map
+			string aid = AllianceOf(me), other = AllianceOf(defender);
+			if (win && aid != "0" && other != "0" && aid != other) Alliances[aid]["flags"] = Int(Alliances[aid]["flags"]) + 1;
 			Sub(St(me), "player")["trophies"] = mine + change;
 			Sub(dst, "player")["trophies"] = Math.Max(0, his - change);
 			string id = (Logs.Count + 1).ToString();
@@ -408,7 +413,8 @@ namespace GameServer
 			foreach (string m in Members(aid))
 				players[m] = new JsonObject { ["alliance"] = int.Parse(aid), ["map"] = MapId(m), ["data"] = StateId(m), ["state"] = StateId(m), ["icon"] = Icon(m), ["name"] = Name(m), ["power"] = Power(m), ["trophies"] = Trophies(m), ["rank"] = Rank(m) };
 			a["war_map"] = Arr(Alliances.Select(kv => AllianceView(kv.Key)));
-			return new JsonObject { ["alliance"] = a, ["players"] = players, ["wonder"] = int.Parse(WonderOwner()) };
+			var war = new JsonObject { ["war"] = Int(_world["war"]["war"]), ["day"] = (Now - Int(_world["war"]["start"])) / 86400 };
+			return new JsonObject { ["alliance"] = a, ["players"] = players, ["wonder"] = int.Parse(WonderOwner()), ["war"] = war };
 		}
 
 		string WonderOwner() => Alliances.Where(kv => Int(kv.Value["wonders"]) > 0).OrderByDescending(kv => Int(kv.Value["wonders"])).Select(kv => kv.Key).FirstOrDefault() ?? "0";

@@ -72,6 +72,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnAllianceAtWarShowsTheWarMap()
+		{
+			using (var game = InMainMenu())
+			{
+				const string map = "Canvas/Alliance/my/panelWars/map/all/";
+				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
+				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
+				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/my/tabs/wars") != null));
+				Game.Tap("Canvas/Alliance/my/tabs/wars");
+				Assert.True(Game.RunUntil(() => Game.TextOf(map + "country1/lblName") != null));
+				Assert.Equal(new[] { "Iron Pact", "Steel Horde" }, new[] { Game.TextOf(map + "country0/lblName"), Game.TextOf(map + "country1/lblName") }.OrderBy(n => n));
+				Assert.StartsWith("3d", Game.TextOf("Canvas/Alliance/my/panelWars/map/lblTimerStages"));
+				Game.Tap(map + "country1/btnAttack");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack") != null));
+				Game.Tap("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("BattleCanvas/pvpAttackButton") != null));
+			}
+		}
+
+		[Fact]
 		public void TheForgeOpensTheFreePackage()
 		{
 			using (var game = InMainMenu())

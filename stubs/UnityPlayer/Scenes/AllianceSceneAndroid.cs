@@ -8,7 +8,7 @@ namespace UnityPlayer
 {
 	public static class AllianceSceneAndroid
 	{
-		const string C = "Canvas/Alliance/", Find = C + "createFind/find/", Create = C + "createFind/create/", My = C + "my/panelMy/";
+		const string C = "Canvas/Alliance/", Find = C + "createFind/find/", Create = C + "createFind/create/", My = C + "my/panelMy/", War = C + "my/panelWars/map/all/";
 
 		public static readonly string[][] Objects = LoginScene.Loading.Concat(new[]
 		{
@@ -44,11 +44,19 @@ namespace UnityPlayer
 			new[] { My + "alliancePlayerMessage", "AlliancePlayerSendMessagePanel" },
 			new[] { My + "tooltipHangarDefense", "AllianceTooltipHangarDefense" },
 			new[] { C + "my/panelMy", "MyAllianceScreen" },
+			// the wars map: the player's country and six others, the wonder, the popup of who holds it
+		}).Concat(Enumerable.Range(0, 7).SelectMany(i => new[] { new[] { War + "country" + i + "/flag", "FlagConstructor" }, new[] { War + "country" + i, "AllianceCountry" } })).Concat(new[]
+		{
+			new[] { War + "wonder", "WonderCountry" },
+			new[] { C + "my/panelWars/map/wonderOccupiedPopup/flag", "FlagConstructor" },
+			new[] { C + "my/panelWars/map/wonderOccupiedPopup", "PopupWonderOccupied" },
 			new[] { C + "my/panelWars/map", "AllianceWarMapManager" },
 			new[] { C + "my/panelWars", "AllianceWarsPanel" },
 			new[] { C + "my/panelFunds", "AllianceFundsPanel" },
 			new[] { C + "my/panelRankings", "AllianceRankingsPanel" },
 			new[] { C + "my", "MyAlliancePanel" },
+			new[] { C + "attackPopup/grid/memberSlot/lblRank", "UnityEngine.UI.Text", "Gradient" },
+			new[] { C + "attackPopup/grid/memberSlot", "AllianceWarMemberSlot" },
 			new[] { C + "attackPopup", "AllianceWarAttackPopup" },
 			new[] { C + "btnHome", "UnityEngine.UI.Button" },
 			new[] { "Canvas/Alliance", "AllianceController", "MegaManagerAlliance" },
@@ -107,6 +115,17 @@ namespace UnityPlayer
 			Scenes.OnClick(slot.btnKick.gameObject, slot.KickPressed);
 			screen.memberSlot.SetActive(false);
 			screen.tooltipHangarDefense.gameObject.SetActive(false);
+
+			var map = my.panelWars.map;
+			map.countires = made.OfType<AllianceCountry>().ToArray();
+			foreach (var country in map.countires) Scenes.OnClick(country.btnAttack.gameObject, country.AttackPressed);
+			Scenes.OnClick(map.wonderCountry.btnAttack.gameObject, map.wonderCountry.AttackPressed);
+			map.wonderOccupiedPopup.gameObject.SetActive(false);
+			var member = Scenes.Get<AllianceWarMemberSlot>(made);
+			Scenes.OnClick(member.btnScout.gameObject, member.ScoutPressed);
+			Scenes.OnClick(member.btnAttack.gameObject, member.AttackPressed);
+			Click(controller.attackPopup, "close", controller.attackPopup.Close);
+			member.gameObject.SetActive(false);
 		}
 	}
 }
