@@ -13,6 +13,15 @@ public class MegaManagerAllianceDefense : MonoBehaviour {
 		instance = this;
 	}
 
+	// The editor starts on the alliance's defense level: its turrets, slots and titans, then the wonder's map the server keeps.
+	void Start() {
+		DefenseBuildingData data = GameDataManager.Instance.allianceData.defenseBuildingData[Mathf.Max(1, allianceInfo["alliance"]["level"].AsInt)];
+		GridControl.instance.InitObjects();
+		GridControl.instance.InitScenario();
+		AllianceDefenseEditorManager.instance.Init(data.turrets, data.slots, data.slot_turrets, data.maxTitans);
+		AllianceDefenseEditorManager.instance.CreateScenario();
+	}
+
 	void OnDestroy() {
 		if (instance == this) instance = null;
 	}
@@ -22,7 +31,8 @@ public class MegaManagerAllianceDefense : MonoBehaviour {
 		ConnectionManager.Instance.LoadLevelWithIndicator(SceneLoaderHelper.AllianceScene);
 	}
 
+	// Leaving the war's editing saves the wonder's map (the owner's changes), then goes back.
 	public void ContinueQuit() {
-		Quit();
+		AllianceDefenseEditorManager.instance.SaveScenario(json => Quit(), msg => Quit());
 	}
 }

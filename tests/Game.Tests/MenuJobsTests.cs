@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -82,7 +83,7 @@ namespace Game.Tests
 				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
 				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply");
 				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/my/tabs/wars") != null));
-				Game.Tap("Canvas/Alliance/my/tabs/wars");
+				Game.Tap("Canvas/Alliance/my/tabs/wars", 60);
 				Assert.True(Game.RunUntil(() => Game.TextOf(map + "country1/lblName") != null));
 				Assert.Equal(new[] { "Iron Pact", "Steel Horde" }, new[] { Game.TextOf(map + "country0/lblName"), Game.TextOf(map + "country1/lblName") }.OrderBy(n => n));
 				Assert.StartsWith("3d", Game.TextOf("Canvas/Alliance/my/panelWars/map/lblTimerStages"));
@@ -90,6 +91,54 @@ namespace Game.Tests
 				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack") != null));
 				Game.Tap("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack");
 				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("BattleCanvas/pvpAttackButton") != null));
+			}
+		}
+
+		// The war at its wonder stage (5 days on), the wonder and the alliances' map held by alliance owner, in the server's world file;
+		// the game again on that world, the wars map's wonder tapped (its owner edits it, another alliance attacks it).
+		static void AtTheWonder(Game game, string owner)
+		{
+			string file = System.IO.Path.Combine(game.Data, "server", "world.json");
+			var world = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
+			world["war"]["start"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 5 * 86400 - 60;
+			string map = world["alliances"].AsObject().Select(a => (string)a.Value["map"]).Max();
+			foreach (var a in world["alliances"].AsObject()) { a.Value["wonders"] = a.Key == owner ? 1 : 0; a.Value["map"] = map; }
+			world["lock"] = new System.Text.Json.Nodes.JsonObject(); // the last editing's lock over
+			System.IO.File.WriteAllText(file, world.ToJsonString());
+			game.Start("veteran.json");
+			Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && Game.TextOf("TopBar/lblPlayerName") == "Veteran"));
+			Game.Tap("ConnectionManager/Canvas/popupAllGoals/close", 60);
+			Game.Tap("Canvas/MainMenu/mainPanel/alliance");
+			Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/my/tabs/wars") != null));
+			Game.Tap("Canvas/Alliance/my/tabs/wars", 60);
+			// the popup of who holds the wonder closes on a tap
+			Assert.True(Game.RunUntil(() => UnityPlayer.Program.Click("Canvas/Alliance/my/panelWars/map/wonderOccupiedPopup") && false || UnityPlayer.Program.Find("Canvas/Alliance/my/panelWars/map/all/wonder/btnAttack") != null));
+			Game.Tap("Canvas/Alliance/my/panelWars/map/all/wonder/btnAttack");
+		}
+
+		[Fact]
+		public void TheWondersOwnerEditsItsDefenseAndAnotherAllianceAttacksIt()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
+				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
+				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply", 60); // Iron Pact (1)
+				AtTheWonder(game, "1");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/LoadingPanel/panel") == null && UnityPlayer.Program.Find("Managers/mainRoot/slot(Clone)") != null)); // the doors open on the editor
+				Game.Tap("Canvas/DefenseEditor/bottomPanel/defenses/wall", 5);
+				Game.Tap("Managers/mainRoot/slot(Clone)#0/SlotTurretsTarget", 10);
+				Game.Tap("Canvas/DefenseEditor/buttonExit");
+				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "AllianceSceneAndroid"));
+				Assert.Contains("\"type\":\"wall\"", System.IO.File.ReadAllText(System.IO.Path.Combine(game.Data, "server", "world.json")));
+				AtTheWonder(game, "2");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("BattleCanvas/pvpAttackButton") != null));
+				Game.Tap("BattleCanvas/buttonExit", 10);
+				Game.Tap("BattleCanvas/pausePopupRectTransform/retreat");
+				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "AllianceSceneAndroid"));
+				Assert.Contains("\"lock\":{}", System.IO.File.ReadAllText(System.IO.Path.Combine(game.Data, "server", "world.json"))); // the result taken, the wonder free
+				Assert.Empty(game.Exceptions);
 			}
 		}
 

@@ -39,6 +39,8 @@ namespace UnityPlayer
 
 		static GameObject Label(string name, string script) => Scenes.Prefab(new[] { new[] { name, "UnityEngine.RectTransform" }, new[] { name + "/Text", "UnityEngine.UI.Text" }, new[] { name, script } });
 
+		internal static GameObject TurretsPerSlot, Bubble;
+
 		public static void Setup(List<Component> made)
 		{
 			Scenes.Get<Camera>(made).tag = "MainCamera";
@@ -55,9 +57,11 @@ namespace UnityPlayer
 			objects.doors = Enumerable.Repeat(objects.objects[7], 4).ToArray();
 			Scenes.Get<EffectsManager>(made).slotFlash = Resources.Load<GameObject>("BattleEditor/slotFlash");
 			Scenes.Get<UIManager>(made).invalidDestinationPrefab = PlayerLoop.Asset(() => Label("invalidDestination", "UIInvalidDestinationPanelControl"));
-			var editor = Scenes.Get<DefenseEditorManager>(made);
-			editor.turretsPerSlotPrefab = PlayerLoop.Asset(() => Label("turretsPerSlot", "UISlotTurretsControl"));
-			editor.bubblePrefab = PlayerLoop.Asset(() => Label("bubble", "UIBubbleDefenseControl"));
+			// the editor's labels (the alliance's editor sets its own from these)
+			TurretsPerSlot = PlayerLoop.Asset(() => Label("turretsPerSlot", "UISlotTurretsControl"));
+			Bubble = PlayerLoop.Asset(() => Label("bubble", "UIBubbleDefenseControl"));
+			var editor = made.OfType<DefenseEditorManager>().FirstOrDefault();
+			if (editor != null) { editor.turretsPerSlotPrefab = TurretsPerSlot; editor.bubblePrefab = Bubble; }
 			var popup = Scenes.Get<NewOptionsDefensePopup>(made);
 			popup.gameObject.SetActive(false);
 			Scenes.OnClick(popup.transform.Find("close").gameObject, popup.ClosePressed);
@@ -67,8 +71,8 @@ namespace UnityPlayer
 			{
 				icon.defenseName = icon.name == "titan" ? null : icon.name;
 				icon.selectedObj.SetActive(false);
-				if (icon.name == "titan") Scenes.OnClick(icon.gameObject, editor.TestTitanPressed);
-				else Scenes.OnClick(icon.gameObject, icon.OnClick);
+				if (icon.name != "titan") Scenes.OnClick(icon.gameObject, icon.OnClick);
+				else if (editor != null) Scenes.OnClick(icon.gameObject, editor.TestTitanPressed);
 			}
 			bar.titanButtonControl = bar.transform.Find("titan").GetComponent<DefenseIconControl>();
 			bar.defenseIcons = made.OfType<DefenseIconControl>().Where(i => i.defenseName != null).ToList();
