@@ -9,7 +9,7 @@ namespace UnityPlayer
 	{
 		// the editor's exit, that saves and goes back to the alliance
 		public static readonly string[][] Objects = DefenseEditorAndroid.Objects.SelectMany(o => o[0] != "Canvas/DefenseEditor" ? new[] { o } : new[] { new[] { o[0] + "/buttonExit", "UnityEngine.UI.Button", "UIButtonExit" },
-			new[] { o[0], "DefenseController", "AllianceDefenseEditorManager", "MegaManagerAllianceDefense" } }).ToArray();
+			new[] { o[0], "AllianceDefenseEditorManager", "MegaManagerAllianceDefense" } }).ToArray();
 		public static readonly Dictionary<string, string[][]> Prefabs = DefenseEditorAndroid.Prefabs;
 
 		public static void PrefabSetup(string path, List<Component> made) => DefenseEditorAndroid.PrefabSetup(path, made);
