@@ -87,6 +87,9 @@ namespace Game.Tests
 				Assert.True(Game.RunUntil(() => Game.TextOf(map + "country1/lblName") != null));
 				Assert.Equal(new[] { "Iron Pact", "Steel Horde" }, new[] { Game.TextOf(map + "country0/lblName"), Game.TextOf(map + "country1/lblName") }.OrderBy(n => n));
 				Assert.StartsWith("3d", Game.TextOf("Canvas/Alliance/my/panelWars/map/lblTimerStages"));
+				Game.Tap("Canvas/Alliance/my/panelWars/btnRewards");
+				Assert.Equal("100", Game.TextOf("CanvasPopups/canvas/PopupAllianceWarsReward(Clone)/rewardPanel/lblCredits"));
+				Game.Tap("CanvasPopups/canvas/PopupAllianceWarsReward(Clone)/close");
 				Game.Tap(map + "country1/btnAttack");
 				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack") != null));
 				Game.Tap("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack");

@@ -62,6 +62,21 @@ namespace UnityPlayer
 			new[] { "Canvas/Alliance", "AllianceController", "MegaManagerAlliance" },
 		}).ToArray();
 
+		// The wars' rewards and tips popups PopupManager loads (Popups/<field name without Ref>).
+		const string Reward = "PopupAllianceWarsReward";
+		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
+		{
+			["Popups/" + Reward] = new[] { new[] { Reward, "UnityEngine.RectTransform" }, new[] { Reward + "/rewardPanel/piece/pieceTable", "PieceTable" }, new[] { Reward + "/rewardPanel/piece", "CardPiece" },
+				new[] { Reward + "/rewardPanel", "AllianceWarRewardPanel" }, new[] { Reward, "PopupAllianceWarsRewards" } },
+			["Popups/PopupAllianceWarsTips"] = new[] { new[] { "PopupAllianceWarsTips", "UnityEngine.RectTransform", "PopupAllianceWarsTips" } },
+		};
+
+		public static void PrefabSetup(string path, List<Component> made)
+		{
+			if (made.OfType<PopupAllianceWarsRewards>().FirstOrDefault() is PopupAllianceWarsRewards rewards) Click(rewards, "close", () => rewards.ClosePressedHandler());
+			if (made.OfType<PopupAllianceWarsTips>().FirstOrDefault() is PopupAllianceWarsTips tips) Click(tips, "close", tips.Close);
+		}
+
 		static void Click(Component c, string path, UnityEngine.Events.UnityAction action)
 		{
 			var t = c.transform;
@@ -116,6 +131,8 @@ namespace UnityPlayer
 			screen.memberSlot.SetActive(false);
 			screen.tooltipHangarDefense.gameObject.SetActive(false);
 
+			Click(my.panelWars, "btnRewards", my.panelWars.RewardsPressed);
+			Click(my.panelWars, "btnTips", my.panelWars.TipsPressed);
 			var map = my.panelWars.map;
 			map.countires = made.OfType<AllianceCountry>().ToArray();
 			foreach (var country in map.countires) Scenes.OnClick(country.btnAttack.gameObject, country.AttackPressed);
