@@ -56,6 +56,7 @@ namespace Game.Tests
 		public void Start(string state, bool server = true)
 		{
 			_server?.Dispose();
+			WebsocketsManager.CleanUp(); // the last run's sockets closed, as the game's quit would: a late connect reaches none of its handlers
 			PlayerLoop.ResetAll();
 			foreach (var (field, value) in statics)
 			{
@@ -108,6 +109,7 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			_server?.Dispose();
+			WebsocketsManager.CleanUp();
 			PlayerLoop.ResetAll();
 			try { Directory.Delete(Data, true); } catch (IOException) { }
 		}
