@@ -63,6 +63,7 @@ namespace BestHTTP
 
 		async void Run()
 		{
+			var post = PlayerLoop.Poster();
 			var uri = HostRedirect.Rewrite(Uri, out string orig);
 			using var msg = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), uri);
 			byte[] body = RawData ?? form?.GetData();
@@ -88,7 +89,7 @@ namespace BestHTTP
 				state = aborted ? HTTPRequestStates.Aborted : cts.IsCancellationRequested ? HTTPRequestStates.TimedOut
 					: e.InnerException is TimeoutException ? HTTPRequestStates.ConnectionTimedOut : HTTPRequestStates.Error;
 			}
-			PlayerLoop.Post(() =>
+			post(() =>
 			{
 				State = state; Exception = ex; Response = resp;
 				Callback?.Invoke(this, resp);

@@ -31,6 +31,7 @@ namespace BestHTTP.WebSocket
 		ClientWebSocket ws;
 		Task sending = Task.CompletedTask;
 		bool closing;
+		readonly Action<Action> post = PlayerLoop.Poster();
 
 		public WebSocket(Uri uri) { Uri = uri; }
 
@@ -49,7 +50,7 @@ namespace BestHTTP.WebSocket
 			try
 			{
 				await s.ConnectAsync(uri, CancellationToken.None);
-				PlayerLoop.Post(() => { if (closing) return; IsOpen = true; OnOpen?.Invoke(this); });
+				post(() => { if (closing) return; IsOpen = true; OnOpen?.Invoke(this); });
 				var buf = new byte[8192];
 				var ms = new MemoryStream();
 				while (true)
@@ -65,19 +66,19 @@ namespace BestHTTP.WebSocket
 					if (!r.EndOfMessage) continue;
 					byte[] data = ms.ToArray();
 					ms.SetLength(0);
-					if (r.MessageType == WebSocketMessageType.Text) PlayerLoop.Post(() => OnMessage?.Invoke(this, Encoding.UTF8.GetString(data)));
-					else PlayerLoop.Post(() => OnBinary?.Invoke(this, data));
+					if (r.MessageType == WebSocketMessageType.Text) post(() => OnMessage?.Invoke(this, Encoding.UTF8.GetString(data)));
+					else post(() => OnBinary?.Invoke(this, data));
 				}
 			}
 			catch (Exception e)
 			{
 				if (closing) { Closed(1000, "Bye!"); return; }
-				PlayerLoop.Post(() => { IsOpen = false; OnError?.Invoke(this, e); OnErrorDesc?.Invoke(this, e.Message); });
+				post(() => { IsOpen = false; OnError?.Invoke(this, e); OnErrorDesc?.Invoke(this, e.Message); });
 			}
 			finally { s.Dispose(); }
 		}
 
-		void Closed(ushort code, string msg) => PlayerLoop.Post(() => { IsOpen = false; OnClosed?.Invoke(this, code, msg); });
+		void Closed(ushort code, string msg) => post(() => { IsOpen = false; OnClosed?.Invoke(this, code, msg); });
 
 		public void Send(string message) => Queue(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text);
 		public void Send(byte[] data) => Queue(data, WebSocketMessageType.Binary);

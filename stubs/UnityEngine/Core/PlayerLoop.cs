@@ -25,6 +25,10 @@ namespace UnityEngine
 
 		public static void Post(Action action) => posted.Enqueue(action);
 
+		// A Post for work started now: what it brings after a ResetAll (a new run of the game) is dropped.
+		public static Action<Action> Poster() { int at = runs; return a => { if (at == runs) Post(a); }; }
+		static int runs;
+
 		// Runs build with new GameObjects kept out of the scene, as prefab assets are (no scripts run on them).
 		public static T Asset<T>(Func<T> build)
 		{
@@ -90,6 +94,7 @@ namespace UnityEngine
 		{
 			foreach (var g in roots.ToArray()) g.Kill();
 			roots.Clear(); behaviours.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+			runs++;
 			while (posted.TryDequeue(out _)) { }
 			Time.Reset();
 			Input.tapFrame = -9;
