@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Selectable, Button, Toggle, Slider, InputField and ScrollRect: state, events and clicks.
+// Stand-in for UnityEngine.UI's Selectable, Button, Toggle, ToggleGroup, Slider, InputField and ScrollRect: state, events and clicks.
 // A click is delivered as in Unity through IPointerClickHandler.OnPointerClick (Button runs onClick, Toggle flips isOn).
 // Typing: set InputField.text (fires onValueChanged); ending the edit is InputField.DeactivateInputField(), which fires onEndEdit.
 using UnityEngine.Events;
@@ -47,9 +47,33 @@ namespace UnityEngine.UI
 	{
 		public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged = new ToggleEvent();
+		public ToggleGroup group;
 		bool on;
-		public bool isOn { get => on; set { if (on == value) return; on = value; onValueChanged.Invoke(value); } }
+		public bool isOn
+		{
+			get => on;
+			set
+			{
+				// In a group that allows no switch off, the one toggle on stays on; one turned on turns the others off.
+				if (!value && group != null && !group.allowSwitchOff && !group.OthersOn(this)) return;
+				if (on == value) return;
+				on = value;
+				if (value && group != null) group.NotifyToggleOn(this);
+				onValueChanged.Invoke(value);
+			}
+		}
 		public void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
+	}
+
+	public class ToggleGroup : UIBehaviour
+	{
+		public bool allowSwitchOff;
+		System.Collections.Generic.IEnumerable<Toggle> Toggles => System.Linq.Enumerable.Where(FindObjectsOfType<Toggle>(), t => t.group == this);
+		public bool OthersOn(Toggle toggle) => System.Linq.Enumerable.Any(Toggles, t => t != toggle && t.isOn);
+		public void NotifyToggleOn(Toggle toggle)
+		{
+			foreach (var t in System.Linq.Enumerable.ToList(Toggles)) if (t != toggle) t.isOn = false; // the toggle turned on is on already: each other may go off
+		}
 	}
 
 	public class Slider : Selectable
