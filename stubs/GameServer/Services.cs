@@ -17,7 +17,7 @@ namespace GameServer
 	public partial class Server
 	{
 		const int LockSeconds = 900, Top = 50;
-		// alliances, maps, messages, battle logs, chat rooms, analytics, the wonder lock: kept in world.json beside players.json
+		// alliances, maps, messages, battle logs, chat rooms, the wonder lock: kept in world.json beside players.json
 		JsonObject _world;
 		readonly Dictionary<string, WebSocket> _sockets = new Dictionary<string, WebSocket>();
 		readonly Dictionary<WebSocket, SemaphoreSlim> _gates = new Dictionary<WebSocket, SemaphoreSlim>();
@@ -31,7 +31,7 @@ namespace GameServer
 			string file = Path.Combine(_dataDir, "world.json");
 			_world = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)).AsObject() : new JsonObject();
 			foreach (string k in new[] { "alliances", "maps", "chat", "lock" }) if (!_world.ContainsKey(k)) _world[k] = new JsonObject();
-			foreach (string k in new[] { "messages", "logs", "stats" }) if (!_world.ContainsKey(k)) _world[k] = new JsonArray();
+			foreach (string k in new[] { "messages", "logs" }) if (!_world.ContainsKey(k)) _world[k] = new JsonArray();
 			// the world's war (alliances.json's war 1) begins with the world, its joining days behind it: the alliances gather flags, then fight for the wonder
 			if (!_world.ContainsKey("war")) _world["war"] = new JsonObject { ["war"] = 1, ["start"] = Now - 86400 * Int(JsonNode.Parse(File.ReadAllText(Path.Combine(_resourcesDir, "alliances.json")))["wars"]["1"]["step01"]) };
 			if (Directory.Exists(StatesDir))
@@ -95,14 +95,7 @@ namespace GameServer
 			string[] parts = path.Trim('/').Split('/');
 			lock (_lock)
 			{
-				if (host.StartsWith("stats."))
-				{
-					var stats = _world["stats"].AsArray();
-					stats.Add(new JsonObject { ["path"] = path, ["ts"] = Now, ["form"] = new JsonObject(form.Select(kv => KeyValuePair.Create(kv.Key, (JsonNode)kv.Value))) });
-					if (stats.Count > 500) stats.RemoveAt(0);
-					Store();
-					return Ok(null);
-				}
+				if (host.StartsWith("stats.")) return Ok(null);
 				if (host.StartsWith("payments.")) return new JsonObject { ["status"] = "fail", ["data"] = new JsonObject { ["message"] = "Invalid purchase" } }.ToJsonString();
 				// /{player}/{state}.json: a player's stored state, with the settings the PvP screens read
 				if (host.StartsWith("tw-player-states."))
@@ -474,7 +467,7 @@ namespace GameServer
 			string channel = (string)msg["channel"], type = (string)msg["type"];
 			lock (_lock)
 			{
-				if (channel == "push_notification" && _players[playerId] is JsonObject p) { p["token"] = (string)msg["data"]?["token"]; Store(); return null; }
+				if (channel == "push_notification") return null;
 				// a message the server does not know is refused, as the commands server does
 				if (channel != "chat") return new JsonObject { ["status"] = "error", ["error"] = "unknown message" };
 				if (!_players.ContainsKey(playerId)) return null;

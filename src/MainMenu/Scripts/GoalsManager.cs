@@ -191,12 +191,12 @@ public class GoalBattle : Goal
 
 public class GoalBuilding : Goal
 {
-	public BuildingType building;
+	public string building;
 	public int level;
 
 	public GoalBuilding(int idValue, GoalCategory categoryValue, JSONClass dataValue, string typeValue, string rewardType, uint rewardValue, int time, bool daily, int order) : base(idValue, categoryValue, dataValue, typeValue, rewardType, rewardValue, time, order)
 	{
-		building = (BuildingType)Enum.Parse(typeof(BuildingType), dataValue["building"].Value, true);
+		building = dataValue["building"].Value;
 		if (dataValue.ContainsKey("level"))
 		{
 			specifcType = GoalTypes.BUILDING_LEVEL_UP;

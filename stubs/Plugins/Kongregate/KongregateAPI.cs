@@ -1,4 +1,4 @@
-// Stand-in for the Kongregate mobile SDK (KongregateAPI): analytics events and purchase reports are kept in lists, nothing is sent.
+// Stand-in for the Kongregate mobile SDK (KongregateAPI): analytics events and purchase reports go nowhere.
 using System.Collections.Generic;
 
 public class KongregateAPI
@@ -11,9 +11,7 @@ public class KongregateAPI
 
 	public class AnalyticsServices
 	{
-		public readonly List<KeyValuePair<string, Dictionary<string, object>>> Events = new List<KeyValuePair<string, Dictionary<string, object>>>();
-
-		public void AddEvent(string name, Dictionary<string, object> fields) { Events.Add(new KeyValuePair<string, Dictionary<string, object>>(name, fields)); }
+		public void AddEvent(string name, Dictionary<string, object> fields) { }
 		// purchase reports are only recorded: no payment goes through here
 		public void StartPurchase(string productId, int quantity, Dictionary<string, object> fields) { AddEvent("start_purchase:" + productId + ":" + quantity, fields); }
 		public void FinishPurchase(string result, string transactionId, Dictionary<string, object> fields) { AddEvent("finish_purchase:" + result + ":" + transactionId, fields); }
@@ -21,7 +19,6 @@ public class KongregateAPI
 
 	public class MobileServices
 	{
-		public int WindowOpened;
-		public void OpenKongregateWindow() { WindowOpened++; }
+		public void OpenKongregateWindow() { }
 	}
 }

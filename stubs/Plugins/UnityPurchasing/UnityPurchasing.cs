@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): the store initialises with the configured products and every purchase answers unpaid, unless a test sets UnityPurchasing.TestReceipt.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the store initialises with the configured products and every purchase answers unpaid.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -97,9 +97,6 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		// Set only by a test: returns the receipt for a purchase it lets through; null (the default) answers unpaid.
-		public static Func<Product, string> TestReceipt;
-
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			var store = new Store(listener, new ProductCollection(builder.products.ConvertAll(d => new Product(d)).ToArray()));
@@ -110,21 +107,16 @@ namespace UnityEngine.Purchasing
 		{
 			readonly IStoreListener _listener;
 			readonly ProductCollection _products;
-			public readonly List<Product> Pending = new List<Product>();
 			public Store(IStoreListener l, ProductCollection p) { _listener = l; _products = p; }
 
 			public ProductCollection products { get { return _products; } }
 
 			public void InitiatePurchase(Product product)
 			{
-				string receipt = TestReceipt == null ? null : TestReceipt(product);
-				if (receipt == null) { _listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable); return; }
-				product.receipt = receipt;
-				product.transactionID = Guid.NewGuid().ToString("N");
-				if (_listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) Pending.Add(product);
+				_listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable);
 			}
 
-			public void ConfirmPendingPurchase(Product product) { Pending.Remove(product); }
+			public void ConfirmPendingPurchase(Product product) { }
 			public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
 			// nothing was ever bought here, so there is nothing to restore
 			public void RestoreTransactions(Action<bool> callback) { callback(true); }

@@ -17,6 +17,7 @@ public interface IChangableHangarControllerLogic
 
 	void ChangeStatusTutorial(HangarController hc, TitanCollectionData t, ITitanVisualizable hangarTitanVisualizer, ref ITitanVisualizable htTutorial);
 	void ChangeStatusTutorialEnd(HangarController hc, ITitanVisualizable htTutorial, List<ITitanVisualizable> titanPanels);
+	void ChangeStatusEnd(HangarController hc);
 
 	void ChangeSubStatusOuter(HangarController hc, HangarController.HangarSubStatus subStatus);
 

@@ -66,7 +66,7 @@ public static class Tools
 		return false;
 	}
 
-	public static bool FindIfObstaclesBeetweenObjects(Vector3 from, Transform target, float step)
+	public static bool FindIfObstaclesBeetweenObjects(Vector3 from, Transform target, float step = 0.2f)
 	{
 		return FindIfObstaclesBeetweenObjects(from, target.position, step);
 	}
@@ -295,10 +295,11 @@ public static class Tools
 		return part;
 	}
 
-	// rewards are kept whole at every base level (the game data carries no reducer)
+	// the "Level Up reducer": a battle's resources are cut to the room the base's storage still has
 	public static void CheckIfAddResources(ref int titanium, ref int uranium, int baseLevel)
 	{
-		titanium = Mathf.Max(0, titanium);
-		uranium = Mathf.Max(0, uranium);
+		Player player = PlayerManager.Instance.player;
+		titanium = Mathf.Clamp(titanium, 0, Mathf.Max(0, player.GetMaximumTitaniumStorage() - player.GetTitanium()));
+		uranium = Mathf.Clamp(uranium, 0, Mathf.Max(0, player.GetMaximumUraniumStorage() - player.GetUranium()));
 	}
 }

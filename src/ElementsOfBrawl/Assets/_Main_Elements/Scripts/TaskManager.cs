@@ -261,7 +261,7 @@ public class TaskManager : MonoBehaviour {
 					return true;
 				case 8: 
 					//do some check first, if obstacle in the way...
-					if (!Tools.FindIfObstaclesBeetweenObjects (m.titan.transform.position, m.target.transform.position)) {
+					if (!Tools.FindIfObstaclesBeetweenObjects (m.titan.transform.position, m.target.transform)) {
 						applySkill (m);
 						SkillsManager.instance.ApplyLaserBeamSkillToThisObject (m.target);
 						return true;

@@ -93,6 +93,8 @@ public class CommonHangarControllerLogic : IChangableHangarControllerLogic
         hc.snap.SetOnSnapEndCallback(hc.OnSnapEnd);
     }
 
+    public void ChangeStatusEnd(HangarController hc) {}
+
     public void ChangeSubStatusOuter(
       HangarController hc,
       HangarController.HangarSubStatus subStatus)

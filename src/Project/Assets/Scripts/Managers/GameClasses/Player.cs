@@ -322,6 +322,12 @@ public class Player
 		return buildings.ContainsKey(type) ? buildings[type] : null;
 	}
 
+	// a goal names its building as the data does ("main_base")
+	public PlayerBuilding GetBuildingByBuildingType(string type)
+	{
+		return GetBuildingByBuildingType((BuildingType)System.Enum.Parse(typeof(BuildingType), type, true));
+	}
+
 	public int GetBuildingLevelByBuildingType(BuildingType type)
 	{
 		PlayerBuilding b = GetBuildingByBuildingType(type);
