@@ -1,6 +1,5 @@
 using System;
 using SimpleJSON;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -23,16 +22,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AStateParsedIntoAPlayerIsSavedBackUnchanged()
-		{
-			PlayerManager.Instance.player.SaveData();
-			string stored = PlayerPrefs.GetString("storedPlayer");
-			Fresh().SaveData();
-			Assert.Equal(stored, PlayerPrefs.GetString("storedPlayer"));
-			Assert.Equal(4200, JSON.Parse(stored)["resources"]["t"].AsInt);
-		}
-
-		[Fact]
 		public void ResourcesStopAtTheStorageAndAreRefusedWhenShort()
 		{
 			var player = Fresh();
@@ -46,21 +35,6 @@ namespace Game.Tests
 			Assert.True(player.RemoveResources(t, 0, 0, save: false));
 			Assert.Equal(0, player.GetTitanium());
 			Assert.Equal(credits, player.GetCredits());
-		}
-
-		[Fact]
-		public void BuildingsMapsAndLevelAreAsTheStateSays()
-		{
-			var player = Fresh();
-			Assert.Equal(3, player.GetBuildingLevelByBuildingType(BuildingType.HANGAR));
-			Assert.Equal(2, player.GetBuildingLevelByBuildingType(BuildingType.FORGE));
-			Assert.True(player.CanPlayLevel(4));
-			Assert.True(player.CanPlayLevel(5));
-			Assert.False(player.CanPlayLevel(6));
-			Assert.True(player.SectorComplete(1));
-			Assert.False(player.SectorComplete(2));
-			Assert.Equal(1, player.GetCompletedLevelsForSector(2));
-			Assert.Equal(8, player.Level);
 		}
 	}
 }

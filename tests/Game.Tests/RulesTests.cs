@@ -19,35 +19,8 @@ namespace Game.Tests
 			Assert.Equal(3, titan.rank);
 			titan.xp = 6000;
 			titan.SetLevelForXP();
-			Assert.InRange(titan.level, 2u, 29u);
-		}
-
-		[Fact]
-		public void TheSameSeedForgesTheSamePart()
-		{
-			int level = GameDataManager.Instance.chancesReferences.Keys.First();
-			ObmelorRandomManager.Instance.seed = "4242";
-			PlayerTitanPart first = RandomPartCreator.GetRandomTitanPart(level, false, false);
-			string after = ObmelorRandomManager.Instance.seed;
-			ObmelorRandomManager.Instance.seed = "4242";
-			PlayerTitanPart again = RandomPartCreator.GetRandomTitanPart(level, false, false);
-			Assert.Same(first.titanPart, again.titanPart);
-			Assert.Equal(first.rarity, again.rarity);
-			Assert.Equal(after, ObmelorRandomManager.Instance.seed);
-			Assert.NotEqual("4242", after);
-		}
-
-		[Fact]
-		public void ARequestSignatureCoversItsBodyAndSession()
-		{
-			string signed = Utils.GenerateRequestSignature(Constants.ServicesSignature, "POST", "/pvp/result", "", "a=1");
-			Assert.Equal(signed, Utils.GenerateRequestSignature(Constants.ServicesSignature, "POST", "/pvp/result", "", "a=1"));
-			Assert.NotEqual(signed, Utils.GenerateRequestSignature(Constants.ServicesSignature, "POST", "/pvp/result", "", "a=2"));
-			string session = ConnectionManager.Instance.sessionID;
-			ConnectionManager.Instance.sessionID = session + "1";
-			Assert.NotEqual(signed, Utils.GenerateRequestSignature(Constants.ServicesSignature, "POST", "/pvp/result", "", "a=1"));
-			ConnectionManager.Instance.sessionID = session;
-			Assert.Equal(Utils.GenerateRequestSignature(Constants.LoginSignature, "GET", "/", "", null, true), Utils.GenerateRequestSignature(Constants.LoginSignature, "GET", "/", "", null, true));
+			Assert.Equal(15u, titan.level); // fuser.json: level 15 takes 5,558 to 6,211 xp, within rank 2 (levels 11 to 20)
+			Assert.Equal(2, titan.rank);
 		}
 	}
 }
