@@ -9,17 +9,18 @@ namespace UnityEngine.Events
 
 	public abstract class UnityEventBase
 	{
-		// Persistent listeners (an object and its method, as the inspector stores them); Instantiate points them at the copy's objects.
-		internal List<(Object target, MethodInfo method)> persistent = new List<(Object, MethodInfo)>();
+		// Persistent listeners (an object and its method, and the object argument the inspector may give it, as the inspector stores them);
+		// Instantiate points them at the copy's objects.
+		internal List<(Object target, MethodInfo method, Object argument)> persistent = new List<(Object, MethodInfo, Object)>();
 		public int GetPersistentEventCount() => persistent.Count;
-		public void AddPersistentListener(Object target, MethodInfo method) => persistent.Add((target, method));
+		public void AddPersistentListener(Object target, MethodInfo method, Object argument = null) => persistent.Add((target, method, argument));
 		public abstract void RemoveAllListeners();
 
 		protected void InvokePersistent(params object[] args)
 		{
-			foreach (var (t, m) in persistent.ToArray())
+			foreach (var (t, m, a) in persistent.ToArray())
 				if (t)
-					try { m.Invoke(t, m.GetParameters().Length == 0 ? null : args); }
+					try { m.Invoke(t, m.GetParameters().Length == 0 ? null : a != null ? new object[] { a } : args); }
 					catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException); }
 		}
 	}
