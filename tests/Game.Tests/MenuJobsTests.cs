@@ -21,9 +21,25 @@ namespace Game.Tests
 			using (var game = InMainMenu())
 			{
 				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
-				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_2/repairButtonTitan", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_2/stand(Clone)/repairButtonTitan", 30);
 				Assert.Equal("4,000", Game.TextOf("TopBar/lblTitanium"));
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"repair_start\"")));
+			}
+		}
+
+		[Fact]
+		public void RepairAllOnATabRepairsEachDamagedTitanForTheSummedCost()
+		{
+			using (var game = InMainMenu())
+			{
+				var titans = PlayerManager.Instance.player.titans;
+				titans["2"].armor = 300; // damaged, besides the veteran's destroyed titan 3
+				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/filters/basic_x", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/btnRepairAll", 30);
+				Assert.Equal(new[] { "3,843", "1,923" }, new[] { Game.TextOf("TopBar/lblTitanium"), Game.TextOf("TopBar/lblUranium") }); // 157 + 200, 77 + 100
+				Assert.Equal(titans["2"].stats.armor, titans["2"].armor);
+				Assert.True(titans["3"].endRepairTs > 0);
 			}
 		}
 
@@ -33,10 +49,12 @@ namespace Game.Tests
 			using (var game = InMainMenu())
 			{
 				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
-				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1", 10);
-				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1", 30);
-				Game.Tap("HANGAR(Clone)/assembler/btnFuser", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1/stand(Clone)", 10);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1/stand(Clone)", 30);
+				Game.Tap("HANGAR(Clone)/assembler/btnLevelUp", 30);
 				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)#1", 10);
+				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)", 10);
+				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/slot_1", 10); // a filled slot gives its piece back
 				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)", 10);
 				Game.Tap("HANGAR(Clone)/fusion/fuseButton", 30);
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"fuser_fuse\"")));

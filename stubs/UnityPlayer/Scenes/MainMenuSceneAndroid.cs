@@ -36,6 +36,8 @@ namespace UnityPlayer
 		static string[] O(params string[] spec) => spec;
 
 		// A titan's stand in the hangar: its labels, bars and buttons (repair, speed up, assemble, claim), its pilot.
+		// The hangar's center holds a DummyHangarTitanVisualizer a titan, which loads its stand from this prefab (Stand) when it comes into view.
+		const string Stand = "Hangar/stand";
 		static IEnumerable<string[]> Titan(string p) => new[]
 		{
 			O(p + "/platform"), O(p + "/rootNode"),
@@ -69,10 +71,11 @@ namespace UnityPlayer
 			["MainMenu/battlePanel"] = RadarScene.BattlePanel,
 			["MainMenu/backPanel"] = new[] { O("backPanel", "UnityEngine.RectTransform", "UnityEngine.UI.Image", "UnityEngine.CanvasGroup", "CanvasGroupFader") },
 			["Buildings/HANGAR"] = new[] { O("HANGAR", "UnityEngine.RectTransform", "UnityEngine.CanvasGroup", "CanvasGroupFader") }
-				.Concat(Enumerable.Range(0, 10).SelectMany(i => Titan("HANGAR/mainPanel/normalPanel/scroll/center/titan_" + i)))
+				.Concat(Enumerable.Range(0, 10).Select(i => O("HANGAR/mainPanel/normalPanel/scroll/center/titan_" + i, "DummyHangarTitanVisualizer")))
 				.Concat(new[]
 				{
 					O("HANGAR/mainPanel/normalPanel/scroll", "UnityEngine.UI.ScrollRect", "SimpleRectSnap"),
+					O("HANGAR/mainPanel/normalPanel/btnRepairAll", "UnityEngine.UI.Button"),
 				})
 				.Concat(Filters.Select(f => O("HANGAR/mainPanel/filters/" + f, "UnityEngine.UI.Toggle", "BtnTgglSwitchOnOff")))
 				.Concat(new[] { "damage", "armor", "speed", "resE", "resB" }.Select(l => O("HANGAR/assembler/rootStats/lbl" + char.ToUpper(l[0]) + l.Substring(1), "UnityEngine.UI.Text")))
@@ -111,6 +114,7 @@ namespace UnityPlayer
 					O("HANGAR/fusion", "FusionController"),
 					O("HANGAR", "HangarController"),
 				}).ToArray(),
+			[Stand] = Titan("stand").Prepend(O("stand", "UnityEngine.RectTransform")).ToArray(),
 			["Buildings/ACADEMY"] = new[]
 			{
 				O("ACADEMY", "UnityEngine.RectTransform", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
@@ -188,6 +192,7 @@ namespace UnityPlayer
 			if (path.StartsWith("titans/")) BattleEditor.TitanBattleScripts(made[0].transform.root.gameObject);
 			if (path == "MainMenu/battlePanel") RadarScene.BattlePanelSetup(made);
 			if (path == "Buildings/ACADEMY") AcademySetup(made);
+			if (path == Stand) StandSetup(made);
 			if (path != "Buildings/HANGAR") return;
 			var hangar = Scenes.Get<HangarController>(made);
 			var scroll = hangar.transform.Find("mainPanel/normalPanel/scroll");
@@ -195,13 +200,20 @@ namespace UnityPlayer
 			hangar.scrollRect = scroll.GetComponent<UnityEngine.UI.ScrollRect>();
 			hangar.snap = scroll.GetComponent<SimpleRectSnap>();
 			hangar.filtersToggles = made.OfType<BtnTgglSwitchOnOff>().ToArray();
+			var tabs = hangar.filtersToggles[0].transform.parent.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>(); // the tabs are one group: one on
+			foreach (var f in hangar.filtersToggles) f.GetComponent<UnityEngine.UI.Toggle>().group = tabs;
 			hangar.filtersToggles[0].GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+			foreach (var d in made.OfType<DummyHangarTitanVisualizer>()) d.titan.path = Stand;
+			Scenes.OnClick(hangar.transform.Find("mainPanel/normalPanel/btnRepairAll").gameObject, hangar.RepairAllPressed);
 			var assembler = hangar.assemblerController;
 			Scenes.OnClick(assembler.PilotDetailsBtn.gameObject, assembler.OnPilotDetailsTouch);
 			Scenes.OnClick(assembler.transform.Find("btnFuser").gameObject, assembler.GoToFuser);
+			Scenes.OnClick(assembler.btnLevelUp.gameObject, assembler.GoToFuser); // "level up" or "rank up": the fuser's fuse or rank-up, as GoToFuser picks
 			Scenes.OnClick(assembler.transform.Find("btnBack").gameObject, assembler.BackToHangar);
 			var fusion = hangar.fusionController;
 			fusion.materialSlots = made.OfType<PieceButtonController>().ToArray();
+			foreach (var s in fusion.materialSlots) // a slot tapped gives its piece back: the inspector's listener, the slot its argument
+				s.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(fusion, ((System.Action<GameObject>)fusion.MaterialPressed).Method, s.gameObject);
 			fusion.inventory.PieceCardPrefab = Scenes.Prefab(Card("pieceCard/card").Prepend(O("pieceCard", "UnityEngine.RectTransform")).Append(O("pieceCard", "UnityEngine.UI.Button", "FullCardPiece")).ToArray());
 			Scenes.OnClick(fusion.fuseButton.gameObject, fusion.Fuse);
 			Scenes.OnClick(fusion.togglePieces, fusion.PiecesTogglePressed);
@@ -224,6 +236,11 @@ namespace UnityPlayer
 			foreach (var l in table.lines)
 				l.titanStat = l.name == "armor" ? TitanStatsType.ARMOR : l.name == "damage" ? TitanStatsType.MELEE_DAMAGE : l.name == "resB" ? TitanStatsType.BALISTIC_RESISTANCE
 					: l.name == "resE" ? TitanStatsType.ENERGY_RESISTANCE : l.name == "lineLevel" ? TitanStatsType.LEVEL : TitanStatsType.RANK;
+		}
+
+		// A titan's stand: its buttons calling its own handlers.
+		static void StandSetup(List<Component> made)
+		{
 			foreach (var t in made.OfType<HangarTitanVisualizer>())
 			{
 				Scenes.OnClick(t.gameObject, t.Clicked);
