@@ -171,6 +171,7 @@ namespace Game.Tests
 				const string box = "Canvas/MainMenu/renderCanvas/forge(Clone)/mainPanel/scrollMain/buttonsRoot/box(Clone)";
 				Game.Tap("Canvas/MainMenu/mainPanel/forge", 30);
 				Game.Tap(box + "/SpecialForgeTutorialBattle03Free", 30);
+				Assert.Equal("754", Game.TextOf(box + "/boxContent/piece/pieceTable/armor/lblArmor")); // the package's body piece
 				Game.Tap(box + "/boxContent/tutorial_02_forge_package_id_claim", 30);
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"forge_package\"")));
 			}
@@ -182,6 +183,8 @@ namespace Game.Tests
 			using (var game = InMainMenu())
 			{
 				Game.Tap("Canvas/MainMenu/mainPanel/market", 30);
+				const string resources = "market(Clone)/scrollRect/tableRoot/element(Clone)/rootResources/";
+				Assert.Contains(Game.TextOf(resources + "rooTitanium/lblTitanium") ?? Game.TextOf(resources + "rootUranium/lblUranium"), new[] { "2,000", "1,000" }); // the week's showroom
 				Game.Tap("element(Clone)/uiPilot");
 				Game.Tap("market(Clone)/marketBuyPopup/btnCost", 30);
 				Assert.Equal("1,200", Game.TextOf("TopBar/lblTitanium"));

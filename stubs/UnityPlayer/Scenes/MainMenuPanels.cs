@@ -18,7 +18,8 @@ namespace UnityPlayer
 		static IEnumerable<string[]> Turnable(string p) => new[] { O(p + "/background"), O(p + "/data"), O(p, "TurnableForgeElement") };
 
 		// The cards a forge roll turns: a titan piece, a pilot card, an artifact (the face, its button and the info frame).
-		static IEnumerable<string[]> PieceCard(string p) => new[] { O(p + "/card/pieceTable", "PieceTable"), O(p + "/card", "CardPiece"), O(p + "/button", "UnityEngine.UI.Button"),
+		static IEnumerable<string[]> PieceCard(string p) => new[] { O(p + "/card/pieceTable/armor/lblArmor", "UnityEngine.UI.Text"), O(p + "/card/pieceTable/damage/lblDamage", "UnityEngine.UI.Text"),
+			O(p + "/card/pieceTable", "PieceTable"), O(p + "/card", "CardPiece"), O(p + "/button", "UnityEngine.UI.Button"),
 			O(p, "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullCardPiece") };
 		static IEnumerable<string[]> PilotCard(string p) => new[] { O(p + "/card", "PilotCardUI"), O(p + "/btn", "UnityEngine.UI.Button"), O(p, "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullPilotCard") };
 		static IEnumerable<string[]> ArtifactCard(string p) => new[] { O(p + "/card", "ArtifactCard"), O(p + "/btn", "UnityEngine.UI.Button"), O(p, "UnityEngine.UI.LayoutElement", "LayoutElementResize", "FullCardArtifact") };
@@ -41,6 +42,7 @@ namespace UnityPlayer
 			O("box/lblFree", "UnityEngine.UI.Text", "UILocalization"),
 			O("box/lblTimer02", "UnityEngine.UI.Text"), O("box/timer/lblTimer", "UnityEngine.UI.Text"),
 			O("box/boxContent/lblFree", "UnityEngine.UI.Text", "UILocalization"),
+			O("box/boxContent/piece/pieceTable/armor/lblArmor", "UnityEngine.UI.Text"), O("box/boxContent/piece/pieceTable/damage/lblDamage", "UnityEngine.UI.Text"),
 			O("box/boxContent/piece/pieceTable", "PieceTable"), O("box/boxContent/piece", "CardPiece"),
 			O("box/boxContent/pilotTuntable/data/pilotCard", "UIPilotCard"),
 			O("box/boxContent/btnReset", "UnityEngine.UI.Button", "PayCreditsButton"),
@@ -63,10 +65,20 @@ namespace UnityPlayer
 		static GameObject MarketElement() => Scenes.Prefab(new[]
 		{
 			O("element", "UnityEngine.RectTransform", "UnityEngine.UI.Image", "UnityEngine.UI.Button"),
+			O("element/card/pieceTable/armor/lblArmor", "UnityEngine.UI.Text"), O("element/card/pieceTable/damage/lblDamage", "UnityEngine.UI.Text"),
 			O("element/card/pieceTable", "PieceTable"), O("element/card", "CardPiece"), O("element/uiPilot", "UIPilotCard"),
+			O("element/rootResources/rooTitanium/lblTitanium", "UnityEngine.UI.Text"), O("element/rootResources/rootUranium/lblUranium", "UnityEngine.UI.Text"),
 			O("element/cost", "UnityEngine.UI.Button", "PayResourcesButton"), O("element/costCredits", "UnityEngine.UI.Button", "PayCreditsButton"),
 			O("element", "UIMarketElement"),
-		}, made => Scenes.OnClick(made[0].gameObject, Get<UIMarketElement>(made).BuyPressed));
+		}, made =>
+		{
+			var e = Get<UIMarketElement>(made);
+			Scenes.OnClick(made[0].gameObject, e.BuyPressed);
+			// The tile's own amounts (its resources' rows), not the same-named children of its cost button.
+			e.rootUranium = e.rootResources.transform.Find("rootUranium").gameObject;
+			e.lblTitanium = e.rooTitanium.GetComponentInChildren<Text>(true);
+			e.lblUranium = e.rootUranium.GetComponentInChildren<Text>(true);
+		});
 
 		// A glow that fades out over a bought offer.
 		static string[] Glow(string p, params string[] more) => new[] { p, "UnityEngine.CanvasGroup", "CanvasGroupFader" }.Concat(more).ToArray();
