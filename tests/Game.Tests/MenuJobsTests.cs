@@ -21,9 +21,25 @@ namespace Game.Tests
 			using (var game = InMainMenu())
 			{
 				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
-				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_2/repairButtonTitan", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_2/stand(Clone)/repairButtonTitan", 30);
 				Assert.Equal("4,000", Game.TextOf("TopBar/lblTitanium"));
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"repair_start\"")));
+			}
+		}
+
+		[Fact]
+		public void RepairAllOnATabRepairsEachDamagedTitanForTheSummedCost()
+		{
+			using (var game = InMainMenu())
+			{
+				var titans = PlayerManager.Instance.player.titans;
+				titans["2"].armor = 300; // damaged, besides the veteran's destroyed titan 3
+				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/filters/basic_x", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/btnRepairAll", 30);
+				Assert.Equal(new[] { "3,843", "1,923" }, new[] { Game.TextOf("TopBar/lblTitanium"), Game.TextOf("TopBar/lblUranium") }); // 157 + 200, 77 + 100
+				Assert.Equal(titans["2"].stats.armor, titans["2"].armor);
+				Assert.True(titans["3"].endRepairTs > 0);
 			}
 		}
 
@@ -33,10 +49,12 @@ namespace Game.Tests
 			using (var game = InMainMenu())
 			{
 				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
-				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1", 10);
-				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1", 30);
-				Game.Tap("HANGAR(Clone)/assembler/btnFuser", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1/stand(Clone)", 10);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_1/stand(Clone)", 30);
+				Game.Tap("HANGAR(Clone)/assembler/btnLevelUp", 30);
 				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)#1", 10);
+				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)", 10);
+				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/slot_1", 10); // a filled slot gives its piece back
 				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)", 10);
 				Game.Tap("HANGAR(Clone)/fusion/fuseButton", 30);
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"fuser_fuse\"")));
@@ -153,6 +171,7 @@ namespace Game.Tests
 				const string box = "Canvas/MainMenu/renderCanvas/forge(Clone)/mainPanel/scrollMain/buttonsRoot/box(Clone)";
 				Game.Tap("Canvas/MainMenu/mainPanel/forge", 30);
 				Game.Tap(box + "/SpecialForgeTutorialBattle03Free", 30);
+				Assert.Equal("754", Game.TextOf(box + "/boxContent/piece/pieceTable/armor/lblArmor")); // the package's body piece
 				Game.Tap(box + "/boxContent/tutorial_02_forge_package_id_claim", 30);
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"forge_package\"")));
 			}
@@ -164,6 +183,8 @@ namespace Game.Tests
 			using (var game = InMainMenu())
 			{
 				Game.Tap("Canvas/MainMenu/mainPanel/market", 30);
+				const string resources = "market(Clone)/scrollRect/tableRoot/element(Clone)/rootResources/";
+				Assert.Contains(Game.TextOf(resources + "rooTitanium/lblTitanium") ?? Game.TextOf(resources + "rootUranium/lblUranium"), new[] { "2,000", "1,000" }); // the week's showroom
 				Game.Tap("element(Clone)/uiPilot");
 				Game.Tap("market(Clone)/marketBuyPopup/btnCost", 30);
 				Assert.Equal("1,200", Game.TextOf("TopBar/lblTitanium"));
