@@ -157,7 +157,7 @@ namespace GameServer
 				["version"] = 1,
 				["extension"] = "",
 				["config"] = config,
-				["urls"] = new JsonObject { ["store"] = "", ["twitter"] = new JsonArray("", ""), ["facebook"] = new JsonArray("", "") },
+				["urls"] = new JsonObject { ["store"] = "market://details?id=com.studio.titans", ["twitter"] = new JsonArray("", ""), ["facebook"] = new JsonArray("", "") },
 				["state"] = player["state"].DeepClone(),
 			};
 			return new JsonObject { ["status"] = "success", ["data"] = data }.ToJsonString();

@@ -83,6 +83,14 @@ namespace UnityPlayer
 					break;
 				case "type":
 					var field = Find(words.Length > 1 ? words[1] : "")?.GetComponent<InputField>();
+					// A slider takes the value (its onValueChanged follows, as a drag's would).
+					var slider = Find(words.Length > 1 ? words[1] : "")?.GetComponent<Slider>();
+					if (slider != null)
+					{
+						if (float.TryParse(words.Length > 2 ? words[2] : "", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value)) slider.value = value;
+						else output.WriteLine("a slider takes a number");
+						break;
+					}
 					if (field == null) { output.WriteLine("no active input field there"); break; }
 					field.text = words.Length > 2 ? words[2] : "";
 					field.DeactivateInputField();
@@ -155,6 +163,7 @@ namespace UnityPlayer
 			if (go.GetComponent<Button>() != null) line.Append(" [button]");
 			if (go.GetComponent<InputField>() != null) line.Append(" [input]");
 			if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
+			if (go.GetComponent<Slider>() is Slider slider) line.Append(" [slider ").Append(slider.value.ToString(System.Globalization.CultureInfo.InvariantCulture)).Append(']');
 			output.WriteLine(line);
 			foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, output);
 		}

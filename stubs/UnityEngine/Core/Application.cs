@@ -27,10 +27,10 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		public static string bundleIdentifier = "com.studio.titans", version = "1.0";
 		public static bool isEditor;
-		public static readonly List<string> openedURLs = new List<string>();
 		public static bool quitRequested { get; internal set; }
 
-		public static void OpenURL(string url) => openedURLs.Add(url);
+		// No browser or store here: the URL the device would open is printed.
+		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 
 		public static void Quit()
 		{

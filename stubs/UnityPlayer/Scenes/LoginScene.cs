@@ -38,6 +38,8 @@ namespace UnityPlayer
 			new[] { "ConnectionManager/topCanvas", "UnityEngine.Canvas" },
 			new[] { "ConnectionManager/topCanvas/TopBar", "TopBarController" },
 			new[] { "ConnectionManager/topCanvas/TopBar/buildingInfo", "BuildingInfo" },
+			new[] { "ConnectionManager/topCanvas/TopBar/playerInfo", "UnityEngine.UI.Button" },
+			new[] { "ConnectionManager/topCanvas/TopBar/btnBack", "UnityEngine.UI.Button" },
 			new[] { "ConnectionManager/TutorialManager/canvas", "UnityEngine.Canvas" },
 			new[] { "ConnectionManager/TutorialManager/canvas/blocker/Button", "UnityEngine.UI.Button", "ButtonThroughControl" },
 			new[] { "ConnectionManager/TutorialManager/canvas/pilotPopupControl", "PilotPopupControl" },
@@ -100,6 +102,8 @@ namespace UnityPlayer
 			var sound = Scenes.Get<SoundManager>(made);
 			sound.MusicInfo = Sounds<Music>();
 			sound.FxInfo = Sounds<Sounds>();
+			Object.Destroy(sound._currentAmbient); // the ambient sound playing: none yet, the scene leaves it empty
+			sound._currentAmbient = null;
 			// The tutorial's pieces wait hidden until a step shows them; a pilot's speech shows in the corner the step names.
 			var tutorial = Scenes.Get<TutorialManager>(made);
 			foreach (var pilot in made.OfType<PilotPopupControl>())
@@ -108,6 +112,10 @@ namespace UnityPlayer
 				tutorial.pilotPopupNewsControl.gameObject, tutorial.arrowControl.gameObject, tutorial.dragFingerControl.gameObject })
 				go.SetActive(false);
 			Scenes.Get<MessagesController>(made).gameObject.SetActive(false); // the messages window waits closed
+			// The top bar's player info opens the profile; its back button goes home.
+			var top = Scenes.Get<TopBarController>(made);
+			Scenes.OnClick(top.playerInfo, top.PilotPressed);
+			Scenes.OnClick(top.transform.Find("btnBack").gameObject, top.BackPressedForUI);
 			// The chat: a button opens its window, whose room panel sends what is typed; a line shows the writer's icon, name, text and time.
 			var chat = Scenes.Get<ChatController>(made);
 			chat.window.SetActive(false);

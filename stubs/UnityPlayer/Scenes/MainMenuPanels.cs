@@ -112,9 +112,20 @@ namespace UnityPlayer
 				.Concat(new[] { O("PopupCreateProfile", "PopupCreateProfile") }).ToArray(), made =>
 			{
 				var popup = Get<PopupCreateProfile>(made);
+				var group = popup.transform.Find("pictures").gameObject.AddComponent<ToggleGroup>(); // one picture on at a time
 				popup.pictureToggles = Enumerable.Range(0, 8).Select(i => popup.transform.Find("pictures/picture" + i).gameObject.AddComponent<Toggle>()).ToArray();
+				foreach (var t in popup.pictureToggles) t.group = group;
 				Click(popup, "create", popup.CreatePressed);
 				Click(popup, "close", popup.Close);
+			}),
+			// The player's profile the top bar's player info opens: name, power, defense level, trophies, collection, icon, alliance; edit, close.
+			["Popups/PopupProfile"] = () => Scenes.Prefab(new[] { O("PopupProfile", "UnityEngine.RectTransform") }
+				.Concat(new[] { "lblAllianceName", "lblAllianceLevel", "lblRank" }.Select(l => O("PopupProfile/alliancePanel/" + l, "UnityEngine.UI.Text")))
+				.Concat(new[] { O("PopupProfile/alliancePanel/flag", "FlagConstructor"), O("PopupProfile/btnEdit", "UnityEngine.UI.Button"), O("PopupProfile/btnClose", "UnityEngine.UI.Button"), O("PopupProfile", "PopupProfile") }).ToArray(), made =>
+			{
+				var profile = Get<PopupProfile>(made);
+				Click(profile, "btnEdit", profile.EditPressed);
+				Click(profile, "btnClose", profile.ClosePressed);
 			}),
 			["MainMenu/market"] = () => Scenes.Prefab(new[]
 			{
@@ -149,6 +160,7 @@ namespace UnityPlayer
 			{
 				O("options", "UnityEngine.RectTransform"),
 				O("options/panelSettings/btnLanguage", "UnityEngine.UI.Button"), O("options/panelSettings/imgFlag", "UnityEngine.UI.Image"),
+				O("options/panelSettings/sliderMusic", "UnityEngine.UI.Slider"), O("options/panelSettings/sliderSFX", "UnityEngine.UI.Slider"), O("options/panelSettings/btnFeedback", "UnityEngine.UI.Button"),
 				O("options/panelLanguage/Scroll/content"), O("options/panelLanguage/Scroll", "UnityEngine.UI.ScrollRect"),
 				O("options/panelLanguage/btnSet", "UnityEngine.UI.Button"), O("options/panelLanguage/btnClose", "UnityEngine.UI.Button"),
 				O("options/panelLanguage", "OptionsLanguageChooser"),
@@ -162,6 +174,8 @@ namespace UnityPlayer
 				chooser.flagPrefab = Scenes.Prefab(new[] { O("flag", "UnityEngine.RectTransform", "UnityEngine.UI.Button"), O("flag", "OptionsLanguageFlag") },
 					flag => Scenes.OnClick(flag[0].gameObject, Get<OptionsLanguageFlag>(flag).Pressed));
 				Click(options, "panelSettings/btnLanguage", options.ChangeLanguagePressed);
+				options.sliderMusic.onValueChanged.AddPersistentListener(options, ((UnityEngine.Events.UnityAction)options.MusicValueChanged).Method);
+				options.sliderSFX.onValueChanged.AddPersistentListener(options, ((UnityEngine.Events.UnityAction)options.SFXValueChanged).Method);
 				Click(options, "btnClose", options.Close);
 				Click(chooser, "btnSet", chooser.SetPressed);
 				Click(chooser, "btnClose", chooser.Close);
@@ -175,6 +189,15 @@ namespace UnityPlayer
 				store.elements = made.OfType<StoreElement>().ToArray();
 				foreach (var e in store.elements) Scenes.OnClick(e.gameObject, e.Pressed);
 				Click(store, "topBar/btnBack", store.topBar.BackPressedForUI);
+			}),
+			// The rate popup the base's home shows once after a rare piece was forged: rate (the store), send feedback, later.
+			["Popups/PopupRate"] = () => Scenes.Prefab(new[] { O("PopupRate", "UnityEngine.RectTransform") }
+				.Concat(new[] { "btnRate", "btnFeedback", "btnLater" }.Select(b => O("PopupRate/Panel01/" + b, "UnityEngine.UI.Button"))).Append(O("PopupRate", "RatePopup")).ToArray(), made =>
+			{
+				var rate = Get<RatePopup>(made);
+				Click(rate, "Panel01/btnRate", rate.Yes02Pressed);
+				Click(rate, "Panel01/btnFeedback", rate.SendPressed);
+				Click(rate, "Panel01/btnLater", rate.Close);
 			}),
 			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
 			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
@@ -191,6 +214,10 @@ namespace UnityPlayer
 			var options = new GameObject("btnOptions", typeof(RectTransform));
 			options.transform.SetParent(menu.transform, false);
 			Scenes.OnClick(options, menu.ShowOptions);
+			// The options panel's feedback button calls this scene's menu (the panel's asset is kept from an earlier load of the scene).
+			var feedback = Resources.Load<GameObject>("MainMenu/optionsController").transform.Find("panelSettings/btnFeedback").GetComponent<Button>();
+			feedback.onClick = new Button.ButtonClickedEvent();
+			Scenes.OnClick(feedback.gameObject, menu.FeedbackPressed);
 		}
 	}
 }
