@@ -159,6 +159,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARareForgedPieceShowsTheRatePopupBackInTheBase()
+		{
+			using (var game = InMainMenu())
+			{
+				const string forge = "Canvas/MainMenu/renderCanvas/forge(Clone)/", box = forge + "mainPanel/scrollMain/buttonsRoot/box(Clone)";
+				Game.Tap("Canvas/MainMenu/mainPanel/forge", 30);
+				Game.Tap(box + "/SpecialForgeTutorialBattle03Free", 30);
+				ObmelorRandomManager.Instance.seed = "14"; // the session's seed from which the first roll is a rare piece
+				Game.Tap(box + "/boxContent/tutorial_02_forge_package_id_claim", 30);
+				Assert.Equal("RARE", Game.TextOf(forge + "detailPanel/scroll/rootToMove/card_0/lblRarity"));
+				Game.Tap("TopBar/btnBack", 30);
+				Assert.NotNull(UnityPlayer.Program.Find("CanvasPopups/canvas/PopupRate(Clone)/Panel01/btnRate"));
+			}
+		}
+
+		[Fact]
 		public void TheMarketSellsPilotCardsForTitanium()
 		{
 			using (var game = InMainMenu())
@@ -180,6 +196,24 @@ namespace Game.Tests
 				Game.Tap("popupAllGoals/goalsRoot/goalPrefab(Clone)/claim", 30);
 				Assert.Equal(310, PlayerManager.Instance.player.GetCredits());
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"goal_claim\"")));
+			}
+		}
+
+		[Fact]
+		public void TheProfileShowsThePlayerAndSendsANewNameAndIcon()
+		{
+			using (var game = InMainMenu())
+			{
+				const string profile = "CanvasPopups/canvas/PopupProfile(Clone)/", edit = "CanvasPopups/canvas/PopupCreateProfile(Clone)/";
+				Game.Tap("TopBar/playerInfo");
+				Assert.Equal(new[] { "Veteran", "3", "620" }, new[] { Game.TextOf(profile + "lblPlayerName"), Game.TextOf(profile + "lblDefenseLevel"), Game.TextOf(profile + "lblTrophies") });
+				Assert.Equal("icon_1", UnityPlayer.Program.Find(profile + "playerIcon").GetComponent<UnityEngine.UI.Image>().sprite.name);
+				Game.Tap(profile + "btnEdit");
+				UnityPlayer.Program.Execute("type " + edit + "nameField Iron Warden", System.IO.TextWriter.Null);
+				Game.Tap(edit + "pictures/picture3");
+				Game.Tap(edit + "create");
+				Assert.True(Game.RunUntil(() => Game.TextOf("TopBar/lblPlayerName") == "Iron Warden"));
+				Assert.Equal(3, PlayerManager.Instance.player.allianceData.icon);
 			}
 		}
 
