@@ -154,6 +154,8 @@ namespace UnityPlayer
 			Scenes.OnClick(academy.gameObject, academy.OpenBuildingInstant); // a plain building button opens its panel by the inspector's listener
 			Scenes.OnClick(menu.mainPanel.Find("battle").gameObject, menu.BattlePressed);
 			Scenes.OnClick(menu.mainPanel.Find("defense").gameObject, menu.LoadDefenseEditor); // the defense building opens the editor
+			Scenes.OnClick(menu.mainPanel.Find("extractor_t").gameObject, menu.CollectTitanium); // the extractors collect what they gathered
+			Scenes.OnClick(menu.mainPanel.Find("extractor_u").gameObject, menu.CollectUranium);
 			foreach (var f in typeof(MainMenuController).GetFields().Where(f => f.FieldType == typeof(GameObjectHolder)))
 				((GameObjectHolder)f.GetValue(menu)).path = "MainMenu/" + f.Name.Replace("Ref", "").Replace("Prefab", "");
 		}

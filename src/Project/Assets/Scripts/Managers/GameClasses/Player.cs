@@ -288,11 +288,6 @@ public class Player
 		titanium = overMax ? titanium + t : Mathf.Max(titanium, Mathf.Min(titanium + t, GetMaximumTitaniumStorage()));
 		uranium = overMax ? uranium + u : Mathf.Max(uranium, Mathf.Min(uranium + u, GetMaximumUraniumStorage()));
 		credits += c;
-		if (goals != null)
-		{
-			if (t > 0) goals.TitaniumCollected(t);
-			if (u > 0) goals.UraniumCollected(u);
-		}
 		if (save) SaveData();
 	}
 
