@@ -28,6 +28,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheExtractorsCollectWhatTheyGatheredAndCountItOnce()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/extractor_t", 30);
+				Assert.Equal("9,200", Game.TextOf("TopBar/lblTitanium")); // full since long ago: extractors.json's max, 5000
+				Assert.Equal(14000, PlayerManager.Instance.player.goals.goalsData.titanium);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"extractors_collect\",\"resource\":\"t\"")));
+			}
+		}
+
+		[Fact]
 		public void TheFuserFusesTwoPiecesIntoATitan()
 		{
 			using (var game = InMainMenu())
