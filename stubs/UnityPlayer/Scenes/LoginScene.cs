@@ -22,6 +22,9 @@ namespace UnityPlayer
 			new[] { "Canvas/LoadingPanel", "UILoadingPanelControl" },
 		};
 
+		// The help panels InfoPanelManager shows, one a field (blank art), under the full-screen panel all.
+		static readonly string[] InfoPanels = typeof(InfoPanelManager).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name != "current" && f.Name != "all").Select(f => f.Name).ToArray();
+
 		public static readonly string[][] Objects = Loading.Concat(new[]
 		{
 			new[] { "ConnectionManager", "OnSceneLoadedHolder", "CommandManager", "CalvenoAnalytics", "ConnectionManager", "MegaManager", "GoalsManager", "SharedImagesManagerEx", "SharedEffectsManager", "StoreManager" },
@@ -37,7 +40,12 @@ namespace UnityPlayer
 			new[] { "ConnectionManager/Canvas/popupAllGoals", "PopupAllGoalsControl" },
 			new[] { "ConnectionManager/topCanvas", "UnityEngine.Canvas" },
 			new[] { "ConnectionManager/topCanvas/TopBar", "TopBarController" },
+			new[] { "ConnectionManager/topCanvas/TopBar/buildingInfo/btnInfo", "UnityEngine.UI.Button" },
 			new[] { "ConnectionManager/topCanvas/TopBar/buildingInfo", "BuildingInfo" },
+		}).Concat(InfoPanels.Select(p => new[] { "ConnectionManager/topCanvas/infoPanelManager/all/" + p })).Concat(new[]
+		{
+			new[] { "ConnectionManager/topCanvas/infoPanelManager/all/btnClose", "UnityEngine.UI.Button" },
+			new[] { "ConnectionManager/topCanvas/infoPanelManager", "InfoPanelManager" },
 			new[] { "ConnectionManager/TutorialManager/canvas", "UnityEngine.Canvas" },
 			new[] { "ConnectionManager/TutorialManager/canvas/blocker/Button", "UnityEngine.UI.Button", "ButtonThroughControl" },
 			new[] { "ConnectionManager/TutorialManager/canvas/pilotPopupControl", "PilotPopupControl" },
@@ -127,6 +135,15 @@ namespace UnityPlayer
 			Scenes.OnClick(goals.transform.Find("close").gameObject, goals.ClosePressed);
 			PlayerLoop.Asset(() => new[] { "goal", "progress", "claim" }.Select(n =>
 				new GameObject(n, n == "claim" ? typeof(UnityEngine.UI.Button) : typeof(UnityEngine.UI.Text)).transform.parent = goals.goalPrefab.transform).ToArray());
+			// The building info's button shows the open building's help panel; the help panels wait hidden, a tap on close hides them.
+			var info = Scenes.Get<BuildingInfo>(made);
+			Scenes.OnClick(info.transform.Find("btnInfo").gameObject, info.ButtonInfoPressed);
+			var help = Scenes.Get<InfoPanelManager>(made);
+			Object.Destroy(help.current); // a field the scene leaves empty
+			help.current = null;
+			foreach (var p in InfoPanels) help.all.transform.Find(p).gameObject.SetActive(false);
+			help.all.SetActive(false);
+			Scenes.OnClick(help.all.transform.Find("btnClose").gameObject, help.HideMenu);
 			var popups = Scenes.Get<PopupManager>(made);
 			foreach (var f in typeof(PopupManager).GetFields().Where(f => f.FieldType == typeof(GameObjectHolder)))
 				((GameObjectHolder)f.GetValue(popups)).path = "Popups/" + f.Name.Replace("Ref", "");
