@@ -176,6 +176,35 @@ namespace UnityPlayer
 				foreach (var e in store.elements) Scenes.OnClick(e.gameObject, e.Pressed);
 				Click(store, "topBar/btnBack", store.topBar.BackPressedForUI);
 			}),
+			// The time box: its prize titan, pilot and artifact, a card an element with its count claimed, the roll (its cost) and close.
+			["MainMenu/timeBoxController"] = () => Scenes.Prefab(new[]
+			{
+				O("timeBoxController", "UnityEngine.RectTransform"), O("timeBoxController/pilotCard", "UIPilotCard"),
+				O("timeBoxController/btnRoll", "UnityEngine.UI.Button"), O("timeBoxController/btnClose", "UnityEngine.UI.Button"),
+				O("timeBoxController", "TimeBoxController"),
+			}, made =>
+			{
+				var box = Get<TimeBoxController>(made);
+				box.cardPrefab = Scenes.Prefab(new[]
+				{
+					O("element", "UnityEngine.RectTransform", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
+					O("element/cardPiece/pieceTable", "PieceTable"), O("element/cardPiece", "CardPiece"), O("element/pilot", "PilotCardUI"), O("element/artifact", "ArtifactCard"),
+					O("element/lblAmount", "UnityEngine.UI.Text"), O("element/border", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
+					O("element", "UITimeBoxElement"),
+				});
+				Scenes.OnClick(box.btnRoll, box.RollPressed);
+				Scenes.OnClick(box.btnClose, box.Closed);
+			}),
+			// The video ad's offer of resources: watch (yes) or not (no), a loading panel while the ad plays.
+			["MainMenu/videoAdsPopup"] = () => Scenes.Prefab(new[]
+			{
+				O("videoAdsPopup", "UnityEngine.RectTransform"), O("videoAdsPopup/yes", "UnityEngine.UI.Button"), O("videoAdsPopup/no", "UnityEngine.UI.Button"), O("videoAdsPopup", "VideoAdsPopup"),
+			}, made =>
+			{
+				var ad = Get<VideoAdsPopup>(made);
+				Click(ad, "yes", ad.YesPressed);
+				Click(ad, "no", ad.NoPressed);
+			}),
 			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
 			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
 			["Popups/PopupArtifactCelebration"] = Celebration("PopupArtifactCelebration", ArtifactCard("PopupArtifactCelebration/root/fullCard"), "ArtifactCelebration"),
@@ -188,6 +217,8 @@ namespace UnityPlayer
 			Click(menu, "mainPanel/forge", menu.OpenForge);
 			Click(menu, "mainPanel/market", menu.OpenMarket);
 			Click(menu, "mainPanel/main_base", menu.OnMainBaseTouch);
+			Click(menu, "timeBoxBar", menu.timeBoxBar.Pressed);
+			Click(menu, "videoAdsBar", menu.videoAdsBar.Pressed);
 			var options = new GameObject("btnOptions", typeof(RectTransform));
 			options.transform.SetParent(menu.transform, false);
 			Scenes.OnClick(options, menu.ShowOptions);
