@@ -171,6 +171,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTimeBoxRollsAnElementForItsCostAndGivesIt()
+		{
+			using (var game = InMainMenu())
+			{
+				const string box = "Canvas/MainMenu/mainPanel/timeBoxController(Clone)";
+				var player = PlayerManager.Instance.player;
+				System.Func<int> items = () => player.titanParts.Count + player.artifacts.Values.Sum() + ((AcademyBuilding)player.buildings[BuildingType.ACADEMY]).GetPilotsCards("bruno");
+				int before = items();
+				Game.Tap("Canvas/MainMenu/timeBoxBar", 30);
+				Game.Tap(box + "/btnRoll", 150);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"timebox_claim\",\"id\":1")));
+				Assert.Equal(270, player.GetCredits());
+				Assert.Equal(before + 1, items());
+				Assert.Equal("2/5", Game.TextOf(box + "/lblAmount")); // one element of time_box.json's five was claimed already
+			}
+		}
+
+		[Fact]
 		public void TheMarketSellsPilotCardsForTitanium()
 		{
 			using (var game = InMainMenu())
