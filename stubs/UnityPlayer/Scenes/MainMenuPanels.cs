@@ -205,6 +205,17 @@ namespace UnityPlayer
 				Click(ad, "yes", ad.YesPressed);
 				Click(ad, "no", ad.NoPressed);
 			}),
+			// An offer: its title, timer and price (credits, or the store's price of a real-money pack), the forge packages and titan it gives, buy and close.
+			["Popups/PopupOffer"] = () => Scenes.Prefab(new[] { O("PopupOffer", "UnityEngine.RectTransform"), O("PopupOffer/objRankUp/forgeCard1", "MapForgeReward"), O("PopupOffer/objRankUp/forgeCard2", "MapForgeReward") }
+				.Concat(Enumerable.Range(0, 3).Select(i => O("PopupOffer/objStarterPack/forgeCard_" + i, "MapForgeReward")))
+				.Concat(new[] { O("PopupOffer/btnBuy", "UnityEngine.UI.Button"), O("PopupOffer/btnClose", "UnityEngine.UI.Button"), O("PopupOffer", "OfferPopup") }).ToArray(), made =>
+			{
+				var offer = Get<OfferPopup>(made);
+				offer.imagesEx = Enumerable.Range(1, 2).Select(i => new SpriteHolder { name = "offer_" + i, path = "Offers/offer_" + i }).ToArray();
+				offer.forgeCardsStarter = offer.objStarterPack.GetComponentsInChildren<MapForgeReward>(true);
+				Click(offer, "btnBuy", offer.BuyPressed);
+				Click(offer, "btnClose", offer.ClosePressed);
+			}),
 			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
 			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
 			["Popups/PopupArtifactCelebration"] = Celebration("PopupArtifactCelebration", ArtifactCard("PopupArtifactCelebration/root/fullCard"), "ArtifactCelebration"),
@@ -217,6 +228,8 @@ namespace UnityPlayer
 			Click(menu, "mainPanel/forge", menu.OpenForge);
 			Click(menu, "mainPanel/market", menu.OpenMarket);
 			Click(menu, "mainPanel/main_base", menu.OnMainBaseTouch);
+			menu.offerBar.images = Enumerable.Range(1, 2).Select(i => new Sprite { name = "offer_" + i }).ToArray(); // the offers' illustrations (blank art)
+			Click(menu, "offerBar", menu.offerBar.Pressed);
 			Click(menu, "timeBoxBar", menu.timeBoxBar.Pressed);
 			Click(menu, "videoAdsBar", menu.videoAdsBar.Pressed);
 			var options = new GameObject("btnOptions", typeof(RectTransform));
