@@ -12,7 +12,7 @@ namespace UnityPlayer
 {
 	public static class Program
 	{
-		const string Usage = "commands: frames N | click PATH | type PATH TEXT | tree [PATH] | scene | quit";
+		const string Usage = "commands: frames N | click PATH | type PATH TEXT | tree [PATH] | pause [SECONDS] | scene | quit";
 
 		public static int Main(string[] args)
 		{
@@ -90,6 +90,13 @@ namespace UnityPlayer
 				case "tree":
 					var top = words.Length > 1 ? Find(line.Substring(5).Trim()) : null;
 					foreach (var root in top != null ? new[] { top } : PlayerLoop.Roots.ToArray()) Print(root, 0, output);
+					break;
+				case "pause":
+					// The app goes to the background (the OS pauses it: no frames run) and comes back SECONDS later, as Unity's OnApplicationPause tells it.
+					var away = TimeSpan.FromSeconds(words.Length > 1 ? double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 0);
+					PlayerLoop.ApplicationPause(true);
+					System.Threading.Thread.Sleep(away);
+					PlayerLoop.ApplicationPause(false);
 					break;
 				case "scene":
 					output.WriteLine(SceneManager.GetActiveScene().name);

@@ -1,4 +1,4 @@
-// Android local notifications: there is no device here, so they are kept in a list.
+// Android local notifications: there is no device here, so they are kept in a list, and each one scheduled is logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,6 +9,7 @@ public class AndroidNotificationManager : NotificationManager
 	protected override void ScheduleNotification(string notificationStr, int remainingSeconds, int notificationId)
 	{
 		scheduled.Add(notificationId + ":" + remainingSeconds + ":" + notificationStr);
+		Debug.Log("Notification " + notificationId + " scheduled in " + Utils.SecondsToDHMS(remainingSeconds) + " (" + System.DateTime.UtcNow.AddSeconds(remainingSeconds).ToString("yyyy-MM-dd HH:mm:ss") + " UTC): " + notificationStr);
 	}
 
 	protected override void ShowNotification(string notificationStr, int notificationId)
