@@ -44,6 +44,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheExtractorsCollectWhatTheyGatheredAndCountItOnce()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/extractor_t", 30);
+				Assert.Equal("9,200", Game.TextOf("TopBar/lblTitanium")); // full since long ago: extractors.json's max, 5000
+				Assert.Equal(14000, PlayerManager.Instance.player.goals.goalsData.titanium);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"extractors_collect\",\"resource\":\"t\"")));
+			}
+		}
+
+		[Fact]
 		public void TheFuserFusesTwoPiecesIntoATitan()
 		{
 			using (var game = InMainMenu())
@@ -190,6 +202,24 @@ namespace Game.Tests
 				Assert.Equal("RARE", Game.TextOf(forge + "detailPanel/scroll/rootToMove/card_0/lblRarity"));
 				Game.Tap("TopBar/btnBack", 30);
 				Assert.NotNull(UnityPlayer.Program.Find("CanvasPopups/canvas/PopupRate(Clone)/Panel01/btnRate"));
+			}
+		}
+
+		[Fact]
+		public void TheTimeBoxRollsAnElementForItsCostAndGivesIt()
+		{
+			using (var game = InMainMenu())
+			{
+				const string box = "Canvas/MainMenu/mainPanel/timeBoxController(Clone)";
+				var player = PlayerManager.Instance.player;
+				System.Func<int> items = () => player.titanParts.Count + player.artifacts.Values.Sum() + ((AcademyBuilding)player.buildings[BuildingType.ACADEMY]).GetPilotsCards("bruno");
+				int before = items();
+				Game.Tap("Canvas/MainMenu/timeBoxBar", 30);
+				Game.Tap(box + "/btnRoll", 150);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"timebox_claim\",\"id\":1")));
+				Assert.Equal(270, player.GetCredits());
+				Assert.Equal(before + 1, items());
+				Assert.Equal("2/5", Game.TextOf(box + "/lblAmount")); // one element of time_box.json's five was claimed already
 			}
 		}
 

@@ -211,6 +211,46 @@ namespace UnityPlayer
 				Click(rate, "Panel01/btnFeedback", rate.SendPressed);
 				Click(rate, "Panel01/btnLater", rate.Close);
 			}),
+			// The time box: its prize titan, pilot and artifact, a card an element with its count claimed, the roll (its cost) and close.
+			["MainMenu/timeBoxController"] = () => Scenes.Prefab(new[]
+			{
+				O("timeBoxController", "UnityEngine.RectTransform"), O("timeBoxController/pilotCard", "UIPilotCard"),
+				O("timeBoxController/btnRoll", "UnityEngine.UI.Button"), O("timeBoxController/btnClose", "UnityEngine.UI.Button"),
+				O("timeBoxController", "TimeBoxController"),
+			}, made =>
+			{
+				var box = Get<TimeBoxController>(made);
+				box.cardPrefab = Scenes.Prefab(new[]
+				{
+					O("element", "UnityEngine.RectTransform", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
+					O("element/cardPiece/pieceTable", "PieceTable"), O("element/cardPiece", "CardPiece"), O("element/pilot", "PilotCardUI"), O("element/artifact", "ArtifactCard"),
+					O("element/lblAmount", "UnityEngine.UI.Text"), O("element/border", "UnityEngine.CanvasGroup", "CanvasGroupFader"),
+					O("element", "UITimeBoxElement"),
+				});
+				Scenes.OnClick(box.btnRoll, box.RollPressed);
+				Scenes.OnClick(box.btnClose, box.Closed);
+			}),
+			// The video ad's offer of resources: watch (yes) or not (no), a loading panel while the ad plays.
+			["MainMenu/videoAdsPopup"] = () => Scenes.Prefab(new[]
+			{
+				O("videoAdsPopup", "UnityEngine.RectTransform"), O("videoAdsPopup/yes", "UnityEngine.UI.Button"), O("videoAdsPopup/no", "UnityEngine.UI.Button"), O("videoAdsPopup", "VideoAdsPopup"),
+			}, made =>
+			{
+				var ad = Get<VideoAdsPopup>(made);
+				Click(ad, "yes", ad.YesPressed);
+				Click(ad, "no", ad.NoPressed);
+			}),
+			// An offer: its title, timer and price (credits, or the store's price of a real-money pack), the forge packages and titan it gives, buy and close.
+			["Popups/PopupOffer"] = () => Scenes.Prefab(new[] { O("PopupOffer", "UnityEngine.RectTransform"), O("PopupOffer/objRankUp/forgeCard1", "MapForgeReward"), O("PopupOffer/objRankUp/forgeCard2", "MapForgeReward") }
+				.Concat(Enumerable.Range(0, 3).Select(i => O("PopupOffer/objStarterPack/forgeCard_" + i, "MapForgeReward")))
+				.Concat(new[] { O("PopupOffer/btnBuy", "UnityEngine.UI.Button"), O("PopupOffer/btnClose", "UnityEngine.UI.Button"), O("PopupOffer", "OfferPopup") }).ToArray(), made =>
+			{
+				var offer = Get<OfferPopup>(made);
+				offer.imagesEx = Enumerable.Range(1, 2).Select(i => new SpriteHolder { name = "offer_" + i, path = "Offers/offer_" + i }).ToArray();
+				offer.forgeCardsStarter = offer.objStarterPack.GetComponentsInChildren<MapForgeReward>(true);
+				Click(offer, "btnBuy", offer.BuyPressed);
+				Click(offer, "btnClose", offer.ClosePressed);
+			}),
 			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
 			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
 			["Popups/PopupArtifactCelebration"] = Celebration("PopupArtifactCelebration", ArtifactCard("PopupArtifactCelebration/root/fullCard"), "ArtifactCelebration"),
@@ -223,6 +263,10 @@ namespace UnityPlayer
 			Click(menu, "mainPanel/forge", menu.OpenForge);
 			Click(menu, "mainPanel/market", menu.OpenMarket);
 			Click(menu, "mainPanel/main_base", menu.OnMainBaseTouch);
+			menu.offerBar.images = Enumerable.Range(1, 2).Select(i => new Sprite { name = "offer_" + i }).ToArray(); // the offers' illustrations (blank art)
+			Click(menu, "offerBar", menu.offerBar.Pressed);
+			Click(menu, "timeBoxBar", menu.timeBoxBar.Pressed);
+			Click(menu, "videoAdsBar", menu.videoAdsBar.Pressed);
 			var options = new GameObject("btnOptions", typeof(RectTransform));
 			options.transform.SetParent(menu.transform, false);
 			Scenes.OnClick(options, menu.ShowOptions);
