@@ -96,6 +96,10 @@ namespace UnityPlayer
 			else click.AddListener(action);
 		}
 
+		// A button calling a method that gives back a value (as the inspector may link it), persistent as above.
+		public static void OnClick(GameObject button, Func<bool> action) =>
+			(button.GetComponent<UnityEngine.UI.Button>() ?? button.AddComponent<UnityEngine.UI.Button>()).onClick.AddPersistentListener((UnityEngine.Object)action.Target, action.Method);
+
 		static GameObject Path(string path, List<GameObject> roots)
 		{
 			GameObject go = null;

@@ -67,13 +67,13 @@ namespace UnityPlayer
 		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
 		{
 			["Popups/" + Reward] = new[] { new[] { Reward, "UnityEngine.RectTransform" }, new[] { Reward + "/rewardPanel/piece/pieceTable", "PieceTable" }, new[] { Reward + "/rewardPanel/piece", "CardPiece" },
-				new[] { Reward + "/rewardPanel", "AllianceWarRewardPanel" }, new[] { Reward, "PopupAllianceWarsRewards" } },
+				new[] { Reward + "/rewardPanel", "AllianceWarRewardPanel" }, new[] { Reward + "/close", "UnityEngine.UI.Button" }, new[] { Reward, "PopupAllianceWarsRewards" } },
 			["Popups/PopupAllianceWarsTips"] = new[] { new[] { "PopupAllianceWarsTips", "UnityEngine.RectTransform", "PopupAllianceWarsTips" } },
 		};
 
 		public static void PrefabSetup(string path, List<Component> made)
 		{
-			if (made.OfType<PopupAllianceWarsRewards>().FirstOrDefault() is PopupAllianceWarsRewards rewards) Click(rewards, "close", () => rewards.ClosePressedHandler());
+			if (made.OfType<PopupAllianceWarsRewards>().FirstOrDefault() is PopupAllianceWarsRewards rewards) Scenes.OnClick(rewards.transform.Find("close").gameObject, rewards.ClosePressedHandler);
 			if (made.OfType<PopupAllianceWarsTips>().FirstOrDefault() is PopupAllianceWarsTips tips) Click(tips, "close", tips.Close);
 		}
 

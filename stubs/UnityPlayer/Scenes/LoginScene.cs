@@ -88,6 +88,11 @@ namespace UnityPlayer
 			images.flagColors = Enumerable.Range(0, 16).Select(i => new Color(i / 15f, 1 - i / 15f, (i % 4) / 3f, 1)).ToArray();
 			images.flagSymbols = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "flag_symbol_" + i, path = "Flags/symbol_" + i }).ToArray();
 			images.colorsRank1 = images.colorsRank2 = images.colorsRank3 = images.colorsRank4 = new[] { Color.white, Color.gray };
+			// The floating label of spent resources: a label under a root a resource.
+			Object.Destroy(images.flotingResources);
+			images.flotingResources = PlayerLoop.Asset(() => Scenes.Prefab(new[] { new[] { "flotingResources", "UnityEngine.RectTransform" } }
+				.Concat(new[] { "Titanium", "Uranium", "Credits" }.Select(r => new[] { "flotingResources/root" + r + "/lbl" + r, "UnityEngine.UI.Text" }))
+				.Append(new[] { "flotingResources", "UIFloatingResources" }).ToArray()));
 			images.flagBackgroundSymbols = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "flag_back_" + i, path = "Flags/back_" + i }).ToArray();
 			// The other image lists the inspector holds: blank art, a few entries each (mini forge packages, bosses...).
 			foreach (var f in typeof(SharedImagesManagerEx).GetFields().Where(f => f.FieldType == typeof(SpriteHolder[])))

@@ -176,6 +176,27 @@ namespace UnityPlayer
 				foreach (var e in store.elements) Scenes.OnClick(e.gameObject, e.Pressed);
 				Click(store, "topBar/btnBack", store.topBar.BackPressedForUI);
 			}),
+			// The popup of missing resources: their price in credits (pay, close).
+			["Popups/PopupNoResources"] = () => Scenes.Prefab(new[] { O("PopupNoResources", "UnityEngine.RectTransform"), O("PopupNoResources/button/lblCredits", "UnityEngine.UI.Text"),
+				O("PopupNoResources/button", "UnityEngine.UI.Button", "PayCreditsButton"), O("PopupNoResources/close", "UnityEngine.UI.Button"), O("PopupNoResources", "PopupNoResources") }, made =>
+			{
+				var popup = Get<PopupNoResources>(made);
+				Scenes.OnClick(popup.button.gameObject, popup.PayWithCreditsPressed);
+				Click(popup, "close", popup.ClosePressed);
+			}),
+			// The speed-ups popup: the time left, a row a speed-up of items.json (use one the player has, or buy one with credits), close.
+			["Popups/PopupSpeedUp"] = () => Scenes.Prefab(new[] { O("PopupSpeedUp", "UnityEngine.RectTransform"), O("PopupSpeedUp/close", "UnityEngine.UI.Button") }
+				.Concat(Enumerable.Range(1, 4).Select(i => O("PopupSpeedUp/items/item_" + i, "SpeedUpUIItem"))).Append(O("PopupSpeedUp", "PopupSpeedUpItems")).ToArray(), made =>
+			{
+				var popup = Get<PopupSpeedUpItems>(made);
+				popup.items = made.OfType<SpeedUpUIItem>().ToArray();
+				foreach (var item in popup.items)
+				{
+					Scenes.OnClick(item.btnUse.gameObject, item.UsePressed);
+					Scenes.OnClick(item.btnGetAndUse.gameObject, item.GetAndUsePressed);
+				}
+				Click(popup, "close", popup.Close);
+			}),
 			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
 			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
 			["Popups/PopupArtifactCelebration"] = Celebration("PopupArtifactCelebration", ArtifactCard("PopupArtifactCelebration/root/fullCard"), "ArtifactCelebration"),

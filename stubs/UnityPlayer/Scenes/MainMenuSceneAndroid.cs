@@ -179,7 +179,7 @@ namespace UnityPlayer
 				s.maxColorsGradient = new[] { new Color(1, .6f, 0), Color.red };
 				Scenes.OnClick(s.cost.gameObject, s.LevelUpPressed);
 			}
-			Scenes.OnClick(academy.skillsPointPanel.buyButton.gameObject, () => academy.skillsPointPanel.RefillSkillPoints());
+			Scenes.OnClick(academy.skillsPointPanel.buyButton.gameObject, academy.skillsPointPanel.RefillSkillPoints);
 		}
 
 		// What the panels' inspectors link beyond placeholders: the hangar's titan stands and snap, buttons calling their scripts.

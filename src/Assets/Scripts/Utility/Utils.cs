@@ -310,9 +310,12 @@ public static class Utils
 	public static void SetUnlitShader(Transform root) { SetShader(root, Shader.Find("Unlit/Texture")); }
 	public static void SetGrayScaleShader(Transform root) { SetShader(root, Shader.Find("Custom/GrayScale")); }
 
-	// the fly-to-counter particles of spent resources are only a visual effect
+	// the spent amounts float up from origin (SharedImagesManagerEx's UIFloatingResources prefab)
 	public static void CreateResourcesParticles(int titanium, int uranium, int credits, GameObject origin)
 	{
+		GameObject go = Object.Instantiate(SharedImagesManagerEx.Instance.flotingResources, origin.transform.root, false);
+		go.transform.position = origin.transform.position;
+		go.GetComponent<UIFloatingResources>().Init(titanium, uranium, credits, Color.red);
 	}
 
 	public static void CreateFloatingText(RectTransform parent, Vector3 position, string text, Color color)
