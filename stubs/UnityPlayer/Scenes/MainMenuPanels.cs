@@ -71,6 +71,8 @@ namespace UnityPlayer
 		// A glow that fades out over a bought offer.
 		static string[] Glow(string p, params string[] more) => new[] { p, "UnityEngine.CanvasGroup", "CanvasGroupFader" }.Concat(more).ToArray();
 
+		const string LevelUp = "PopupLevelUpRewards", Slot = LevelUp + "/scroll/content/slot";
+
 		// The prefabs by their Resources path: MainMenuController's panels (MainMenu/<field>) and PopupManager's popups (Popups/<field>).
 		public static readonly Dictionary<string, Func<UnityEngine.Object>> Prefabs = new Dictionary<string, Func<UnityEngine.Object>>
 		{
@@ -196,6 +198,31 @@ namespace UnityPlayer
 					Scenes.OnClick(item.btnGetAndUse.gameObject, item.GetAndUsePressed);
 				}
 				Click(popup, "close", popup.Close);
+			}),
+			// The rewards of the levels the player went up: a slot a kind of reward (the popup copies it a reward), collect.
+			["Popups/PopupLevelUpRewards"] = () => Scenes.Prefab(new[] { O(LevelUp, "UnityEngine.RectTransform"), O(LevelUp + "/scroll/content/dummyStart"), O(LevelUp + "/scroll/content/dummyEnd"),
+				O(LevelUp + "/scroll/content", "UnityEngine.UI.GridLayoutGroup"), O(LevelUp + "/scroll", "UnityEngine.UI.ScrollRect"), O(LevelUp + "/btnCollect", "UnityEngine.UI.Button") }
+				.Concat(PieceCard(Slot + "Piece/FullCardPiece")).Concat(ArtifactCard(Slot + "Artifact/FullArtifact")).Concat(PilotCard(Slot + "Pilot/FullPilot"))
+				.Concat(new[] { "titanium", "uranium", "credits" }.SelectMany(r => new[] { O(Slot + "Resources/FullResources/card/front/" + r + "0"), O(Slot + "Resources/FullResources/card/front/" + r + "1") }))
+				.Concat(new[] { O(Slot + "Resources/FullResources/card", "ResourcesCard"), O(Slot + "Resources/FullResources", "FullResourcesCard"), O(Slot + "SpeedUp/FullSpeedUpCard/card", "SpeedUpCard"),
+				O(Slot + "SpeedUp/FullSpeedUpCard", "FullSpeedUpCard"), O(Slot + "Unlock/FullUnlockCard/card", "UnlockCard"), O(Slot + "Unlock/FullUnlockCard", "FullUnlockCard"), O(LevelUp, "PopupLevelUpRewards") }).ToArray(), made =>
+			{
+				var popup = Get<PopupLevelUpRewards>(made);
+				popup.grid = popup.content.GetComponent<GridLayoutGroup>();
+				GameObject Card(string path) { var card = popup.content.Find(path); card.parent.gameObject.SetActive(false); return card.gameObject; } // a slot copied when shown
+				popup.piece = Card("slotPiece/FullCardPiece");
+				popup.artifact = Card("slotArtifact/FullArtifact");
+				popup.pilot = Card("slotPilot/FullPilot");
+				popup.resources = Card("slotResources/FullResources");
+				popup.speedup = Card("slotSpeedUp/FullSpeedUpCard");
+				popup.unlock = Card("slotUnlock/FullUnlockCard");
+				foreach (var blank in new[] { "piece", "artifact", "pilot", "resources", "speedup", "unlock", "grid" }) UnityEngine.Object.DestroyImmediate(popup.transform.Find(blank).gameObject); // no such objects: the fields link the cards
+				var resources = Get<ResourcesCard>(made);
+				GameObject[] Objs(string r) => new[] { resources.front.transform.Find(r + "0").gameObject, resources.front.transform.Find(r + "1").gameObject };
+				resources.titaniumObjs = Objs("titanium");
+				resources.uraniumObjs = Objs("uranium");
+				resources.creditsObjs = Objs("credits");
+				Scenes.OnClick(popup.btnCollect.gameObject, popup.CollectPressed);
 			}),
 			["Popups/PopupPieceCelebration"] = Celebration("PopupPieceCelebration", PieceCard("PopupPieceCelebration/root/fullCard"), "Celebration"),
 			["Popups/PopupPilotCelebration"] = Celebration("PopupPilotCelebration", PilotCard("PopupPilotCelebration/root/pilotCard"), "PilotCelebration"),
