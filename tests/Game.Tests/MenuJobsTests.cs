@@ -7,9 +7,9 @@ namespace Game.Tests
 	// The base's jobs, a player past the tutorial clicking through them from the main menu.
 	public class MenuJobsTests
 	{
-		static Game InMainMenu()
+		static Game InMainMenu(string state = "veteran.json")
 		{
-			var game = new Game("veteran.json");
+			var game = new Game(state);
 			Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && Game.TextOf("TopBar/lblPlayerName") == "Veteran"));
 			Game.Tap("ConnectionManager/Canvas/popupAllGoals/close", 60);
 			return game;
@@ -25,6 +25,28 @@ namespace Game.Tests
 				Assert.Equal("4,000", Game.TextOf("TopBar/lblTitanium"));
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"repair_start\"")));
 			}
+		}
+
+		[Fact]
+		public void ARepairShortOfTitaniumIsPaidWithCredits()
+		{
+			// the veteran with 150 titanium: the healer's repair (200) is 50 short, 5 credits at T2C 10
+			var state = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.StatesDir, "veteran.json")));
+			state["resources"]["t"] = 150;
+			string file = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllText(file, state.ToJsonString());
+			using (var game = InMainMenu(file))
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/hangar", 30);
+				Game.Tap("HANGAR(Clone)/mainPanel/normalPanel/scroll/center/titan_2/repairButtonTitan", 30);
+				Assert.Equal("5", Game.TextOf("CanvasPopups/canvas/PopupNoResources(Clone)/button/lblCredits"));
+				Assert.False(game.Got("repair_start"));
+				Game.Tap("CanvasPopups/canvas/PopupNoResources(Clone)/button", 30);
+				Assert.Equal(295, PlayerManager.Instance.player.GetCredits());
+				Assert.Equal("0", Game.TextOf("TopBar/lblTitanium"));
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"repair_start\",\"titan\":3")));
+			}
+			System.IO.File.Delete(file);
 		}
 
 		[Fact]
