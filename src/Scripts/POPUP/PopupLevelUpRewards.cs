@@ -156,7 +156,7 @@ public class PopupLevelUpRewards : MonoBehaviour
         {
             if (kvp.Value["level"].AsInt == playerLevel)
             {
-                PlayerManager.Instance.player.offers[OfferTypes.PLAYER_LEVEL_UP].Add(playerLevel.ToString(), Utils.GetTimestamp());
+                PlayerManager.Instance.player.offers[OfferTypes.PLAYER_LEVEL_UP][playerLevel.ToString()] = Utils.GetTimestamp();
             }
         }
 
