@@ -116,8 +116,7 @@ namespace GameServer
 				// /{player}/{map}.json: the defense map a player saved
 				if (host.StartsWith("tw-player-maps."))
 					// player 0 holds the default maps (globals' PVP_DEFAULT_MAP_n: the game's ScenariosSaves/pvp(n+1))
-					return parts.Length == 2 && parts[0] == "0" && parts[1].StartsWith("map_") && int.TryParse(Path.GetFileNameWithoutExtension(parts[1]).Substring(4), out int n)
-						&& File.Exists(Path.Combine(_resourcesDir, "ScenariosSaves", "pvp" + (n + 1) + ".json")) ? File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", "pvp" + (n + 1) + ".json")) : parts.Length == 2 && _players.ContainsKey(parts[0]) && MapId(parts[0]) == Path.GetFileNameWithoutExtension(parts[1]) ? (string)_players[parts[0]]["map"] : null;
+					return parts.Length == 2 && parts[0] == "0" && File.Exists(Path.Combine(_resourcesDir, "ScenariosSaves", parts[1])) ? File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", parts[1])) : parts.Length == 2 && _players.ContainsKey(parts[0]) && MapId(parts[0]) == Path.GetFileNameWithoutExtension(parts[1]) ? (string)_players[parts[0]]["map"] : null;
 				if (!host.StartsWith("tw-services.") || (!_players.ContainsKey(me) && path != "/client/migrate")) return null;
 				string r = Game(me, method + " " + path.TrimEnd('/'), form);
 				if (method != "GET") Store();

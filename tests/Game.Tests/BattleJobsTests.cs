@@ -86,6 +86,7 @@ namespace Game.Tests
 				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
 				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
 				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/attackButton", 200);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pvp_start\",\"defender\":1,\"map\":\"0/pvp2\"")));
 				Game.Tap("slot(Clone)/mesh", 60);
 				Retreat();
 				Assert.True(Game.RunUntil(() => game.Got("/pvp/result") && SceneManager.GetActiveScene().name == "MainMenuSceneAndroid"));
