@@ -81,6 +81,8 @@ namespace UnityPlayer
 		{
 			// ConnectionManager's default game data: the texts shipped with the game.
 			Scenes.Get<ConnectionManager>(made).defaultJSONS = new[] { Resources.Load<TextAsset>("texts") }.Where(t => t != null).ToArray();
+			// The top bar's rankings button opens the rankings.
+			Scenes.OnClick(Scenes.Get<TopBarController>(made).rankingbutton, Scenes.Get<TopBarController>(made).GoToRankings);
 			// The player icons the inspector lists (their art is blank here).
 			Scenes.Get<SharedImagesManagerEx>(made).playerIcons = Enumerable.Range(0, 8).Select(i => new SpriteHolder { name = "icon_" + i, path = "PlayerIcons/icon_" + i }).ToArray();
 			// The alliance flags' colours and symbols and the ranks' label colours, as the inspector lists them (sixteen colours, eight symbols a kind; blank art).

@@ -68,6 +68,22 @@ namespace UnityPlayer
 			O("element", "UIMarketElement"),
 		}, made => Scenes.OnClick(made[0].gameObject, Get<UIMarketElement>(made).BuyPressed));
 
+		// A row of the rankings: a player's icon or an alliance's flag, its badge (the first three, then the rest), name, power, trophies.
+		static IEnumerable<string[]> RankingRow(string p) => Enumerable.Range(1, 4).Select(b => O(p + "/badges/badge_" + b, "UnityEngine.UI.Image")).Concat(new[] { O(p + "/flag", "FlagConstructor"), O(p, "RankingSlot") });
+
+		// A tournament prize: its positions and badge, the piece, pilots, artifacts, speed-ups, credits and resources it gives.
+		static GameObject PrizeSlot() => Scenes.Prefab(new[] { O("prize", "UnityEngine.RectTransform") }.Concat(Enumerable.Range(1, 4).Select(b => O("prize/badges/badge_" + b))).Concat(new[]
+		{
+			O("prize/PieceGrp/pieceTable", "PieceTable"), O("prize/PieceGrp", "CardPiece"),
+			O("prize/PilotGrp", "ImageTextLink"), O("prize/ArtifactGrp", "ImageTextLink"), O("prize/SpeedUpGrp", "ImageTextLink"),
+			O("prize", "PrizeSlot"),
+		}).ToArray(), made =>
+		{
+			var prize = Get<PrizeSlot>(made);
+			prize.BadgesArray = prize.transform.Find("badges").Cast<Transform>().Select(b => b.gameObject).ToArray();
+			foreach (var b in prize.BadgesArray) b.SetActive(false);
+		});
+
 		// A glow that fades out over a bought offer.
 		static string[] Glow(string p, params string[] more) => new[] { p, "UnityEngine.CanvasGroup", "CanvasGroupFader" }.Concat(more).ToArray();
 
@@ -165,6 +181,39 @@ namespace UnityPlayer
 				Click(options, "btnClose", options.Close);
 				Click(chooser, "btnSet", chooser.SetPressed);
 				Click(chooser, "btnClose", chooser.Close);
+			}),
+			// The rankings (MainMenuController.ShowRanking): the hall of fame, tournament and alliances tabs, a row a leaderboard place
+			// (the server stand-in sends its top 50), the player's own row, the tournament's and alliances' prizes.
+			["MainMenu/rankingPanel"] = () => Scenes.Prefab(new[]
+			{
+				O("rankingPanel", "UnityEngine.RectTransform"), O("rankingPanel/blocker", "BlockerMessager"), O("rankingPanel/tabs", "UnityEngine.UI.ToggleGroup"),
+				O("rankingPanel/tabs/toggleHallOfFame", "UnityEngine.UI.Toggle"), O("rankingPanel/tabs/toggleTournament", "UnityEngine.UI.Toggle"), O("rankingPanel/tabs/toggleAlliance", "UnityEngine.UI.Toggle"),
+				O("rankingPanel/objWaiting"), O("rankingPanel/sliderTimer", "UnityEngine.UI.Slider"), O("rankingPanel/lblTimer", "UnityEngine.UI.Text"),
+				O("rankingPanel/loaded/rankingTable/scrollRect/viewport/root"), O("rankingPanel/loaded/rankingTable/scrollRect", "UnityEngine.UI.ScrollRect"),
+			}.Concat(Enumerable.Range(0, 50).SelectMany(i => RankingRow("rankingPanel/loaded/rankingTable/scrollRect/viewport/root/slot_" + i))).Concat(RankingRow("rankingPanel/loaded/rankingTable/mySlot")).Concat(new[]
+			{
+				O("rankingPanel/loaded/rankingTable/rootNoTitleNoPlayer"), O("rankingPanel/loaded/rankingTable/rootNoTitlePlayer"),
+				O("rankingPanel/loaded/pricesTable/pricesRoot"), O("rankingPanel/loaded/pricesTableAlliance/pricesRootAlliance"),
+				O("rankingPanel/loaded/checkPricesButton", "UnityEngine.UI.Button"), O("rankingPanel/loaded/backToRankingButton", "UnityEngine.UI.Button"),
+				O("rankingPanel/allianceRankingScreen", "MyAllianceRankingScreen"),
+				O("rankingPanel", "RankingPanel"),
+			}).ToArray(), made =>
+			{
+				var ranking = Get<RankingPanel>(made);
+				ranking.slots = ranking.root.GetComponentsInChildren<RankingSlot>(true);
+				foreach (var slot in made.OfType<RankingSlot>()) slot.badges = slot.transform.Find("badges").GetComponentsInChildren<Image>(true);
+				ranking.scrollRect.viewport = (RectTransform)ranking.scrollRect.transform.Find("viewport");
+				ranking.scrollRect.content = (RectTransform)ranking.root;
+				ranking.PriceTabPrefab = PrizeSlot();
+				UnityEngine.Object.DestroyImmediate(ranking.currentToggle.gameObject); // set by Init
+				ranking.toggleHallOfFame.isOn = true;
+				foreach (var tab in new[] { ranking.toggleHallOfFame, ranking.toggleTournament, ranking.toggleAlliance })
+				{
+					tab.group = Get<ToggleGroup>(made);
+					tab.onValueChanged.AddPersistentListener(ranking, typeof(RankingPanel).GetMethod("ToggleChanged"));
+				}
+				Scenes.OnClick(ranking.checkPricesButton.gameObject, ranking.CheckPricesPressed);
+				Scenes.OnClick(ranking.backToRankingButton.gameObject, ranking.BackToRankingPressed);
 			}),
 			// The credits store: its own top bar, a tile a credits package (the real-money purchase), the current offer.
 			["Popups/PopupStore"] = () => Scenes.Prefab(new[] { O("PopupStore", "UnityEngine.RectTransform"), O("PopupStore/Scroll/content"), O("PopupStore/Scroll", "UnityEngine.UI.ScrollRect") }
