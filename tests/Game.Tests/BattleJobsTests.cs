@@ -95,6 +95,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheRankingsShowThePlayersByTrophiesAndThePrizes()
+		{
+			using (var game = InMainMenu())
+			{
+				const string panel = "Canvas/MainMenu/mainPanel/rankingPanel(Clone)/";
+				Game.Tap("ConnectionManager/topCanvas/TopBar/rankingbutton");
+				Assert.True(Game.RunUntil(() => Game.TextOf(panel + "loaded/rankingTable/scrollRect/viewport/root/slot_0/lblName") == "Ash Queen"));
+				Assert.Equal("Veteran", Game.TextOf(panel + "loaded/rankingTable/scrollRect/viewport/root/slot_1/lblName"));
+				Assert.Equal("Rust Baron", Game.TextOf(panel + "loaded/rankingTable/scrollRect/viewport/root/slot_2/lblName"));
+				Assert.Equal("620", Game.TextOf(panel + "loaded/rankingTable/mySlot/lblTrophies"));
+				Game.Tap(panel + "tabs/toggleTournament", 60);
+				Game.Tap(panel + "loaded/checkPricesButton");
+				Assert.Equal("1", Game.TextOf(panel + "loaded/pricesTable/pricesRoot/prize(Clone)/PositionTxt"));
+				Assert.Equal("100", Game.TextOf(panel + "loaded/pricesTable/pricesRoot/prize(Clone)/CreditsTxt"));
+			}
+		}
+
+		[Fact]
 		public void TheDefenseEditorPlacesADefenseAndSavesTheMap()
 		{
 			using (var game = InMainMenu())
