@@ -57,6 +57,8 @@ namespace UnityPlayer
 			new[] { C + "my", "MyAlliancePanel" },
 			new[] { C + "attackPopup/grid/memberSlot/lblRank", "UnityEngine.UI.Text", "Gradient" },
 			new[] { C + "attackPopup/grid/memberSlot", "AllianceWarMemberSlot" },
+			new[] { C + "attackPopup/scoutPointsPanel/buyButton", "UnityEngine.UI.Button", "PayCreditsButton" },
+			new[] { C + "attackPopup/scoutPointsPanel", "ScoutsPanel" },
 			new[] { C + "attackPopup", "AllianceWarAttackPopup" },
 			new[] { C + "btnHome", "UnityEngine.UI.Button" },
 			new[] { "Canvas/Alliance", "AllianceController", "MegaManagerAlliance" },
@@ -142,6 +144,7 @@ namespace UnityPlayer
 			Scenes.OnClick(member.btnScout.gameObject, member.ScoutPressed);
 			Scenes.OnClick(member.btnAttack.gameObject, member.AttackPressed);
 			Click(controller.attackPopup, "close", controller.attackPopup.Close);
+			Scenes.OnClick(controller.attackPopup.scoutPointsPanel.buyButton.gameObject, controller.attackPopup.scoutPointsPanel.BuyPressed);
 			member.gameObject.SetActive(false);
 		}
 	}
