@@ -43,7 +43,7 @@ namespace UnityPlayer
 				Scenes.OnClick(t.gameObject, t.TitanPressed);
 			}
 			foreach (var s in made.OfType<SelectedTitanIcon_NEW>()) Scenes.OnClick(s.gameObject, s.SelectedTitanPressed);
-			Scenes.OnClick(popup.attackButton, popup.AttackPressed);
+			Scenes.OnClick(popup.attackButton, popup.deployTitan ? popup.DeployPressed : popup.AttackPressed);
 			Scenes.OnClick(popup.autoBattleButton.gameObject, popup.AutobattlePressed);
 			Scenes.OnClick(popup.refillButton.gameObject, popup.RefillPressed);
 			Scenes.OnClick(popup.transform.Find("close").gameObject, popup.ClosePressed);

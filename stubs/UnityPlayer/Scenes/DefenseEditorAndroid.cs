@@ -23,6 +23,9 @@ namespace UnityPlayer
 			new[] { Bar, "DefensesBottomPanel" },
 			new[] { "Canvas/DefenseEditor/newOptionsPopup/close", "UnityEngine.UI.Button" },
 			new[] { "Canvas/DefenseEditor/newOptionsPopup", "NewOptionsDefensePopup" },
+			new[] { "Canvas/DefenseEditor/canvas3D", "UnityEngine.Canvas" },
+		}).Concat(BattleEditor.SelectTeam.Skip(1).Select(o => o.Select((x, i) => i == 0 ? "Canvas/DefenseEditor/canvas3D/" + x : x).ToArray())).Concat(new[] // the titan button's popup: a titan to deploy
+		{
 			new[] { "Canvas/DefenseEditor", "DefenseController", "DefenseEditorManager", "MegaManagerDefense" },
 		}).ToArray();
 
@@ -57,6 +60,7 @@ namespace UnityPlayer
 			objects.doors = Enumerable.Repeat(objects.objects[7], 4).ToArray();
 			Scenes.Get<EffectsManager>(made).slotFlash = Resources.Load<GameObject>("BattleEditor/slotFlash");
 			Scenes.Get<UIManager>(made).invalidDestinationPrefab = PlayerLoop.Asset(() => Label("invalidDestination", "UIInvalidDestinationPanelControl"));
+			Scenes.Get<UIManager>(made).skillsPanelTitans = Resources.Load<GameObject>("BattleEditor/skillsPanelTitans"); // over a deployed titan
 			// the editor's labels (the alliance's editor sets its own from these)
 			TurretsPerSlot = PlayerLoop.Asset(() => Label("turretsPerSlot", "UISlotTurretsControl"));
 			Bubble = PlayerLoop.Asset(() => Label("bubble", "UIBubbleDefenseControl"));
@@ -76,6 +80,12 @@ namespace UnityPlayer
 			}
 			bar.titanButtonControl = bar.transform.Find("titan").GetComponent<DefenseIconControl>();
 			bar.defenseIcons = made.OfType<DefenseIconControl>().Where(i => i.defenseName != null).ToList();
+			// The titans' popup waits closed; it deploys the one titan picked (its attack button is the deploy button), seen by the scene's camera.
+			var team = Scenes.Get<SelectTeamPopupControl_NEW>(made);
+			team.deployTitan = true;
+			team.transform.parent.GetComponent<Canvas>().worldCamera = Scenes.Get<Camera>(made);
+			BattleEditor.SelectTeamSetup(made);
+			team.gameObject.SetActive(false);
 			// The top bar's back button (the bar is the login scene's, kept): here it calls the editor's home, which saves the map.
 			var top = GameObject.Find("ConnectionManager/topCanvas/TopBar");
 			if (top.transform.Find("btnBack") == null)

@@ -65,8 +65,11 @@ public class DefensesBottomPanel : MonoBehaviour {
 	}
 
 	public void UpdateTitansNumber(bool initial) {
-		if (initial)
-			_titans = ObjectCreationManager.ALL_TITANS_ON_GRID.Count;
+		if (initial) {
+			_titans = 0; // the map's titans are its defenders (not attackers): those on the grid with a titan
+			foreach (GameObject g in ObjectCreationManager.ALL_OBJECTS_ON_GRID)
+				if (g.GetComponent<ObjectID>() != null && g.GetComponent<ObjectID>().titanClass != null) _titans++;
+		}
 		lblTitans.text = (_maxTitans - _titans).ToString();
 	}
 }
