@@ -86,10 +86,29 @@ namespace Game.Tests
 				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
 				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
 				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/attackButton", 200);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pvp_start\",\"defender\":1,\"map\":\"0/pvp2\"")));
 				Game.Tap("slot(Clone)/mesh", 60);
 				Retreat();
 				Assert.True(Game.RunUntil(() => game.Got("/pvp/result") && SceneManager.GetActiveScene().name == "MainMenuSceneAndroid"));
 				Assert.InRange(PlayerManager.Instance.player.trophies, 600, 619);
+			}
+		}
+
+		[Fact]
+		public void TheRankingsShowThePlayersByTrophiesAndThePrizes()
+		{
+			using (var game = InMainMenu())
+			{
+				const string panel = "Canvas/MainMenu/mainPanel/rankingPanel(Clone)/";
+				Game.Tap("ConnectionManager/topCanvas/TopBar/rankingbutton");
+				Assert.True(Game.RunUntil(() => Game.TextOf(panel + "loaded/rankingTable/scrollRect/viewport/root/slot_0/lblName") == "Ash Queen"));
+				Assert.Equal("Veteran", Game.TextOf(panel + "loaded/rankingTable/scrollRect/viewport/root/slot_1/lblName"));
+				Assert.Equal("Rust Baron", Game.TextOf(panel + "loaded/rankingTable/scrollRect/viewport/root/slot_2/lblName"));
+				Assert.Equal("620", Game.TextOf(panel + "loaded/rankingTable/mySlot/lblTrophies"));
+				Game.Tap(panel + "tabs/toggleTournament", 60);
+				Game.Tap(panel + "loaded/checkPricesButton");
+				Assert.Equal("1", Game.TextOf(panel + "loaded/pricesTable/pricesRoot/prize(Clone)/PositionTxt"));
+				Assert.Equal("100", Game.TextOf(panel + "loaded/pricesTable/pricesRoot/prize(Clone)/CreditsTxt"));
 			}
 		}
 
