@@ -198,6 +198,8 @@ namespace GameServer
 		{
 			if (msg.ContainsKey("pack"))
 			{
+				foreach (var cmd in (msg["cmds"] as JsonObject ?? new JsonObject()).Select(c => c.Value as JsonObject))
+					if ((string)cmd?["cmd"] == "message_send") lock (_lock) Gift(playerId, cmd);
 				return new JsonObject { ["status"] = "success", ["data"] = new JsonObject { ["pack"] = msg["pack"].GetValue<int>() } };
 			}
 			string channel = (string)msg["channel"], type = (string)msg["type"];

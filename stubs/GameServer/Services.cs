@@ -137,7 +137,7 @@ namespace GameServer
 					return Ok(new JsonObject { ["ranking"] = "ranking", ["trophies"] = Trophies(id), ["opponent"] = Opponent(id) });
 				}
 				case "POST /pvp/result":
-					return PvPResult(me, F("defender"), F("result") == "win");
+					return PvPResult(me, F("defender"), F("result") == "win", F("data"), F("titans"));
 				case "GET /pvp/log":
 					return Ok(new JsonObject { ["log"] = BattleLog(me), ["trophies"] = Trophies(me), ["ranking"] = "ranking" });
 				case "GET /pvp/ranking":
@@ -327,7 +327,7 @@ namespace GameServer
 		JsonArray BattleLog(string me) => Arr(Logs.Where(l => l["attacker"]["id"].ToString() == me || l["defender"]["id"].ToString() == me).Reverse().Take(Top).Select(l => l.DeepClone()));
 
 		// a fight's end: trophies by pvp.json's table, resources taken from the defender by pvp.json's level table, the log kept and sent to the defender
-		string PvPResult(string me, string defender, bool win)
+		string PvPResult(string me, string defender, bool win, string data = null, string titans = null)
 		{
 			if (defender == null || !_players.ContainsKey(defender)) return Err("no such defender");
 			int mine = Trophies(me), his = Trophies(defender);
@@ -353,7 +353,13 @@ namespace GameServer
 			Sub(St(me), "player")["trophies"] = mine + change;
 			Sub(dst, "player")["trophies"] = Math.Max(0, his - change);
 			string id = (Logs.Count + 1).ToString();
-			var log = new JsonObject { ["id"] = id, ["ts"] = Now, ["result"] = win ? "win" : "lose", ["attacker"] = Who(me), ["defender"] = Who(defender), ["trophies"] = new JsonObject { ["global"] = change }, ["stolen"] = new JsonObject { ["t"] = t, ["u"] = u } };
+			// the report the defender's battle log opens: the seed and level the attacker sent, its titans and power, what it took
+			var report = JsonNode.Parse(data ?? "{}").AsObject();
+			report["titans"] = JsonNode.Parse(titans ?? "[]");
+			report["stolen"] = new JsonObject { ["resources"] = new JsonObject { ["t"] = t, ["u"] = u }, ["pieces"] = new JsonObject(), ["artifacts"] = new JsonObject() };
+			var attacker = Who(me);
+			attacker["power"] = Int(report["total_power"]);
+			var log = new JsonObject { ["id"] = id, ["ts"] = Now, ["result"] = win ? "win" : "lose", ["attacker"] = attacker, ["defender"] = Who(defender), ["trophies"] = new JsonObject { ["global"] = change }, ["stolen"] = new JsonObject { ["t"] = t, ["u"] = u }, ["data"] = report };
 			Logs.Add(log);
 			Push(defender, "battle", "log", log.DeepClone());
 			return Ok(new JsonObject
@@ -431,17 +437,31 @@ namespace GameServer
 		}
 
 		// a message kept in the mailbox and sent to its recipients' WebSockets (a player, or every member of an alliance)
-		JsonObject Send(string from, string head, string to, string body, string text)
+		JsonObject Send(string from, string head, string to, string body, string text, JsonObject items = null)
 		{
 			var m = new JsonObject
 			{
 				["id"] = Messages.Count + 1, ["hash"] = (Messages.Count + 1).ToString(), ["head"] = head, ["body"] = body ?? "text", ["from"] = from, ["to"] = to,
-				["name"] = Name(from), ["icon"] = Icon(from), ["alliance"] = AllianceOf(from), ["text"] = text ?? "", ["ts"] = Now,
+				["name"] = Name(from), ["icon"] = Icon(from), ["text"] = text ?? "", ["ts"] = Now, ["state"] = StateId(from),
+				// an invite names the alliance to join; other messages the writer's alliance, as its slot's reply reads it
+				["alliance"] = body == "invite" ? AllianceOf(from) : new JsonObject { ["id"] = int.Parse(AllianceOf(from)) },
 			};
+			foreach (var kv in items ?? new JsonObject()) m[kv.Key] = kv.Value?.DeepClone();
 			Messages.Add(m);
 			foreach (string r in head == "p2a" ? Members(to).ToList() : new List<string> { to })
 				if (r != from) Push(r, "mailbox", head == "p2a" ? "alliance" : "player", m.DeepClone());
 			return m.DeepClone().AsObject();
+		}
+
+		// a member's gift (the message_send command): an item message with its resources, artifacts and the sender's pieces, for the receiver to claim
+		void Gift(string from, JsonObject cmd)
+		{
+			var pieces = new JsonArray();
+			foreach (var id in cmd["pieces"] as JsonArray ?? new JsonArray())
+				if (St(from)["pieces"]?[id.ToString()] is JsonObject p) { var piece = p.DeepClone().AsObject(); piece.Remove("titan"); pieces.Add(piece); }
+			var items = new JsonObject { ["resources"] = cmd["resources"]?.DeepClone() ?? new JsonObject(), ["artifacts"] = cmd["artifacts"]?.DeepClone() ?? new JsonObject(), ["pieces"] = pieces };
+			Send(from, "p2p", cmd["to"].ToString(), "item", Uri.UnescapeDataString((string)cmd["text"] ?? ""), items);
+			Store();
 		}
 
 		void Push(string playerId, string channel, string type, JsonNode data)

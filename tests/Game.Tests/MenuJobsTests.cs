@@ -209,5 +209,31 @@ namespace Game.Tests
 				Assert.True(game.Got("Hello from the veteran"));
 			}
 		}
+
+		[Fact]
+		public void APrivateMessageFoundByNameReachesThatPlayersInbox()
+		{
+			using (var game = InMainMenu())
+			{
+				const string center = "CanvasChat/messagesController/", popup = "CanvasPopups/canvas/PopupSendMessage(Clone)/";
+				Game.Tap("Canvas/MainMenu/btnMessages", 30);
+				Game.Tap(center + "tabs/searchToggle", 10);
+				UnityPlayer.Program.Execute("type " + center + "serachController/inputField Rust Baron", System.IO.TextWriter.Null);
+				Game.Tap(center + "serachController/btnSearch");
+				Assert.True(Game.RunUntil(() => Game.TextOf(popup + "playerObj/lblPlayerName") == "Rust Baron"));
+				UnityPlayer.Program.Execute("type " + popup + "messageField Want to trade?", System.IO.TextWriter.Null);
+				Game.Tap(popup + "btnSendItem");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("CanvasPopups/canvas/PopupAlert(Clone)") != null));
+				// the receiver's device: its saved player is Rust Baron's, whose inbox holds the message at the next login
+				UnityEngine.PlayerPrefs.SetString("userId", "1");
+				UnityEngine.PlayerPrefs.Save();
+				game.Start(null);
+				Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && Game.TextOf("TopBar/lblPlayerName") == "Rust Baron"));
+				Game.Tap("Canvas/MainMenu/btnMessages", 30);
+				Game.Tap(center + "tabs/privateToggle");
+				Assert.True(Game.RunUntil(() => Game.TextOf(center + "privateController/list/slot(Clone)/lblMessage") == "Want to trade?"));
+				Assert.Equal("Veteran", Game.TextOf(center + "privateController/list/slot(Clone)/lblPlayerName"));
+			}
+		}
 	}
 }

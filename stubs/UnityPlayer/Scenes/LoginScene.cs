@@ -51,6 +51,8 @@ namespace UnityPlayer
 			new[] { "SoundManager", "SoundManager" },
 			new[] { "CanvasChat/chatController/window/roomPanel", "RoomChatPanel" },
 			new[] { "CanvasChat/chatController/btnChat", "UnityEngine.UI.Button" },
+			new[] { "CanvasChat/chatController/window/globalButton", "UnityEngine.UI.Button" },
+			new[] { "CanvasChat/chatController/window/factionButton", "UnityEngine.UI.Button" },
 			new[] { "CanvasChat/chatController", "ChatController" },
 			new[] { "CanvasChat/messagesController", "MessagesController" },
 			new[] { "CanvasChat", "ChatManager" },
@@ -59,18 +61,19 @@ namespace UnityPlayer
 			new[] { "CanvasPopups/canvas/Blocker", "BlockerMessager" },
 			new[] { "CanvasPopups/canvas/popupDifferentAccounts", "PopupDifferentAccounts" },
 			new[] { "CanvasPopups", "PopupManager" },
-		}).ToArray();
+		}).Concat(MessageCenter.Objects).ToArray();
 
 		// The popups PopupManager loads by the paths its inspector holds (Popups/<field name without Ref>).
 		public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
 		{
 			["Popups/PopupAlert"] = new[] { new[] { "PopupAlert", "UnityEngine.RectTransform", "PopupAlert" } },
 			["Popups/PopupYesNo"] = new[] { new[] { "PopupYesNo", "UnityEngine.RectTransform", "PopupYesNo" }, new[] { "PopupYesNo/btnYes", "UnityEngine.UI.Button" }, new[] { "PopupYesNo/btnNo", "UnityEngine.UI.Button" } },
-		};
+		}.Concat(MessageCenter.Prefabs).ToDictionary(p => p.Key, p => p.Value);
 
 		// The yes/no popup's buttons, as its inspector sets them.
 		public static void PrefabSetup(string path, List<Component> made)
 		{
+			MessageCenter.PrefabSetup(path, made);
 			var yesNo = Scenes.Get<PopupYesNo>(made);
 			if (yesNo == null) return;
 			Scenes.OnClick(yesNo.transform.Find("btnYes").gameObject, yesNo.YesPressed);
@@ -107,14 +110,18 @@ namespace UnityPlayer
 			foreach (var go in new[] { tutorial.blocker, tutorial.blockerAcademy, tutorial.finger, tutorial.panscan, tutorial.pilotPopupControl.gameObject, tutorial.pilotPopupLowControl.gameObject,
 				tutorial.pilotPopupNewsControl.gameObject, tutorial.arrowControl.gameObject, tutorial.dragFingerControl.gameObject })
 				go.SetActive(false);
+			MessageCenter.Setup(made);
 			Scenes.Get<MessagesController>(made).gameObject.SetActive(false); // the messages window waits closed
 			// The chat: a button opens its window, whose room panel sends what is typed; a line shows the writer's icon, name, text and time.
 			var chat = Scenes.Get<ChatController>(made);
 			chat.window.SetActive(false);
 			Scenes.OnClick(chat.transform.Find("btnChat").gameObject, chat.MainPressed);
 			Scenes.OnClick(chat.roomPanel.btnSend.gameObject, chat.roomPanel.SendPressed);
+			Scenes.OnClick(chat.window.transform.Find("globalButton").gameObject, () => chat.RoomPressed(chat.globalRoomName)); // the room tabs
+			Scenes.OnClick(chat.factionButton.gameObject, () => chat.RoomPressed(chat.factionRoomName));
 			chat.roomPanel.ChatLinePrefab = PlayerLoop.Asset(() => Scenes.Prefab(new[] { new[] { "line", "UnityEngine.RectTransform" },
-				new[] { "line/playerIcon", "UnityEngine.UI.Button", "PlayerIconChat" }, new[] { "line", "ChatLine" } }));
+				new[] { "line/playerIcon", "UnityEngine.UI.Button", "PlayerIconChat" }, new[] { "line", "ChatLine" } },
+				line => Scenes.OnClick(Scenes.Get<PlayerIconChat>(line).gameObject, Scenes.Get<PlayerIconChat>(line).Pressed)));
 			// The goals popup: a tab a category (with its count of goals to claim), a close button, a row prefab (goal, progress, claim).
 			var goals = Scenes.Get<PopupAllGoalsControl>(made);
 			goals.gameObject.SetActive(false);

@@ -30,6 +30,8 @@ namespace UnityPlayer
 			new[] { "Canvas/MainMenu/timeBoxBar", "TimeBoxBar" },
 			new[] { "Canvas/MainMenu/videoAdsBar", "VideoAdsBar" },
 			new[] { "Canvas/MainMenu/boosterTimer", "BoosterTimer" },
+			new[] { "Canvas/MainMenu/btnMessages/rootAttacksBadge/attacksBadgeText", "UnityEngine.UI.Text" }, // the message center, with the count of defenses since
+			new[] { "Canvas/MainMenu/btnMessages", "UnityEngine.UI.Button" },
 			new[] { "Canvas/MainMenu", "MainMenuController" },
 		}).ToArray();
 
@@ -154,6 +156,7 @@ namespace UnityPlayer
 			Scenes.OnClick(academy.gameObject, academy.OpenBuildingInstant); // a plain building button opens its panel by the inspector's listener
 			Scenes.OnClick(menu.mainPanel.Find("battle").gameObject, menu.BattlePressed);
 			Scenes.OnClick(menu.mainPanel.Find("defense").gameObject, menu.LoadDefenseEditor); // the defense building opens the editor
+			Scenes.OnClick(menu.transform.Find("btnMessages").gameObject, menu.OpenMessageCenter);
 			foreach (var f in typeof(MainMenuController).GetFields().Where(f => f.FieldType == typeof(GameObjectHolder)))
 				((GameObjectHolder)f.GetValue(menu)).path = "MainMenu/" + f.Name.Replace("Ref", "").Replace("Prefab", "");
 		}
