@@ -107,12 +107,16 @@ namespace UnityPlayer
 		// "a/b#2/c": b#2 is the third active child of a named b (a prefab's copies share their name).
 		public static GameObject Find(string path)
 		{
-			var parts = path.Split('/');
-			int k = parts.TakeWhile(p => !p.Contains('#')).Count();
-			var go = GameObject.Find(string.Join("/", parts.Take(k)));
-			foreach (var s in parts.Skip(k).Select(p => p.Split('#')))
-				go = go?.transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == s[0] && g.activeInHierarchy).ElementAtOrDefault(s.Length > 1 ? int.Parse(s[1]) : 0);
-			return go != null && go.activeInHierarchy ? go : null;
+			var parts = path.Split('/').Select(p => p.Split('#')).ToArray();
+			// an active object of the first name, then below it the active child of each name (a closed copy may share it)
+			foreach (var root in PlayerLoop.AllObjects.Where(g => g.name == parts[0][0] && g.activeInHierarchy).ToList())
+			{
+				var go = root;
+				foreach (var s in parts.Skip(1))
+					go = go?.transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == s[0] && g.activeInHierarchy).ElementAtOrDefault(s.Length > 1 ? int.Parse(s[1]) : 0);
+				if (go != null) return go;
+			}
+			return null;
 		}
 
 		// A tap: a finger touches the object's screen position (a UI object's position is on the screen, else the main camera
