@@ -126,6 +126,10 @@ namespace Game.Tests
 				Assert.NotNull(UnityEngine.GameObject.Find("missile(Clone)"));
 				Game.Tap("ConnectionManager/topCanvas/TopBar/btnBack");
 				Assert.True(Game.RunUntil(() => game.Got("/player/map") && SceneManager.GetActiveScene().name == "MainMenuSceneAndroid"));
+				// the saved map holds the missile in the first slot's area (x 8 to 22, z 96 to 101)
+				var players = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(game.Data, "server", "players.json")));
+				var grid = System.Text.Json.Nodes.JsonNode.Parse((string)players[ConnectionManager.userID]["map"])["grid"].AsArray();
+				Assert.Contains(grid, d => (int)d["id"] == ObjectCreationManager.MISSILE_ID && (int)d["x"] >= 8 && (int)d["x"] < 23 && (int)d["z"] >= 96 && (int)d["z"] < 102);
 			}
 		}
 	}

@@ -90,8 +90,13 @@ namespace Game.Tests
 				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)", 10);
 				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/slot_1", 10); // a filled slot gives its piece back
 				Game.Tap("HANGAR(Clone)/fusion/piecesPanel/inventory/twoButtonsRoot/pieceCard(Clone)", 10);
+				var player = PlayerManager.Instance.player;
+				int pieces = player.titanParts.Count, titanium = player.GetTitanium();
+				uint xp = player.titans.Values.Aggregate(0u, (sum, t) => sum + t.xp);
 				Game.Tap("HANGAR(Clone)/fusion/fuseButton", 30);
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"fuser_fuse\"")));
+				Assert.Equal(pieces - 2, player.titanParts.Count); // the two materials fused away
+				Assert.True(player.titans.Values.Aggregate(0u, (sum, t) => sum + t.xp) > xp && player.GetTitanium() < titanium); // into the titan's xp, for the fuse's cost
 			}
 		}
 
@@ -206,8 +211,11 @@ namespace Game.Tests
 				Game.Tap("Canvas/MainMenu/mainPanel/forge", 30);
 				Game.Tap(box + "/SpecialForgeTutorialBattle03Free", 30);
 				Assert.Equal("754", Game.TextOf(box + "/boxContent/piece/pieceTable/armor/lblArmor")); // the package's body piece
+				int pieces = PlayerManager.Instance.player.titanParts.Count;
+				ObmelorRandomManager.Instance.seed = "14"; // the session's seed from which the first roll is a piece
 				Game.Tap(box + "/boxContent/tutorial_02_forge_package_id_claim", 30);
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"forge_package\"")));
+				Assert.True(PlayerManager.Instance.player.titanParts.Count > pieces); // the package's pieces are in the inventory
 			}
 		}
 
