@@ -318,8 +318,13 @@ namespace GameServer
 				case "POST /alliance/map/edit":
 				{
 					if (aid == "0") return Err("no alliance");
-					string hash = Hash(F("map") + F("titans"));
-					_world["maps"][hash] = new JsonObject { ["map"] = JsonNode.Parse(F("map") ?? "{}"), ["titans"] = JsonNode.Parse(F("titans") is string t && t != "" ? t : "{}") };
+					// titans: the editing's changes ({id, ref} placed, {id} taken away), applied to the titans of the alliance's stored map
+					var titans = (_world["maps"][(string)Alliances[aid]["map"] ?? ""]?["titans"] as JsonObject)?.DeepClone().AsObject() ?? new JsonObject();
+					foreach (var c in JsonNode.Parse(F("titans") is string t && t != "" ? t : "[]").AsArray())
+						if (c["ref"] != null) titans[Int(c["id"]) + "_ref"] = (string)c["ref"];
+						else { titans.Remove(Int(c["id"]) + "_ref"); titans.Remove(Int(c["id"]) + "_data"); }
+					string hash = Hash(F("map") + titans.ToJsonString());
+					_world["maps"][hash] = new JsonObject { ["map"] = JsonNode.Parse(F("map") ?? "{}"), ["titans"] = titans };
 					Alliances[aid]["map"] = hash;
 					return Ok(new JsonObject { ["hash"] = hash });
 				}
@@ -411,7 +416,7 @@ namespace GameServer
 			var players = new JsonObject();
 			for (int r = 1; r <= 4; r++) a["rank_" + r] = Arr(Members(aid).Where(m => Rank(m) == r).Select(m => (JsonNode)m));
 			foreach (string m in Members(aid))
-				players[m] = new JsonObject { ["alliance"] = int.Parse(aid), ["map"] = MapId(m), ["data"] = StateId(m), ["state"] = StateId(m), ["icon"] = Icon(m), ["name"] = Name(m), ["power"] = Power(m), ["trophies"] = Trophies(m), ["rank"] = Rank(m) };
+				players[m] = new JsonObject { ["alliance"] = int.Parse(aid), ["map"] = MapId(m), ["data"] = m, ["state"] = StateId(m), ["icon"] = Icon(m), ["name"] = Name(m), ["power"] = Power(m), ["trophies"] = Trophies(m), ["rank"] = Rank(m) };
 			a["war_map"] = Arr(Alliances.Select(kv => AllianceView(kv.Key)));
 			var war = new JsonObject { ["war"] = Int(_world["war"]["war"]), ["day"] = (Now - Int(_world["war"]["start"])) / 86400 };
 			return new JsonObject { ["alliance"] = a, ["players"] = players, ["wonder"] = int.Parse(WonderOwner()), ["war"] = war };

@@ -72,7 +72,7 @@ namespace UnityEngine
 			if (v is Events.UnityEventBase ev)
 			{
 				var r = (Events.UnityEventBase)Activator.CreateInstance(t, true);
-				foreach (var (target, m) in ev.persistent) r.AddPersistentListener(map.TryGetValue(target, out var mt) ? mt : target, m);
+				foreach (var (target, m, arg) in ev.persistent) r.AddPersistentListener(map.TryGetValue(target, out var mt) ? mt : target, m, arg is Object ao && map.TryGetValue(ao, out var ma) ? ma : arg);
 				return r;
 			}
 			if (depth > 7) return Skip;

@@ -10,16 +10,17 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		// Persistent listeners (an object and its method, as the inspector stores them); Instantiate points them at the copy's objects.
-		internal List<(Object target, MethodInfo method)> persistent = new List<(Object, MethodInfo)>();
+		// A listener may hold the inspector's argument (an int, a string, an object), passed in place of the event's own.
+		internal List<(Object target, MethodInfo method, object argument)> persistent = new List<(Object, MethodInfo, object)>();
 		public int GetPersistentEventCount() => persistent.Count;
-		public void AddPersistentListener(Object target, MethodInfo method) => persistent.Add((target, method));
+		public void AddPersistentListener(Object target, MethodInfo method, object argument = null) => persistent.Add((target, method, argument));
 		public abstract void RemoveAllListeners();
 
 		protected void InvokePersistent(params object[] args)
 		{
-			foreach (var (t, m) in persistent.ToArray())
+			foreach (var (t, m, a) in persistent.ToArray())
 				if (t)
-					try { m.Invoke(t, m.GetParameters().Length == 0 ? null : args); }
+					try { m.Invoke(t, m.GetParameters().Length == 0 ? null : a != null ? new[] { a } : args); }
 					catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException); }
 		}
 	}

@@ -76,7 +76,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Slider : Selectable
+	public class Slider : Selectable, IPointerDownHandler
 	{
 		public class SliderEvent : UnityEvent<float> { }
 		public SliderEvent onValueChanged = new SliderEvent();
@@ -85,6 +85,11 @@ namespace UnityEngine.UI
 		public float maxValue { get => max; set { max = value; this.value = v; } }
 		public float value { get => v; set { float c = Mathf.Clamp(value, min, max); if (c == v) return; v = c; onValueChanged.Invoke(c); } }
 		public float normalizedValue { get => max == min ? 0 : (v - min) / (max - min); set => this.value = min + (max - min) * value; }
+		// A press on the track moves the handle there, as Unity's does (left to right across the slider's rect).
+		public void OnPointerDown(PointerEventData eventData)
+		{
+			if (IsActive() && IsInteractable() && transform is RectTransform r && r.rect.width > 0) normalizedValue = Mathf.Clamp01(0.5f + (eventData.position.x - r.position.x) / r.rect.width);
+		}
 	}
 
 	public class InputField : Selectable
@@ -112,9 +117,11 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour
 	{
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public RectTransform content, viewport;
 		public Vector2 velocity, normalizedPosition;
-		public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-		public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
+		public float horizontalNormalizedPosition { get => normalizedPosition.x; set { normalizedPosition.x = value; onValueChanged.Invoke(normalizedPosition); } }
+		public float verticalNormalizedPosition { get => normalizedPosition.y; set { normalizedPosition.y = value; onValueChanged.Invoke(normalizedPosition); } }
 	}
 }
