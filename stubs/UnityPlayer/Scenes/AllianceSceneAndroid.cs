@@ -242,6 +242,7 @@ namespace UnityPlayer
 			var rankings = my.panelRankings;
 			rankings.barAlliancePrefab = Scenes.Get<AllianceRankingsGridBar>(made); // the row in the grid, copied an alliance
 			Scenes.OnClick(rankings.barAlliancePrefab.gameObject, rankings.barAlliancePrefab.Pressed);
+			rankings.barAlliancePrefab.places = new[] { "place1", "place2", "place3", "placeN" }.Select(n => { var g = new GameObject(n, typeof(RectTransform)); g.transform.SetParent(rankings.barAlliancePrefab.transform, false); return g; }).ToArray();
 			Click(rankings.allianceInfoPanel, "btnBack", rankings.BackPressed);
 			rankings.allianceInfoPanel.memberSlot.SetActive(false);
 
