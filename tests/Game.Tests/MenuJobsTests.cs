@@ -73,6 +73,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APlayerCreatesAnAllianceWithItsFlagForItsCost()
+		{
+			using (var game = InMainMenu())
+			{
+				const string create = "Canvas/Alliance/createFind/create/";
+				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
+				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/createButton") != null));
+				Game.Tap("Canvas/Alliance/createFind/createButton");
+				UnityPlayer.Program.Execute("type " + create + "mainPanel/nameInput Red Giants", System.IO.TextWriter.Null);
+				UnityPlayer.Program.Execute("type " + create + "mainPanel/mottoInput We stand tall", System.IO.TextWriter.Null);
+				Game.Tap(create + "mainPanel/changeFlag", 5);
+				Game.Tap(create + "flagPanel/flagPanelMain/flagSymbol/next", 5);
+				Game.Tap(create + "flagPanel/setFlag", 5);
+				Game.Tap(create + "mainPanel/createButton");
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"alliance_edit\"") && Game.TextOf("CanvasPopups/canvas/PopupAllianceCreated(Clone)/lblAllianceName") == "Red Giants"));
+				Assert.Equal(new[] { "3,200", "1,600" }, new[] { Game.TextOf("TopBar/lblTitanium"), Game.TextOf("TopBar/lblUranium") });
+				Assert.Equal("1_12_0_1_3_8", PlayerManager.Instance.player.allianceFlag.ToString());
+				Assert.Contains("\"name\":\"Red Giants\"", System.IO.File.ReadAllText(System.IO.Path.Combine(game.Data, "server", "world.json")));
+			}
+		}
+
+		[Fact]
 		public void AnAllianceAtWarShowsTheWarMap()
 		{
 			using (var game = InMainMenu())
