@@ -120,6 +120,35 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AWarWinOverAnotherAllianceMovesTheTrophiesAndGivesAFlag()
+		{
+			using (var game = InMainMenu())
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
+				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
+				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply", 60); // Iron Pact (1)
+				Game.Tap("Canvas/Alliance/my/tabs/wars", 60);
+				Assert.True(Game.RunUntil(() => Game.TextOf("Canvas/Alliance/my/panelWars/map/all/country1/lblName") == "Steel Horde"));
+				Game.Tap("Canvas/Alliance/my/panelWars/map/all/country1/btnAttack");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack") != null));
+				Game.Tap("Canvas/Alliance/attackPopup/grid/memberSlot(Clone)/btnAttack");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("BattleCanvas/pvpAttackButton") != null));
+				Game.Tap("BattleCanvas/pvpAttackButton", 10);
+				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
+				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
+				Game.Tap("BattleCanvas/canvas3D/PopupSelectTeam(Clone)/attackButton", 200);
+				Game.Tap("slot(Clone)/mesh", 60);
+				// the door falls to a blow as strong as its armor, as the titans' last hit ends it
+				var door = GridControl.instance.doorObject.GetComponent<StatsControl>();
+				door.PerformDamage(door.armor, false, null);
+				Assert.True(Game.RunUntil(() => game.Got("/pvp/result")));
+				Assert.True(Game.RunUntil(() => PlayerManager.Instance.player.trophies > 620));
+				Assert.Equal(1, (int)System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(game.Data, "server", "world.json")))["alliances"]["1"]["flags"]);
+			}
+		}
+
 		// The war at its wonder stage (5 days on), the wonder and the alliances' map held by alliance owner, in the server's world file;
 		// the game again on that world, the wars map's wonder tapped (its owner edits it, another alliance attacks it).
 		static void AtTheWonder(Game game, string owner)
