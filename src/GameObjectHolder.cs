@@ -3,5 +3,5 @@ using System;
 [Serializable]
 public class GameObjectHolder
 {
-	public string path;
+    public string path;
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 [Serializable]
 public class TextureHolder
 {
-	public string path;
+    public string path;
 
-	public Texture2D Texture { get { return GenericSingleton<CachingLoader>.Instance.Load<Texture2D>(path); } }
+    public Texture2D Texture { get { return GenericSingleton<CachingLoader>.Instance.Load<Texture2D>(path); } }
 }

@@ -1,7 +1,7 @@
 public class PVPTitanData
 {
-	public string pilot;
-	public string titanClass;
-	public int power;
-	public int medals;
+    public string pilot;
+    public string titanClass;
+    public int power;
+    public int medals;
 }

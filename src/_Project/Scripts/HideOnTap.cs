@@ -4,14 +4,14 @@ using UnityEngine;
 // Hides its object on the next tap and calls callback.
 public class HideOnTap : MonoBehaviour
 {
-	public Action callback;
+    public Action callback;
 
-	void Update()
-	{
-		if (Input.touchCount == 0 || Input.GetTouch(0).phase != TouchPhase.Began)
-			return;
-		gameObject.SetActive(false);
-		if (callback != null)
-			callback();
-	}
+    void Update()
+    {
+        if (Input.touchCount == 0 || Input.GetTouch(0).phase != TouchPhase.Began)
+            return;
+        gameObject.SetActive(false);
+        if (callback != null)
+            callback();
+    }
 }

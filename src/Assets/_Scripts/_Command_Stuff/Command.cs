@@ -2,8 +2,8 @@ using SimpleJSON;
 
 public abstract class Command
 {
-	public string id;
-	public int ts;
+    public string id;
+    public int ts;
 
-	public abstract JSONClass ToJSON();
+    public abstract JSONClass ToJSON();
 }

@@ -1,5 +1,5 @@
 // Where a battle was started from, as the analytics report it.
 public enum EBattleOrigin
 {
-	INTRO_VIDEO_SKIPPED
+    INTRO_VIDEO_SKIPPED
 }

@@ -1,4 +1,4 @@
 public static class UpdaterManager
 {
-	public const string METHOD_POST = "POST";
+    public const string METHOD_POST = "POST";
 }
