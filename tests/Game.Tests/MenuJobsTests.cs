@@ -113,16 +113,23 @@ namespace Game.Tests
 			}
 		}
 
+		// The alliance building opened, the player's profile made, the first alliance found (Iron Pact, 1) joined.
+		static void JoinIronPact()
+		{
+			Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
+			Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
+			Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
+			Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply", 60);
+		}
+
 		[Fact]
 		public void APlayerJoinsAnAllianceAndLeavesIt()
 		{
 			using (var game = InMainMenu())
 			{
-				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
-				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
-				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
-				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply");
+				JoinIronPact();
 				Assert.True(Game.RunUntil(() => game.Got("/alliance/join") && UnityPlayer.Program.Find("Canvas/Alliance/my/panelMy/btnLeaveAlliance") != null), string.Join(" ", game.Received()));
+				Assert.Equal(new[] { "Ash Queen", "Veteran" }, UnityEngine.Object.FindObjectsOfType<AllianceMemberSlot>().Select(m => m.lblName.text).Where(n => n != "").OrderBy(n => n)); // Iron Pact's members, the player among them (the invite slot has no name)
 				Game.Tap("Canvas/Alliance/my/panelMy/btnLeaveAlliance");
 				Game.Tap("CanvasPopups/canvas/PopupYesNo(Clone)/btnYes");
 				Assert.True(Game.RunUntil(() => game.Got("/alliance/leave")));
@@ -158,10 +165,7 @@ namespace Game.Tests
 			using (var game = InMainMenu())
 			{
 				const string map = "Canvas/Alliance/my/panelWars/map/all/";
-				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
-				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
-				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
-				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply");
+				JoinIronPact();
 				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/my/tabs/wars") != null));
 				Game.Tap("Canvas/Alliance/my/tabs/wars", 60);
 				Assert.True(Game.RunUntil(() => Game.TextOf(map + "country1/lblName") != null));
@@ -182,10 +186,7 @@ namespace Game.Tests
 		{
 			using (var game = InMainMenu())
 			{
-				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
-				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
-				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
-				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply", 60); // Iron Pact (1)
+				JoinIronPact();
 				Game.Tap("Canvas/Alliance/my/tabs/wars", 60);
 				Assert.True(Game.RunUntil(() => Game.TextOf("Canvas/Alliance/my/panelWars/map/all/country1/lblName") == "Steel Horde"));
 				Game.Tap("Canvas/Alliance/my/panelWars/map/all/country1/btnAttack");
@@ -233,10 +234,7 @@ namespace Game.Tests
 		{
 			using (var game = InMainMenu())
 			{
-				Game.Tap("Canvas/MainMenu/mainPanel/alliance", 10);
-				Game.Tap("CanvasPopups/canvas/PopupCreateProfile(Clone)/create");
-				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply") != null));
-				Game.Tap("Canvas/Alliance/createFind/find/grid/bar(Clone)/btbJoinOrApply", 60); // Iron Pact (1)
+				JoinIronPact();
 				AtTheWonder(game, "1");
 				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Canvas/LoadingPanel/panel") == null && UnityPlayer.Program.Find("Managers/mainRoot/slot(Clone)") != null)); // the doors open on the editor
 				Game.Tap("Canvas/DefenseEditor/bottomPanel/defenses/wall", 5);
