@@ -75,7 +75,7 @@ namespace UnityPlayer
 			["BattleEditor/shieldSphere"] = new[] { new[] { "shieldSphere", "UnityEngine.MeshRenderer" } },
 			["BattleEditor/empDurationText"] = new[] { new[] { "empDurationText", "UnityEngine.RectTransform", "UnityEngine.UI.Text", "UISkillDurationControl" } },
 			// A titan's order marks: the attack arrows over the target, the line it drags in the world.
-			["BattleEditor/attackArrow"] = new[] { new[] { "attackArrow", "UnityEngine.RectTransform", "UIAttackArrowControl" } },
+			["BattleEditor/attackArrow"] = new[] { new[] { "attackArrow", "UnityEngine.RectTransform", "UnityEngine.UI.Image", "UIAttackArrowControl" } },
 			["BattleEditor/attackMeeleArrow"] = new[] { new[] { "attackMeeleArrow/arrowRoot", "UnityEngine.RectTransform" }, new[] { "attackMeeleArrow", "UnityEngine.RectTransform", "UIAttackMeeleArrowControl" } },
 			["BattleEditor/lineForDragging"] = new[] { new[] { "lineForDragging", "UnityEngine.LineRenderer" } },
 			["BattleEditor/floatingDamageNumber"] = new[] { new[] { "floatingDamageNumber", "UnityEngine.RectTransform", "UnityEngine.UI.Text", "UIFloatingDamageNumberControl" } },
@@ -184,6 +184,8 @@ namespace UnityPlayer
 				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpCredits", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpUnlock", "FullUnlockCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpSpeedup", "FullSpeedUpCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpBuilding", "FullBuildingCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpForges/lvlUpForgeCard", "MapForgeReward" },
+				// the level-up's backdrop and glow, that fade in
+				new[] { "Managers/canvasVictory/bgLevelUp", "UnityEngine.CanvasGroup", "CanvasGroupFader" }, new[] { "Managers/canvasVictory/glowLevelUp", "UnityEngine.CanvasGroup", "CanvasGroupFader" },
 				// the way out: the map (or the menu after PvP), and again
 				new[] { "Managers/canvasVictory/homeButtonBase", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" },
 				new[] { "Managers/canvasVictory/tryAgain", "UnityEngine.UI.Button", "BaseOrMapEndScreenButton" } });
@@ -235,6 +237,8 @@ namespace UnityPlayer
 			bubble.arrows = Enumerable.Range(0, 4).Select(i => bubble.transform.Find("arrow" + i).gameObject).ToArray();
 			foreach (var b in buttons)
 			{
+				Object.Destroy(b.myTitan); // the button's titan, none until the battle gives it one
+				b.myTitan = null;
 				Scenes.OnClick(b.gameObject, b.OnClick);
 				// A titan button's small skill icons: a masked image each.
 				b.mySmallSkillsIcons = Enumerable.Range(0, 3).Select(i => Scenes.Prefab(new[] { new[] { "skillIcon" + i, "UnityEngine.RectTransform" },
@@ -247,6 +251,7 @@ namespace UnityPlayer
 				images.skills = Enumerable.Range(0, SkillType.Tremble + 1).Select(i => new SpriteHolder { name = "skills_" + i, path = "skills/" + i }).ToArray();
 			var end = Scenes.Get<EndSequenceManager>(made);
 			end.popupImproveArmy.SetActive(false); // the "improve your army" popup opens on a defeat's tap only
+			end.canvasVictory.SetActive(false); // the end screen, shown at the end
 			end.pilots = made.OfType<UINewEndScreenPilot>().ToArray();
 			end.titanPlaces = made.OfType<TitanPlaceEndScreen>().ToArray();
 			end.newSkills = made.OfType<NewSkillEndScreen>().ToArray();
