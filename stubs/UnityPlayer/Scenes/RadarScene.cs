@@ -36,6 +36,11 @@ namespace UnityPlayer
 			Scenes.OnClick(Child(pvp, "pvpPanel/refresh"), pvp.Refresh);
 			Scenes.OnClick(Child(pvp, "pvpPanel/close"), pvp.ClosePressed);
 			Scenes.OnClick(Scenes.Get<BattlePanelController>(made).btnCheckRankings.gameObject, Scenes.Get<BattlePanelController>(made).CheckRankingsPressed);
+			// The event panel: launch, rewards/ranking switch; a ranking slot's four badges (1st, 2nd, 3rd, the rest).
+			var events = Scenes.Get<PVEEventPanel>(made);
+			Scenes.OnClick(events.LaunchBtn.gameObject, events.OnLaunchEventButtonTouch);
+			Scenes.OnClick(events.LeftButtonTxt.gameObject, events.OnLeftButtonTouch);
+			events.PlayerSlot.BadgesArray = Enumerable.Range(1, 4).Select(i => Child(events.PlayerSlot, "badge" + i)).ToArray();
 		}
 
 		// A UI child the scene file holds at that path under a component's object.
@@ -92,6 +97,7 @@ namespace UnityPlayer
 				Scenes.OnClick(ad.transform.Find("yes").gameObject, ad.YesPressed);
 				Scenes.OnClick(ad.transform.Find("no").gameObject, ad.NoPressed);
 			}
+			if (path == "RadarScene/reward") Scenes.OnClick(Scenes.Get<MapForgeReward>(made).gameObject, Scenes.Get<MapForgeReward>(made).OnTouch); // a tap shows the reward's popup
 			if (path == "RadarScene/ruin") Scenes.Get<RuinInfo>(made).ruinNamePrefab = Resources.Load<GameObject>("RadarScene/ruinName");
 			if (path == "RadarScene/bossIcon") Scenes.Get<BossIcon>(made).icons = Scenes.Get<BossIcon>(made).lights = Enumerable.Range(1, 16).Select(i => new Sprite { name = "boss" + i }).ToArray();
 		}
@@ -116,6 +122,8 @@ namespace UnityPlayer
 			Scenes.OnClick(map.buttonSectorBack, () => map.ChangeSectorPressed(false));
 			Scenes.OnClick(map.transform.Find("home").gameObject, map.Home);
 			Scenes.OnClick(map.ruinLockedPopup, map.CloseLockedRuin);
+			map.ForgeRewardInfoPopup.gameObject.SetActive(false); // opened by a reward's tap, closed by a tap on its backdrop
+			Scenes.OnClick(map.ForgeRewardInfoPopup.FadeBg.gameObject, map.ForgeRewardInfoPopup.Close);
 			map.canvasesToTurnOff = new[] { map.rootRewards };
 			map.canvas3D.GetComponent<Canvas>().worldCamera = Scenes.Get<Camera>(made);
 		}
