@@ -46,7 +46,7 @@ namespace GameServer
 			// Each file by its hash; a language's texts stand in texts_{lang}.json.
 			foreach (string file in Directory.GetFiles(resourcesDir, "*.json"))
 			{
-				_configHashes[Path.GetFileNameWithoutExtension(file)] = Convert.ToHexString(SHA1.HashData(File.ReadAllBytes(file))).ToLowerInvariant();
+				_configHashes[Path.GetFileNameWithoutExtension(file)] = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(ConfigText(Path.GetFileNameWithoutExtension(file))))).ToLowerInvariant();
 			}
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
@@ -122,7 +122,17 @@ namespace GameServer
 		{
 			string hash = Path.GetFileNameWithoutExtension(path);
 			var kv = _configHashes.FirstOrDefault(c => c.Value == hash);
-			return kv.Key == null ? null : File.ReadAllText(Path.Combine(_resourcesDir, kv.Key + ".json"));
+			return kv.Key == null ? null : ConfigText(kv.Key);
+		}
+
+		// A game data file as served: with world.json's "pve_events_start" set, the PvE events' schedule (pve_events.json's const.start) begins then.
+		string ConfigText(string name)
+		{
+			string text = File.ReadAllText(Path.Combine(_resourcesDir, name + ".json"));
+			if (name != "pve_events" || _world["pve_events_start"] == null) return text;
+			var data = JsonNode.Parse(text);
+			data["const"]["start"] = Int(_world["pve_events_start"]);
+			return data.ToJsonString();
 		}
 
 		static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();

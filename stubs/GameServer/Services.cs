@@ -118,6 +118,9 @@ namespace GameServer
 					// player 0 holds the default maps (globals' PVP_DEFAULT_MAP_n: the game's ScenariosSaves/pvp(n+1))
 					return parts.Length == 2 && parts[0] == "0" && parts[1].StartsWith("map_") && int.TryParse(Path.GetFileNameWithoutExtension(parts[1]).Substring(4), out int n)
 						&& File.Exists(Path.Combine(_resourcesDir, "ScenariosSaves", "pvp" + (n + 1) + ".json")) ? File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", "pvp" + (n + 1) + ".json")) : parts.Length == 2 && _players.ContainsKey(parts[0]) && MapId(parts[0]) == Path.GetFileNameWithoutExtension(parts[1]) ? (string)_players[parts[0]]["map"] : null;
+				// /{map}.json: a level's layout (a PvE event's map), as the game's ScenariosSaves hold them
+				if (host.StartsWith("levels."))
+					return parts.Length == 1 && File.Exists(Path.Combine(_resourcesDir, "ScenariosSaves", parts[0])) ? File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", parts[0])) : null;
 				if (!host.StartsWith("tw-services.") || (!_players.ContainsKey(me) && path != "/client/migrate")) return null;
 				string r = Game(me, method + " " + path.TrimEnd('/'), form);
 				if (method != "GET") Store();
@@ -154,7 +157,7 @@ namespace GameServer
 					var board = _players.Select(kv => kv.Key).Where(id => Int(St(id)?["player"]?["pve_points"]) > 0).OrderByDescending(id => Int(St(id)["player"]["pve_points"])).ToList();
 					return Ok(new JsonObject
 					{
-						["position"] = board.IndexOf(me) < 0 ? -1 : board.IndexOf(me) + 1,
+						["position"] = board.IndexOf(me), // from 0, -1 when not ranked
 						["points"] = Int(St(me)["player"]?["pve_points"]),
 						["leaderboard"] = Arr(board.Take(Top).Select(id => (JsonNode)new JsonObject { ["player"] = int.Parse(id), ["icon"] = Icon(id), ["name"] = Name(id), ["power"] = Power(id), ["points"] = Int(St(id)["player"]["pve_points"]) })),
 					});
