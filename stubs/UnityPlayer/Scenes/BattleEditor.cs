@@ -179,7 +179,9 @@ namespace UnityPlayer
 				new[] { "Managers/canvasVictory/normalRewardTable/cardArtifact/FullArtifact/card", "UnityEngine.RectTransform", "ArtifactCard" },
 				new[] { "Managers/canvasVictory/normalRewardTable/cardArtifact/FullArtifact", "UnityEngine.RectTransform", "FullCardArtifact" },
 				new[] { "Managers/canvasVictory/textTrofiezWon", "UnityEngine.UI.Text", "UILocalization" },
-				// the level-up panel's cards: resources, unlocks, speedup, building, forge
+				// the level-up panel's cards: resources (each with its own card), unlocks, speedup, building, forge
+				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpUranium/card", "ResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpTitanium/card", "ResourcesCard" },
+				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpCredits/card", "ResourcesCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpUranium", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpTitanium", "FullResourcesCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpCredits", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpUnlock", "FullUnlockCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpSpeedup", "FullSpeedUpCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpBuilding", "FullBuildingCard" },
