@@ -208,6 +208,8 @@ namespace GameServer
 		{
 			if (msg.ContainsKey("pack"))
 			{
+				foreach (var c in msg["cmds"]?.AsObject() ?? new JsonObject())
+					if ((string)c.Value["cmd"] == "pve_event_end") EventResult(playerId, c.Value.AsObject());
 				return new JsonObject { ["status"] = "success", ["data"] = new JsonObject { ["pack"] = msg["pack"].GetValue<int>() } };
 			}
 			string channel = (string)msg["channel"], type = (string)msg["type"];

@@ -72,6 +72,23 @@ namespace GameServer
 		string StateId(string id) => Hash(St(id).ToJsonString());
 		IEnumerable<string> Members(string aid) => _players.Select(kv => kv.Key).Where(id => aid != "0" && AllianceOf(id) == aid);
 
+		// A PvE event's won battle (pve_event_end): the event ranking keeps the player's best points, reckoned as the end screen does them:
+		// the turrets destroyed, in % of the event map's (its grid but the door, id 7) x turrets_mult, times the seconds left x time_mult.
+		void EventResult(string me, JsonObject cmd)
+		{
+			if ((bool?)cmd["win"] != true) return;
+			var events = JsonNode.Parse(ConfigText("pve_events"));
+			var grid = JsonNode.Parse(File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", (string)events["events"][cmd["id"].ToString()]["map"] + ".json")))["grid"].AsArray();
+			int turrets = grid.Count(g => Int(g["id"]) != 7), destroyed = cmd["turrets"].AsObject().Sum(t => Int(t.Value));
+			int points = (int)Math.Round(Math.Round(turrets == 0 ? 100.0 : 100.0 * destroyed / turrets) * (double)events["const"]["turrets_mult"]) * (int)Math.Round(Int(cmd["time"]) * (double)events["const"]["time_mult"]);
+			lock (_lock)
+			{
+				var pd = Sub(St(me), "player");
+				if (points > Int(pd["pve_points"])) pd["pve_points"] = points;
+				Store();
+			}
+		}
+
 		static JsonArray Arr(IEnumerable<JsonNode> items)
 		{
 			var a = new JsonArray();
