@@ -73,6 +73,39 @@ namespace Game.Tests
 			}
 		}
 
+		// An event open (the server's schedule started an hour ago): its titan alone on the event's map, a turret and the door destroyed;
+		// the result posted, and the event ranking shows the player first with the points the end screen reckoned.
+		[Fact]
+		public void APvEEventIsFoughtAndItsPointsRankThePlayer()
+		{
+			using (var game = new Game("veteran.json"))
+			{
+				System.IO.File.WriteAllText(System.IO.Path.Combine(game.Data, "server", "world.json"), "{\"pve_events_start\":" + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3600) + "}");
+				game.Start("veteran.json");
+				Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && Game.TextOf("TopBar/lblPlayerName") == "Veteran"));
+				Game.RunUntil(() => false, 60);
+				Game.Tap("Canvas/MainMenu/mainPanel/battle", 10);
+				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/eventButton", 30);
+				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/LaunchBtn");
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_event_start\",\"id\":1") && IntroControl.instance == null && TitanSelectButtonsManager.instance.deployingTitan)); // the intro over, the titan to drop
+				Game.RunUntil(() => false, 30); // the camera back from the door
+				Game.Tap("slot(Clone)/mesh", 60);
+				Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+				Game.Tap("canon(Clone)/mesh", 300);
+				Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+				Game.Tap("door(Clone)/mesh");
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Managers/canvasVictory/collectButton") != null, 1200));
+				Assert.Contains(game.Received(), r => r.Contains("\"cmd\":\"pve_event_end\",\"id\":1") && r.Contains("\"turrets\":{\"canon\":1}") && r.Contains("\"win\":true"));
+				Game.Tap("Managers/canvasVictory/collectButton", 150);
+				string total = Game.TextOf("Managers/TotalPointsTxt"); // "Total N points"
+				Game.Tap("Managers/canvasVictory/collectButton");
+				const string slot = "Canvas/MainMenu/mainPanel/battlePanel(Clone)/EventPanelGO/PlayerSlot/";
+				Assert.True(Game.RunUntil(() => Game.TextOf(slot + "PointsTxt") != null));
+				Assert.Equal("1", Game.TextOf(slot + "RankingPositionTxt"));
+				Assert.Equal(total.Replace("Total ", ""), Game.TextOf(slot + "PointsTxt").Replace(",", ""));
+			}
+		}
+
 		[Fact]
 		public void APvPAttackPostsItsResultAndMovesTheTrophies()
 		{
