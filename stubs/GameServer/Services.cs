@@ -72,6 +72,23 @@ namespace GameServer
 		string StateId(string id) => Hash(St(id).ToJsonString());
 		IEnumerable<string> Members(string aid) => _players.Select(kv => kv.Key).Where(id => aid != "0" && AllianceOf(id) == aid);
 
+		// A PvE event's won battle (pve_event_end): the event ranking keeps the player's best points, reckoned as the end screen does them:
+		// the turrets destroyed, in % of the event map's (its grid but the door, id 7) x turrets_mult, times the seconds left x time_mult.
+		void EventResult(string me, JsonObject cmd)
+		{
+			if ((bool?)cmd["win"] != true) return;
+			var events = JsonNode.Parse(ConfigText("pve_events"));
+			var grid = JsonNode.Parse(File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", (string)events["events"][cmd["id"].ToString()]["map"] + ".json")))["grid"].AsArray();
+			int turrets = grid.Count(g => Int(g["id"]) != 7), destroyed = cmd["turrets"].AsObject().Sum(t => Int(t.Value));
+			int points = (int)Math.Round(Math.Round(turrets == 0 ? 100.0 : 100.0 * destroyed / turrets) * (double)events["const"]["turrets_mult"]) * (int)Math.Round(Int(cmd["time"]) * (double)events["const"]["time_mult"]);
+			lock (_lock)
+			{
+				var pd = Sub(St(me), "player");
+				if (points > Int(pd["pve_points"])) pd["pve_points"] = points;
+				Store();
+			}
+		}
+
 		static JsonArray Arr(IEnumerable<JsonNode> items)
 		{
 			var a = new JsonArray();
@@ -110,6 +127,9 @@ namespace GameServer
 				if (host.StartsWith("tw-player-maps."))
 					// player 0 holds the default maps (globals' PVP_DEFAULT_MAP_n: the game's ScenariosSaves/pvp(n+1))
 					return parts.Length == 2 && parts[0] == "0" && File.Exists(Path.Combine(_resourcesDir, "ScenariosSaves", parts[1])) ? File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", parts[1])) : parts.Length == 2 && _players.ContainsKey(parts[0]) && MapId(parts[0]) == Path.GetFileNameWithoutExtension(parts[1]) ? (string)_players[parts[0]]["map"] : null;
+				// /{map}.json: a level's layout (a PvE event's map), as the game's ScenariosSaves hold them
+				if (host.StartsWith("levels."))
+					return parts.Length == 1 && File.Exists(Path.Combine(_resourcesDir, "ScenariosSaves", parts[0])) ? File.ReadAllText(Path.Combine(_resourcesDir, "ScenariosSaves", parts[0])) : null;
 				if (!host.StartsWith("tw-services.") || (!_players.ContainsKey(me) && path != "/client/migrate")) return null;
 				string r = Game(me, method + " " + path.TrimEnd('/'), form);
 				if (method != "GET") Store();
@@ -146,7 +166,7 @@ namespace GameServer
 					var board = _players.Select(kv => kv.Key).Where(id => Int(St(id)?["player"]?["pve_points"]) > 0).OrderByDescending(id => Int(St(id)["player"]["pve_points"])).ToList();
 					return Ok(new JsonObject
 					{
-						["position"] = board.IndexOf(me) < 0 ? -1 : board.IndexOf(me) + 1,
+						["position"] = board.IndexOf(me), // from 0, -1 when not ranked
 						["points"] = Int(St(me)["player"]?["pve_points"]),
 						["leaderboard"] = Arr(board.Take(Top).Select(id => (JsonNode)new JsonObject { ["player"] = int.Parse(id), ["icon"] = Icon(id), ["name"] = Name(id), ["power"] = Power(id), ["points"] = Int(St(id)["player"]["pve_points"]) })),
 					});
