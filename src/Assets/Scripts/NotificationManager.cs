@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
 
-public abstract class NotificationManager : MonoBehaviour, IForegroundController
+public abstract class NotificationManager : MonoBehaviour, IForegroundController, IOnSceneLoadedObserver
 {
 	protected abstract void ScheduleNotification(string notificationStr, int remainingSeconds, int notificationId);
 	protected abstract void ShowNotification(string notificationStr, int notificationId);
@@ -38,6 +38,7 @@ public abstract class NotificationManager : MonoBehaviour, IForegroundController
     protected virtual void Start()
     {
         ApplicationPauseManager.Instance.Register(this);
+        OnSceneLoadedManager.Subscribe(this);
         _instance = this;
     }
 	

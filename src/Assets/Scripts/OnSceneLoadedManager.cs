@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public static class OnSceneLoadedManager
@@ -38,12 +36,5 @@ public static class OnSceneLoadedManager
 	{
 		foreach (IOnSceneLoadedObserver observer in _observers.ToArray())
 			observer.OnLevelWasLoadedEx(scene.name);
-		// the managers that are no observers get it as a message, as Unity's OnLevelWasLoaded was
-		foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
-		{
-			MethodInfo m = mb == null || mb is IOnSceneLoadedObserver ? null : mb.GetType().GetMethod("OnLevelWasLoadedEx", new[] { typeof(string) });
-			if (m != null)
-				m.Invoke(mb, new object[] { scene.name });
-		}
 	}
 }

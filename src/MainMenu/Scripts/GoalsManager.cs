@@ -576,7 +576,7 @@ public class GoalWinPVP : Goal
 
 #endregion
 
-public class GoalsManager : MonoBehaviour {
+public class GoalsManager : MonoBehaviour, IOnSceneLoadedObserver {
 	public PopupAllGoalsControl popupAllGoals;
 
 	public static GoalsManager instance;
@@ -603,6 +603,7 @@ public class GoalsManager : MonoBehaviour {
     void Awake()
 	{
 		instance = this;
+		OnSceneLoadedManager.Subscribe(this);
 	}
 
 	public void OnLevelWasLoadedEx(string loadedLevelName)

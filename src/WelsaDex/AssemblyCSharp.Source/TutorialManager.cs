@@ -7,7 +7,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public class TutorialManager : MonoBehaviour
+public class TutorialManager : MonoBehaviour, IOnSceneLoadedObserver
 {
     private const string SelectTitanButton01 = "select_titan_button_01";
     private const string RadarBattleButton = "radar_battle_button";
@@ -141,6 +141,7 @@ public class TutorialManager : MonoBehaviour
     private void Awake()
     {
         TutorialManager.instance = this;
+        OnSceneLoadedManager.Subscribe(this);
     }
 
     public short stepId

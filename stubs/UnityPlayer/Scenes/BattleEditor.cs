@@ -137,6 +137,9 @@ namespace UnityPlayer
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01", "UnityEngine.UI.Button", "UITitanSkillButton" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/skill_button02", "UnityEngine.UI.Button", "UITitanSkillButton" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/skill_button", "UnityEngine.UI.Button", "UITitanSkillButton" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01/ImageInitEffect", "UnityEngine.UI.Image" }, // a skill's press effect
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/skill_button02/ImageInitEffect", "UnityEngine.UI.Image" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/skill_button/ImageInitEffect", "UnityEngine.UI.Image" },
 			new[] { "BattleCanvas/titanButtons", "TitanSelectButtonsManager" },
 			new[] { "BattleCanvas/boosterTimer", "BoosterTimer" },
 			// Exit opens the pause popup: retreat (the battle is lost) or resume; the pause button.
@@ -231,6 +234,7 @@ namespace UnityPlayer
 			titanButtons.panelInfotoShow = null;
 			titanButtons.buttonsSkills = made.OfType<UITitanSkillButton>().Select(b => b.transform.parent.gameObject).ToArray();
 			foreach (var b in made.OfType<UITitanSkillButton>()) Scenes.OnClick(b.gameObject, b.OnClick);
+			foreach (var b in made.OfType<UITitanSkillButton>()) b.transform.Find("ImageInitEffect").gameObject.SetActive(false); // shown while a skill starts
 			var bubble = Scenes.Get<PilotBubbleControl>(made);
 			bubble.arrows = Enumerable.Range(0, 4).Select(i => bubble.transform.Find("arrow" + i).gameObject).ToArray();
 			foreach (var b in buttons)

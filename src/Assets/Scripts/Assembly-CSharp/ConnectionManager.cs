@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 using static CalvenoAnalytics;
 using UnityEngine.SceneManagement;
 
-public class ConnectionManager : MonoBehaviour, IForegroundController, IRemoteDataSubscriber {
+public class ConnectionManager : MonoBehaviour, IForegroundController, IRemoteDataSubscriber, IOnSceneLoadedObserver {
 
 	public ConnectionManager(){
 		_instance = this;
@@ -323,6 +323,7 @@ public class ConnectionManager : MonoBehaviour, IForegroundController, IRemoteDa
 
 	private void Awake()
 	{
+		OnSceneLoadedManager.Subscribe(this);
 		InitSettings();
 
 		//Check for crjes

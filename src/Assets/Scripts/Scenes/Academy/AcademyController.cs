@@ -40,6 +40,10 @@ public class AcademyController : MenuPanelController, IPilotsPanelReceiver
 			}
 		}
 		RefreshSkillsPanel();
+		if (!PlayerManager.Instance.player.contextTutorials.Contains(ContextTutorials.ACADEMY.ToString().ToLower()))
+		{
+			TutorialManager.instance.StartContextTutorial(ContextTutorials.ACADEMY);
+		}
 	}
 
 	public void SelectPilot(UINewAcademyPilot pilot)

@@ -4,7 +4,7 @@ using SimpleJSON;
 /// <summary>
 /// This class manages all the sounds in the game.
 /// </summary>
-public class SoundManager : MonoBehaviour
+public class SoundManager : MonoBehaviour, IOnSceneLoadedObserver
 {
     public SoundInfo[]
     MusicInfo;
@@ -62,6 +62,7 @@ public class SoundManager : MonoBehaviour
         }
         DontDestroyOnLoad(gameObject);
         instance = this;
+        OnSceneLoadedManager.Subscribe(this);
 
         //read the options
         if (PlayerPrefs.HasKey("options")){
