@@ -165,7 +165,7 @@ namespace UnityPlayer
 		static IEnumerable<string[]> EndScreen() =>
 			(from i in Enumerable.Range(0, 3)
 			from o in new[] { new[] { "Managers/canvasVictory/pilotsGrid/slot" + i + "/pilot", "UINewEndScreenPilot" },
-				new[] { "Managers/canvasVictory/titanPlaces/place" + i, "TitanPlaceEndScreen" }, new[] { "Managers/canvasVictory/newSkills/skill" + i, "NewSkillEndScreen" },
+				new[] { "Managers/canvasVictory/titanPlaces/place" + i, "TitanPlaceEndScreen" }, new[] { "Managers/canvasVictory/newSkills/skill" + i, "HideOnTap", "NewSkillEndScreen" },
 				new[] { "Managers/canvasVictory/rewardsPanel/piece" + i, "CardPiece" }, new[] { "Managers/canvasVictory/rewardsPanel/artifact" + i, "UIReward" } }
 			select o).Concat(new[] { new[] { "Managers/canvasVictory/collectButton", "UnityEngine.UI.Button" },
 				new[] { "Managers/canvasVictory/victoryBadge", "UnityEngine.RectTransform" }, // a win's badge, that pops up
