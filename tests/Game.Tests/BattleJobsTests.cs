@@ -77,7 +77,7 @@ namespace Game.Tests
 						Game.Tap("BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01", 30);
 						Assert.Equal(3, TutorialManager.instance.stepId);
 					}
-					while (!game.Got("\"cmd\":\"pve_end\",\"pve\":" + level))
+					for (int attack = 0; attack < 6 && !game.Got("\"cmd\":\"pve_end\",\"pve\":" + level); attack++)
 					{
 						Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
 						Game.Tap("doors/mesh", 300);

@@ -579,7 +579,6 @@ public class TutorialManager : MonoBehaviour, IOnSceneLoadedObserver
 
     private void ExecuteStepBattle(TutorialStep step)
     {
-        Debug.Log("XSTEP " + System.Environment.StackTrace);
         AnalyticsManager.Instance.BattleTutorial((int)this.activeBattleTutorial, (int)this._stepId,
           this._battleSteps[this.activeBattleTutorial].Count == (int)this._stepId);
         this.checkPointsManager.CheckForCheckPointAndRegister(this.activeBattleTutorial, (int)this._stepId);
@@ -686,7 +685,7 @@ public class TutorialManager : MonoBehaviour, IOnSceneLoadedObserver
 
     public void GoToNextStep(bool ommitNextButtonThrough)
     {
-        Debug.LogFormat("<color=cyan>GoToNextStep:GoToNextStep</color>" + System.Environment.StackTrace);
+        Debug.LogFormat("<color=cyan>GoToNextStep:GoToNextStep</color>");
 
         if (ommitNextButtonThrough == true)
             this._buttonThrough.onClick.RemoveAllListeners();
