@@ -82,7 +82,8 @@ namespace Game.Tests
 						Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
 						Game.Tap("doors/mesh", 300);
 					}
-					Game.Tap("Managers/canvasVictory/collectButton", 60);
+					Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Managers/canvasVictory/victoryBadge") != null, 1800));
+					Game.Tap("Managers/canvasVictory/collectButton", 90);
 					Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == (level == 2 ? "Well done. More rewards!" : "Victory!")));
 					Game.Tap(pilot, 30);
 					Game.Tap("Managers/canvasVictory/collectButton");
