@@ -82,7 +82,8 @@ namespace Game.Tests
 						Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
 						Game.Tap("doors/mesh", 300);
 					}
-					Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Managers/canvasVictory/victoryBadge") != null, 1800));
+					Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_end\",\"pve\":" + level), 1800));
+					Game.RunUntil(() => false, 300); // the end screen's titans walk out, then its rewards
 					Game.Tap("Managers/canvasVictory/collectButton", 90);
 					Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == (level == 2 ? "Well done. More rewards!" : "Victory!")));
 					Game.Tap(pilot, 30);
