@@ -52,24 +52,56 @@ namespace Game.Tests
 			}
 		}
 
+		// The map's next ruin attacked with the veteran's tank, dropped on the field.
+		static void IntoAMapBattle(Game game)
+		{
+			Game.Tap("Canvas/MainMenu/mainPanel/battle", 10);
+			Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/campaignButton", 10);
+			Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "RadarScene"));
+			Game.Tap("Canvas/Radar/speach", 60);
+			Game.Tap("Canvas/Radar/btnBattle", 10);
+			Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
+			Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
+			Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/attackButton", 10);
+			Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_start\"") && UnityPlayer.Program.Find("BattleCanvas/infoPanel/newDefensesPanel/ok") != null));
+			Game.Tap("BattleCanvas/infoPanel/newDefensesPanel/ok", 60);
+			Game.Tap("slot(Clone)/mesh", 60);
+		}
+
+		// A retreat costs half the titans' armor (globals' retreat_armor); the end screen shows the pilot's level from its xp.
 		[Fact]
 		public void ABattleOnTheMapIsFoughtAndLeft()
 		{
 			using (var game = InMainMenu())
 			{
-				Game.Tap("Canvas/MainMenu/mainPanel/battle", 10);
-				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/campaignButton", 10);
-				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "RadarScene"));
-				Game.Tap("Canvas/Radar/speach", 60);
-				Game.Tap("Canvas/Radar/btnBattle", 10);
-				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
-				Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/gridTitansFromHangar/Viewport/Grid/titan(Clone)", 5);
-				Game.Tap("Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/attackButton", 10);
-				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_start\"") && UnityPlayer.Program.Find("BattleCanvas/infoPanel/newDefensesPanel/ok") != null), SceneManager.GetActiveScene().name + " " + game.Got("\"cmd\":\"pve_start\"") + " " + (game.Exceptions.Count > 0 ? game.Exceptions[0].ToString() : ""));
-				Game.Tap("BattleCanvas/infoPanel/newDefensesPanel/ok", 60);
-				Game.Tap("slot(Clone)/mesh", 60);
-				Retreat();
+				IntoAMapBattle(game);
+				Game.Tap("BattleCanvas/buttonExit", 10);
+				Game.Tap("BattleCanvas/pausePopupRectTransform/retreat", 10);
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("Managers/canvasVictory/collectButton") != null));
+				Assert.Equal("14", Game.TextOf("Managers/canvasVictory/pilotsGrid/slot0/pilot/lblLevel"));
+				Assert.True(game.Got("\"retreat\":true,\"stats\":{\"1\":{\"armor\":1723,") && game.Got("\"titans\":{\"1\":862}"));
+				Game.Tap("Managers/canvasVictory/collectButton", 10);
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_end\"") && SceneManager.GetActiveScene().name == "RadarScene"));
+			}
+		}
+
+		// The tank's charge, aimed at the canon: the tank runs to it, and once there its button counts the cooldown down.
+		[Fact]
+		public void ATitansChargeRunsAndItsCooldownShows()
+		{
+			using (var game = InMainMenu())
+			{
+				IntoAMapBattle(game);
+				const string charge = "BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01";
+				Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+				Game.Tap(charge, 5);
+				Game.Tap("canon(Clone)/mesh");
+				Assert.True(Game.RunUntil(() => Game.TextOf(charge + "/myCoolDownText") != null, 600));
+				var skill = UnityPlayer.Program.Find(charge).GetComponent<UITitanSkillButton>().skill;
+				Assert.Equal("charge", skill.name);
+				Assert.InRange(int.Parse(Game.TextOf(charge + "/myCoolDownText")), (int)skill.coolDown - 1, (int)System.Math.Ceiling(skill.coolDown));
+				Assert.True(UnityEngine.Vector3.Distance(skill.sender.transform.position, UnityEngine.GameObject.Find("canon(Clone)").transform.position) < skill.range);
+				Assert.Empty(game.Exceptions);
 			}
 		}
 

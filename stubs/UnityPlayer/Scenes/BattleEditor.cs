@@ -80,6 +80,8 @@ namespace UnityPlayer
 			["BattleEditor/lineForDragging"] = new[] { new[] { "lineForDragging", "UnityEngine.LineRenderer" } },
 			["BattleEditor/floatingDamageNumber"] = new[] { new[] { "floatingDamageNumber", "UnityEngine.RectTransform", "UnityEngine.UI.Text", "UIFloatingDamageNumberControl" } },
 			["BattleEditor/slotFlash"] = new[] { new[] { "slotFlash/mesh02", "UnityEngine.MeshFilter", "UnityEngine.MeshRenderer" } },
+			// a skill's icon over its target or titan: the skill's image and the seconds it lasts
+			["BattleEditor/skillIcon"] = new[] { new[] { "skillIcon", "UnityEngine.RectTransform", "UISkillIconControl" }, new[] { "skillIcon/mySkillDurationControl", "UnityEngine.UI.Text", "UISkillDurationControl" } },
 			["BattleEditor/skillsPanelTitans"] = new[] { new[] { "skillsPanelTitans", "UnityEngine.RectTransform", "SkillsPanelOverTitansControl" } },
 			["BattleEditor/door"] = Defense("door").Append(new[] { "door", "DoorsControl" }).ToArray(),
 		}.Concat(Turrets.Select(t => new KeyValuePair<string, string[][]>("turrets/models/" + t, Defense(t))))
@@ -311,6 +313,7 @@ namespace UnityPlayer
 			ui2.selectTeamPopup = null;
 			ui2.skillsPanelTitans = Resources.Load<GameObject>("BattleEditor/skillsPanelTitans");
 			ui2.empDurationText = Resources.Load<GameObject>("BattleEditor/empDurationText");
+			Scenes.Get<SkillsManager>(made).skillIconPrefab = Resources.Load<GameObject>("BattleEditor/skillIcon");
 			ui2.attackArrow = ui2.attackArrowSmall = Resources.Load<GameObject>("BattleEditor/attackArrow");
 			ui2.attackMeeleArrow = Resources.Load<GameObject>("BattleEditor/attackMeeleArrow");
 			ui2.floatingDamageNumber = Resources.Load<GameObject>("BattleEditor/floatingDamageNumber");
