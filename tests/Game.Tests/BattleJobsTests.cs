@@ -23,7 +23,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTutorialsFirstBattleIsWonAndItsCheckpointSaved()
+		public void TheTutorialRunsFromItsFirstBattleToItsEnd()
 		{
 			using (var game = new Game("new_player.json"))
 			{
@@ -49,6 +49,64 @@ namespace Game.Tests
 				Game.Tap("doors/mesh");
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"checkpoint\",\"id\":1") && Game.TextOf(pilot + "/txtDL") == "Great win! Here are your rewards.", 1800));
 				Assert.Contains(game.Received(), r => r.Contains("\"cmd\":\"pve_end\"") && r.Contains("\"win\":true"));
+				// The base: the academy's own tutorial ends the pointer to it.
+				Game.Tap(pilot, 30);
+				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == "Let me show you: go to academy.", 1800));
+				Game.Tap("Canvas/MainMenu/mainPanel/academy", 30);
+				for (int tap = 0; tap < 3; tap++) Game.Tap(pilot, 10);
+				Assert.Contains("academy", PlayerManager.Instance.player.contextTutorials);
+				// Battles 2 and 3 from the map: each goes on in the base after its win, battle 2 to the forge's free box.
+				System.Action dialogs = () => { for (int tap = 0; tap < 3 && UnityPlayer.Program.Find(pilot) != null; tap++) Game.Tap(pilot, 10); };
+				for (int level = 2; level <= 3; level++)
+				{
+					Game.Tap("Canvas/MainMenu/mainPanel/battle", 30);
+					dialogs();
+					Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/campaignButton");
+					Assert.True(Game.RunUntil(() => UnityEngine.GameObject.Find("effectCurrentRuinPrefab(Clone)") != null, 300));
+					dialogs();
+					var ruin = UnityEngine.GameObject.Find("effectCurrentRuinPrefab(Clone)").transform.parent;
+					Game.Tap("Canvas/Radar/sectors/sector(Clone)/" + ruin.name + "/" + ruin.GetChild(0).name, 60);
+					Game.Tap("Canvas/Radar/btnBattle");
+					Assert.True(Game.RunUntil(() => TutorialManager.instance.activeBattleTutorial == level && Game.TextOf(pilot + "/txtDL") == (level == 2 ? "Let us try another colony." : "A tougher colony. Use your skills.")));
+					Game.Tap(pilot);
+					Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == (level == 2 ? "Break their doors!" : "Tap the skill button now!")));
+					Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+					Game.Tap("last_left_slot/mesh", 60);
+					if (level == 3)
+					{
+						Assert.Equal("Tap the skill button now!", Game.TextOf(pilot + "/txtDL"));
+						Game.Tap("BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01", 10);
+						Game.Tap("doors/mesh", 300); // the charge's target
+						Assert.Equal(3, TutorialManager.instance.stepId);
+					}
+					for (int attack = 0; attack < 6 && UnityPlayer.Program.Find("doors/mesh") != null; attack++)
+					{
+						Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+						Game.Tap("doors/mesh", 300);
+					}
+					Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_end\",\"pve\":" + level), 1800));
+					Game.RunUntil(() => false, 300); // the end screen's titans walk out, then its rewards
+					Game.Tap("Managers/canvasVictory/collectButton", 90);
+					Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == (level == 2 ? "Well done. More rewards!" : "Victory!")));
+					Game.Tap(pilot, 30);
+					const string collect = "Managers/canvasVictory/collectButton"; // a level-up's rewards, then back to the base (unless the dialog's tap went on)
+					for (int tap = 0; tap < 4 && MainMenuController.Instance == null; tap++)
+						if (Game.RunUntil(() => UnityPlayer.Program.Find(collect) != null || MainMenuController.Instance != null, 300) && MainMenuController.Instance == null) Game.Tap(collect);
+					Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && game.Got("\"cmd\":\"checkpoint\",\"id\":" + (level == 2 ? 3 : 5))));
+					Assert.Equal(level == 2 ? "The forge turns rewards into parts." : "You are ready, Commander.", Game.TextOf(pilot + "/txtDL"));
+					Game.Tap(pilot, 30);
+					if (level == 3) break; // the third win's xp raised the player to level 2
+					for (int tap = 0; tap < 3; tap++) Game.Tap("ConnectionManager/TutorialManager/canvas/blocker/Button", 60); // the forge, its free box, the box's claim
+					// The box's cards turn, a celebration for a new one, then the last dialog.
+					for (int wait = 0; wait < 20 && Game.TextOf(pilot + "/txtDL") != "New parts! Build more titans."; wait++)
+						if (UnityPlayer.Program.Find("fullscreenButton") != null) Game.Tap("fullscreenButton", 30); else Game.RunUntil(() => false, 30);
+					Game.Tap(pilot, 30);
+					Assert.Equal(0, TutorialManager.instance.activeBattleTutorial);
+					Assert.True(game.Got("\"cmd\":\"forge_package\",\"id\":1"));
+					Game.Tap("Canvas/MainMenu/renderCanvas/forge(Clone)/btnHome", 30);
+				}
+				Assert.True(game.Got("\"cmd\":\"player_levelup\""));
+				Assert.Equal(2, PlayerManager.Instance.player.Level);
 			}
 		}
 

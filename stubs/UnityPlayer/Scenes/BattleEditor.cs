@@ -188,7 +188,9 @@ namespace UnityPlayer
 				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpUranium/card", "ResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpTitanium/card", "ResourcesCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpCredits/card", "ResourcesCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpUranium", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpTitanium", "FullResourcesCard" },
-				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpCredits", "FullResourcesCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpUnlock", "FullUnlockCard" },
+				new[] { "Managers/canvasVictory/rootLvlUpResources/lvlUpCredits", "FullResourcesCard" },
+				new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpUnlock/card", "UnlockCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpSpeedup/card", "SpeedUpCard" },
+				new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpBuilding/card", "BuildingCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpUnlock", "FullUnlockCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpSpeedup", "FullSpeedUpCard" }, new[] { "Managers/canvasVictory/rootLvlUpRewards/lvlUpBuilding", "FullBuildingCard" },
 				new[] { "Managers/canvasVictory/rootLvlUpForges/lvlUpForgeCard", "MapForgeReward" },
 				// the level-up's backdrop and glow, that fade in
