@@ -30,6 +30,7 @@ namespace Game.Tests
 				const string pilot = "ConnectionManager/TutorialManager/canvas/pilotPopupControl";
 				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == "Let me show you: go to academy.", 1800));
 				for (int tap = 0; tap < 3; tap++) Game.Tap(pilot, 10);
+				Assert.Contains("go_to_academy", PlayerManager.Instance.player.contextTutorials);
 				Game.Tap("Canvas/MainMenu/mainPanel/battle", 30);
 				for (int tap = 0; tap < 3; tap++) Game.Tap(pilot, 10);
 				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/campaignButton");

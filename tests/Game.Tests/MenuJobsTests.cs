@@ -202,7 +202,7 @@ namespace Game.Tests
 				var door = GridControl.instance.doorObject.GetComponent<StatsControl>();
 				door.PerformDamage(door.armor, false, null);
 				Assert.True(Game.RunUntil(() => game.Got("/pvp/result")));
-				Assert.True(Game.RunUntil(() => PlayerManager.Instance.player.trophies > 620));
+				Assert.True(Game.RunUntil(() => PlayerManager.Instance.player.trophies > 620), "trophies " + PlayerManager.Instance.player.trophies + "; " + string.Join(" | ", game.Received().Where(r => r.Contains("pvp"))) + "; " + string.Join(" | ", game.Exceptions.Select(e => e.Message)));
 				Assert.Equal(1, (int)System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(game.Data, "server", "world.json")))["alliances"]["1"]["flags"]);
 			}
 		}

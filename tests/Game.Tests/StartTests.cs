@@ -18,16 +18,6 @@ namespace Game.Tests
 				Assert.False(string.IsNullOrEmpty(PlayerPrefs.GetString("userId")));
 				Assert.Contains(game.Received(), r => r.EndsWith("/tw/"));
 				Assert.Equal(1, PlayerManager.Instance.player.Level);
-				// The tutorial's first dialog shows, and taps on the pilot carry it to its end.
-				const string pilot = "ConnectionManager/TutorialManager/canvas/pilotPopupControl";
-				Assert.True(Game.RunUntil(() => Game.TextOf(pilot + "/txtDL") == "Let me show you: go to academy.", 1800));
-				var done = PlayerManager.Instance.player.contextTutorials;
-				for (int tap = 0; tap < 5 && !done.Contains("go_to_academy"); tap++)
-				{
-					UnityPlayer.Program.Click(pilot);
-					Game.RunUntil(() => false, 15);
-				}
-				Assert.Contains("go_to_academy", done);
 			}
 		}
 

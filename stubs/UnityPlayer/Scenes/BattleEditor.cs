@@ -142,6 +142,8 @@ namespace UnityPlayer
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/skill_button01/ImageInitEffect", "UnityEngine.UI.Image" }, // a skill's press effect
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/skill_button02/ImageInitEffect", "UnityEngine.UI.Image" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/skill_button/ImageInitEffect", "UnityEngine.UI.Image" },
+			// the "new skill" popup over a skill's button, shown when the battle's pilot has just unlocked it
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/NewSkill" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/NewSkill" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/NewSkill" },
 			new[] { "BattleCanvas/titanButtons", "TitanSelectButtonsManager" },
 			new[] { "BattleCanvas/boosterTimer", "BoosterTimer" },
 			// Exit opens the pause popup: retreat (the battle is lost) or resume; the pause button.
@@ -243,6 +245,7 @@ namespace UnityPlayer
 			titanButtons.buttonsSkills = made.OfType<UITitanSkillButton>().Select(b => b.transform.parent.gameObject).ToArray();
 			foreach (var b in made.OfType<UITitanSkillButton>()) Scenes.OnClick(b.gameObject, b.OnClick);
 			foreach (var b in made.OfType<UITitanSkillButton>()) b.transform.Find("ImageInitEffect").gameObject.SetActive(false); // shown while a skill starts
+			foreach (var b in titanButtons.buttonsSkills) b.transform.Find("NewSkill").gameObject.SetActive(false);
 			var bubble = Scenes.Get<PilotBubbleControl>(made);
 			bubble.arrows = Enumerable.Range(0, 4).Select(i => bubble.transform.Find("arrow" + i).gameObject).ToArray();
 			foreach (var b in buttons)
