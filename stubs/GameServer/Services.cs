@@ -256,6 +256,7 @@ namespace GameServer
 				{
 					string id = F("alliance") ?? "";
 					bool invited = Messages.Any(m => (string)m["body"] == "invite" && (string)m["to"] == me && (string)m["alliance"] == id);
+					if (id == aid) return Err("already a member");
 					if (!Alliances.ContainsKey(id) || !(bool)Alliances[id]["open"] && !invited) return Err("closed alliance");
 					Leave(me);
 					return Ok(Join(me, id, 4));

@@ -359,6 +359,7 @@ namespace Game.Tests
 				Game.Tap("options(Clone)/panelLanguage/btnSet");
 				Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && LocalizationManager.Instance.GetText("tid_options_user_id") == "Usuario id"));
 				Assert.Equal(2, game.Received().Count(r => r.Contains("login.game-backend.example")));
+				Assert.Empty(game.Exceptions);
 			}
 		}
 

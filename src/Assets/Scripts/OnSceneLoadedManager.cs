@@ -34,7 +34,7 @@ public static class OnSceneLoadedManager
 
     private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        foreach (IOnSceneLoadedObserver observer in _observers.ToArray())
-            observer.OnLevelWasLoadedEx(scene.name);
+        for (int i = 0; i < _observers.Count; i++)
+            _observers[i].OnLevelWasLoadedEx(scene.name);
     }
 }

@@ -143,7 +143,9 @@ namespace UnityPlayer
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/skill_button02/ImageInitEffect", "UnityEngine.UI.Image" },
 			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/skill_button/ImageInitEffect", "UnityEngine.UI.Image" },
 			// the "new skill" popup over a skill's button, shown when the battle's pilot has just unlocked it
-			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/NewSkill" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/NewSkill" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/NewSkill" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/NewSkill/SkillMask/SkillImage", "UnityEngine.UI.Image" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/NewSkill/name", "UnityEngine.UI.Text" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill0/NewSkill/description", "UnityEngine.UI.Text" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/NewSkill/SkillMask/SkillImage", "UnityEngine.UI.Image" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/NewSkill/name", "UnityEngine.UI.Text" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill1/NewSkill/description", "UnityEngine.UI.Text" },
+			new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/NewSkill/SkillMask/SkillImage", "UnityEngine.UI.Image" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/NewSkill/name", "UnityEngine.UI.Text" }, new[] { "BattleCanvas/titanButtons/skillsPanel/skill2/NewSkill/description", "UnityEngine.UI.Text" },
 			new[] { "BattleCanvas/titanButtons", "TitanSelectButtonsManager" },
 			new[] { "BattleCanvas/boosterTimer", "BoosterTimer" },
 			// Exit opens the pause popup: retreat (the battle is lost) or resume; the pause button.
@@ -265,6 +267,7 @@ namespace UnityPlayer
 			var end = Scenes.Get<EndSequenceManager>(made);
 			end.popupImproveArmy.SetActive(false); // the "improve your army" popup opens on a defeat's tap only
 			end.canvasVictory.SetActive(false); // the end screen, shown at the end
+			end.victoryBadge.SetActive(false); // a win's badge
 			end.pilots = made.OfType<UINewEndScreenPilot>().ToArray();
 			end.titanPlaces = made.OfType<TitanPlaceEndScreen>().ToArray();
 			end.newSkills = made.OfType<NewSkillEndScreen>().ToArray();

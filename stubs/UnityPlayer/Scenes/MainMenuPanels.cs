@@ -40,7 +40,7 @@ namespace UnityPlayer
 		{
 			O("box", "UnityEngine.RectTransform", "UnityEngine.UI.LayoutElement"),
 			O("box/lblFree", "UnityEngine.UI.Text", "UILocalization"),
-			O("box/lblTimer02", "UnityEngine.UI.Text"), O("box/timer/lblTimer", "UnityEngine.UI.Text"),
+			O("box/lblTimer02", "UnityEngine.UI.Text"), O("box/timer/lblTimer", "UnityEngine.UI.Text"), O("box/BadgeGO/BadgeTxt", "UnityEngine.UI.Text"),
 			O("box/boxContent/lblFree", "UnityEngine.UI.Text", "UILocalization"),
 			O("box/boxContent/piece/pieceTable/armor/lblArmor", "UnityEngine.UI.Text"), O("box/boxContent/piece/pieceTable/damage/lblDamage", "UnityEngine.UI.Text"),
 			O("box/boxContent/piece/pieceTable", "PieceTable"), O("box/boxContent/piece", "CardPiece"),

@@ -150,6 +150,7 @@ namespace UnityPlayer
 			camera.transform.position = new Vector3(0, 0, -10); // in front of the canvas, which it sees whole
 			var menu = Scenes.Get<MainMenuController>(made);
 			menu.buildingButtons = made.OfType<BuildingButton>().ToArray();
+			menu.rootAttacksBadge.gameObject.SetActive(false); // shown with the count of defenses since
 			foreach (var b in menu.buildingButtons)
 			{
 				b.Type = (BuildingType)System.Enum.Parse(typeof(BuildingType), b.name.ToUpper());
@@ -220,6 +221,8 @@ namespace UnityPlayer
 			foreach (var s in fusion.materialSlots) // a slot tapped gives its piece back: the inspector's listener, the slot its argument
 				s.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(fusion, ((System.Action<GameObject>)fusion.MaterialPressed).Method, s.gameObject);
 			fusion.inventory.PieceCardPrefab = Scenes.Prefab(Card("pieceCard/card").Prepend(O("pieceCard", "UnityEngine.RectTransform")).Append(O("pieceCard", "UnityEngine.UI.Button", "FullCardPiece")).ToArray());
+			Scenes.OnClick(fusion.inventory.btnNext.gameObject, fusion.inventory.NextPage);
+			Scenes.OnClick(fusion.inventory.btnPrev.gameObject, fusion.inventory.PrevPage);
 			Scenes.OnClick(fusion.fuseButton.gameObject, fusion.Fuse);
 			Scenes.OnClick(fusion.togglePieces, fusion.PiecesTogglePressed);
 			Scenes.OnClick(fusion.toggleArtifacts, fusion.ArtifactsTogglePressed);

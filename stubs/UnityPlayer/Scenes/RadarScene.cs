@@ -40,6 +40,9 @@ namespace UnityPlayer
 			var events = Scenes.Get<PVEEventPanel>(made);
 			Scenes.OnClick(events.LaunchBtn.gameObject, events.OnLaunchEventButtonTouch);
 			Scenes.OnClick(events.LeftButtonTxt.gameObject, events.OnLeftButtonTouch);
+			// The panel's own event name and description, in its view (the events card has texts of the same names).
+			events.EventNameTxt = Child(events, "EventPanelGO/EventNameTxt").AddComponent<Text>();
+			events.EventDescriptionTxt = Child(events, "EventPanelGO/EventDescriptionTxt").AddComponent<Text>();
 			events.PlayerSlot.BadgesArray = Enumerable.Range(1, 4).Select(i => Child(events.PlayerSlot, "badge" + i)).ToArray();
 		}
 

@@ -628,7 +628,7 @@ public class Player
 		ForgeBoxData f = GameDataManager.Instance.forgeBoxes[id];
 		int now = Utils.GetTimestamp();
 		show = f.duration <= 0 || (now >= f.start && now < f.start + f.duration);
-		shine = forge.HasFree(id);
+		shine = false; // locks the box (NewForgeController); forge.json names no level that locks a premium box
 	}
 	#endregion
 
