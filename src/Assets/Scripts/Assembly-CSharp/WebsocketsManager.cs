@@ -13,6 +13,7 @@ public static class WebsocketsManager
 		public WebSocket ws;
 		public Coroutine timer;
 		public int attempts;
+		public List<string> pending = new List<string>(); // sent while the socket still connects: sent once it opens
 	}
 
 	static Dictionary<string, Socket> _sockets = new Dictionary<string, Socket>();
@@ -103,6 +104,10 @@ public static class WebsocketsManager
 		{
 			s.ws.Send(message);
 		}
+		else if (s != null && s.ws != null)
+		{
+			s.pending.Add(message);
+		}
 	}
 
 	public static void Send(string url, JSONClass message)
@@ -148,6 +153,8 @@ public static class WebsocketsManager
 			s.attempts = 0;
 			if (_onOpened != null) _onOpened(url);
 			Each(s, sub => sub.OnOpen(w));
+			foreach (string m in s.pending) w.Send(m);
+			s.pending.Clear();
 		};
 		ws.OnMessage = (w, m) => {
 			if (s.ws == w && !Each(s, sub => sub.OnMessage(w, m)))
@@ -215,6 +222,7 @@ public static class WebsocketsManager
 	static void Drop(Socket s)
 	{
 		Stop(s);
+		s.pending.Clear();
 		if (s.ws != null)
 		{
 			WebSocket ws = s.ws;
