@@ -268,6 +268,7 @@ namespace UnityPlayer
 			end.popupImproveArmy.SetActive(false); // the "improve your army" popup opens on a defeat's tap only
 			end.canvasVictory.SetActive(false); // the end screen, shown at the end
 			end.victoryBadge.SetActive(false); // a win's badge
+			end.textTrofiezWon.gameObject.SetActive(false); // shown with its text (trophies won or lost) once the result is in
 			end.pilots = made.OfType<UINewEndScreenPilot>().ToArray();
 			end.titanPlaces = made.OfType<TitanPlaceEndScreen>().ToArray();
 			end.newSkills = made.OfType<NewSkillEndScreen>().ToArray();

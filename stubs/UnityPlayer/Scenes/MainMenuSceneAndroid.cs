@@ -15,7 +15,9 @@ namespace UnityPlayer
 			new[] { "Main Camera", "UnityEngine.Camera", "UnityEngine.AudioSource" },
 			new[] { "UICamera", "UnityEngine.Camera", "SetCameraController" },
 			new[] { "Canvas/MainMenu/mainPanel", "UnityEngine.CanvasGroup", "CanvasGroupFader" },
+			new[] { Buttons + "forge/BadgeGO/BadgeTxt", "UnityEngine.UI.Text" }, // the badge's number inside its badge
 			new[] { Buttons + "forge", "ForgeBuildingButton" },
+			new[] { Buttons + "hangar/BadgeGO/BadgeTxt", "UnityEngine.UI.Text" },
 			new[] { Buttons + "hangar", "HangarBuildingButton" },
 			new[] { Buttons + "defense", "BuildingButton" },
 			new[] { Buttons + "extractor_t", "BuildingButton" },
