@@ -52,6 +52,7 @@ public class PilotPopupControl : MonoBehaviour
 		unpfysu = unposue;
 		_typingEffectDelay = typingDelay;
 		StopCoroutine ("BlebLe");
+		StopCoroutine ("HideIt");
 		TutorialManager.instance.pilotPopupControl.GetComponent<RectTransform> ().anchoredPosition3D = Vector3.zero; // return back everything if it happen to be
 		StopCoroutine ("AnimateText");
 		_speachTextFull = LocalizationManager.Instance.GetText (speachTid);
@@ -66,7 +67,7 @@ public class PilotPopupControl : MonoBehaviour
 		this.callback = callback;
 		this.justTap = justTap;
 		if (justTap && unposue || hide_after_time)
-			StartCoroutine (HideIt ());
+			StartCoroutine ("HideIt");
         
        
 
