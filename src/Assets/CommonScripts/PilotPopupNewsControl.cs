@@ -17,6 +17,7 @@ public class PilotPopupNewsControl : MonoBehaviour
     private Vector2 initialPosPilot;
     private Vector2 initialPosTitle;
     private Vector2 initialPosText;
+    private UnityAction lastCallback;
 
     private void Awake ()
     {
@@ -65,6 +66,11 @@ public class PilotPopupNewsControl : MonoBehaviour
 			else 
 			{
 				myButton.onClick.RemoveListener (TutorialManager.instance.GoToNextStep);
+				if (lastCallback != null)
+				{
+					myButton.onClick.RemoveListener (lastCallback);
+				}
+				lastCallback = callback;
 				myButton.onClick.AddListener (callback);
 			}
         }
