@@ -350,7 +350,7 @@ public class SharedImagesManagerEx : MonoBehaviour
 
     public Sprite GetNewClassIcon( TitanClass tc )
     {
-        return classIcons[ ( int )tc ].Sprite;
+        return newClassIcons[ ( int )tc ].Sprite;
     }
 
     /// <summary>
