@@ -245,6 +245,9 @@ public class AllianceWarMapManager : MonoBehaviour {
 
         Debug.Log("GET LOCK: " + json.ToString());
 
+        allianceWithActionOnWonder = json["data"].AsObject["alliance"].AsInt;
+        wonderActionTS = json["data"].AsObject["ts"].AsInt + GameDataManager.Instance.allianceData.attackingTime + GameDataManager.Instance.allianceData.warsMarginTime;
+
         UpdateCountries();
 
     }
