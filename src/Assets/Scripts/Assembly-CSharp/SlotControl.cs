@@ -216,6 +216,7 @@ public class SlotControl : MonoBehaviour
         for (int c = 0; c < _lastUnRegisteredTiles.Count; c++)
         {
             int[] pair = _lastUnRegisteredTiles[c];
+            shouldUnregisterFromUnwakablesList = true;
             for (int i = 0; i < ObjectCreationManager.instance.slotsObjects.Count; i++)
             {
                 GameObject slotObject = ObjectCreationManager.instance.slotsObjects[i];
@@ -275,6 +276,7 @@ public class SlotControl : MonoBehaviour
         bool shouldUnregisterFromUnwakablesList = true;
         foreach (int[] pair in _lastUnRegisteredTiles)
         {
+            shouldUnregisterFromUnwakablesList = true;
             foreach (GameObject slotObject in ObjectCreationManager.instance.slotsObjects)
             {
                 if (slotObject != null)
