@@ -189,6 +189,7 @@ public static class WebsocketsManager
 
 	static void Lost(string url, Socket s, WebSocket ws, Exception e)
 	{
+		List<string> pending = new List<string>(s.pending);
 		Drop(s);
 		if (_paused)
 		{
@@ -196,6 +197,7 @@ public static class WebsocketsManager
 		}
 		if (_reconnect && s.attempts++ < _attempts)
 		{
+			s.pending.AddRange(pending);
 			s.timer = _startCoroutine(Retry(url, s));
 			return;
 		}
