@@ -95,7 +95,7 @@ public class CalvenoAnalytics : MonoBehaviour, IForegroundController
             }
 			else 
 			{
-				connectionManager.SendEvent(_currentPacket.Key, _currentPacket.Value, ParseResponse, ParseError);
+				requested = connectionManager.SendEvent(_currentPacket.Key, _currentPacket.Value, ParseResponse, ParseError);
 			}
 
 			if (!requested)
