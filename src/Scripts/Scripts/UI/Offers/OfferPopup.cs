@@ -61,6 +61,7 @@ public class OfferPopup : BasePopUp, IOfferUI
 
 	protected override void OnDestroyInternal()
 	{
+		CleanupTitan();
 		titanObj = null;
 		lblTimer = null;
 		imgCredits = null;

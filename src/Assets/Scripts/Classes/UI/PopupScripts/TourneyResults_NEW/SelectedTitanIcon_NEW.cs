@@ -48,6 +48,7 @@ public class SelectedTitanIcon_NEW : MonoBehaviour
 		titanPlace = null;
 		armorProgressBar = null;
 		closeBtn = null;
+		CleanupTitan();
 		titanObj = null;
 		_myTitan = null;
 		_myCorrespondingTitanSelectIcon = null;
