@@ -73,7 +73,7 @@ public class ConnectionManagerHelperBase
 			form.AddField("ranking", ranking);
 		}
 		form.AddField("data", dataObj.ToString());
-		form.AddField("titans", ConnectionManagerHelperBestHTTP.CreateTitansArray(titans));
+		form.AddField("titans", ConnectionManagerHelperBestHTTP.CreateTitansArray(titans).ToString());
 		form.AddField("stats", Utils.Titans.GetTitansStats(titans));
 	}
 
@@ -389,7 +389,7 @@ public class ConnectionManagerHelperBestHTTP : ConnectionManagerHelperBase, ICon
 	{
 		BestHTTP.HTTPRequest www = new BestHTTP.HTTPRequest(new Uri(string.Format(ConnectionManagerUtils.SecondaryJsonUriFormat, hash)), delegate(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
 		{
-			if (req.State == BestHTTP.HTTPRequestStates.Error)
+			if (req.State == BestHTTP.HTTPRequestStates.Error || resp == null)
 			{
 				PrintJsonError(req, json);
 				JSONDownloaded(json);
@@ -489,7 +489,7 @@ public class ConnectionManagerHelperWWW : ConnectionManagerHelperBase, IConnecti
 	private IEnumerator HTTPRequestPure(string url, string endpoint, JSONClass objGet, JSONClass objPost, Action<string> succesCallback, Action<string> errorCallback, bool skipLoginUrl = false)
 	{
 		string query;
-		string finalUrl = GenerateURLForHTTPGet(url, objGet, out query, skipLoginUrl);
+		string finalUrl = GenerateURLForHTTPGet(url + endpoint, objGet, out query, skipLoginUrl);
 
 		WWW www = new WWW(finalUrl);
 
@@ -512,7 +512,7 @@ public class ConnectionManagerHelperWWW : ConnectionManagerHelperBase, IConnecti
 
 	public void HTTPPostRequest(string salt, string url, string endpoint, JSONClass objGet, JSONClass objPost, bool encode, Action<string> successCallback, Action<string> errorCallback)
 	{
-		StartCoroutine(HTTPPostRequestPure(salt, url, objGet, objPost, encode, successCallback, errorCallback));
+		StartCoroutine(HTTPPostRequestPure(salt, url + endpoint, objGet, objPost, encode, successCallback, errorCallback));
 	}
 
 	private IEnumerator HTTPPostRequestPure(string salt, string url, JSONClass objGet, JSONClass objPost, bool encode, Action<string> successCallback, Action<string> errorCallback)
