@@ -29,7 +29,7 @@ public class BestHTTPLogic<T>:BaseHTTPLogic<T> where T:struct
 
         string errorStr = string.Empty;
         string dataResult = string.Empty;
-        if (req.State == BestHTTP.HTTPRequestStates.Error || (resp != null && resp.StatusCode >= ErrorFromStatusCode))
+        if (req.State == BestHTTP.HTTPRequestStates.Error || resp == null || resp.StatusCode >= ErrorFromStatusCode)
         {
             errorStr = "Request Finished with Error! " + (req.Exception != null ? (req.Exception.Message + "\n" + req.Exception.StackTrace) : (resp != null && resp.Message != null ? resp.Message : "No Exception"));
             Debug.LogError(string.Format("HTTPRequest failed: {0} {1}", _url, errorStr));
