@@ -583,11 +583,11 @@ public class SaveLoadManager
 			int id = int.Parse(node.Attributes[0].InnerText);
 			int posX = int.Parse(node.Attributes[1].InnerText);
 			int posZ = int.Parse(node.Attributes[2].InnerText);
-			float rotY = float.Parse(node.Attributes[3].InnerText);
+			float rotY = float.Parse(node.Attributes[3].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			float scale = 1f;
 			if (node.Attributes.Count > 4) 
 			{
-				scale = float.Parse(node.Attributes[4].InnerText);
+				scale = float.Parse(node.Attributes[4].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			GameObject obj = ObjectCreationManager.instance.CreateObstacle(id, posX + x, posZ + z, 0f, rotY, 0f, scale, scale, scale);
 			obj.transform.parent = slot.transform;

@@ -21,7 +21,7 @@ public class AutoBattleRollData
 	
 	public AutoBattleRollData(KeyValuePair<string,JSONNode> kp)
 	{
-		diff = float.Parse(kp.Key);
+		diff = float.Parse(kp.Key, System.Globalization.CultureInfo.InvariantCulture);
         
 		JSONClass obj = kp.Value.AsObject;
 		win = obj["win"].AsFloat;
