@@ -196,6 +196,11 @@ public class OptimizationManager : MonoBehaviour
                 if (avarageFps <= MINIMUM_FPS)
 				{
 					--detailsLevel;
+					sumFps = 0;
+					_tests = 0;
+					timeleft = updateInterval;
+					accum    = 0.0f;
+					frames   = 0;
 				}
              }
 		}
