@@ -121,13 +121,13 @@ public class MyAllianceScreen : MonoBehaviour
         switch (rank)
         {
             case 1:
-                return this.arr1.Count;
+                return this.playersRanks.FindAll(p => p.Value == 1).Count;
             case 2:
-                return this.arr2.Count;
+                return this.playersRanks.FindAll(p => p.Value == 2).Count;
             case 3:
-                return this.arr3.Count;
+                return this.playersRanks.FindAll(p => p.Value == 3).Count;
             case 4:
-                return this.arr4.Count;
+                return this.playersRanks.FindAll(p => p.Value == 4).Count;
             default:
                 return 0;
         }
