@@ -201,6 +201,8 @@ public class DefenseEditorManager : MonoBehaviour {
 								var rbz = Mathf.RoundToInt(gridGameObject.transform.position.z);
 
 								GridControl.instance.unregisterMeFromGrid(id, rbx, rbz, gridGameObject.GetComponent<StatsControl>());
+								ObjectCreationManager.ALL_OBJECTS_ON_GRID.Remove(gridGameObject);
+								ObjectCreationManager.ALL_TITANS_ON_GRID.Remove(objectID.myBattleObject);
 
 								GridControl.instance.uniqueIdsList.Remove(objectID.uniqueId);
 
@@ -288,7 +290,7 @@ public class DefenseEditorManager : MonoBehaviour {
 		}
 
 		private void OnScenarioRetrieved(bool success, string jsonStr) {
-			var json = JSONNode.Parse(jsonStr).AsObject;
+			var json = string.IsNullOrEmpty(jsonStr) ? null : JSONNode.Parse(jsonStr)?.AsObject;
 
 			success &= json != null && json.ContainsKey("status") && json["status"].Value == "success" && json.ContainsKey("data") && !string.IsNullOrEmpty(json["data"].Value);
 
