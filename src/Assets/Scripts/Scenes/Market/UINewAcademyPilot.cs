@@ -27,7 +27,7 @@ public class UINewAcademyPilot : MonoBehaviour
             if (BadgeGrp == null) return;
 
             string txt = value.ToString();
-            if (txt == BadgeTxt.text) return;	// already set.
+            if (txt == BadgeTxt.text && BadgeGrp.activeSelf == (value > 0)) return;	// already set.
 
             bool b = value > 0;
             BadgeGrp.SetActive(b);
