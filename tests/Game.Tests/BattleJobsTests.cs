@@ -144,6 +144,31 @@ namespace Game.Tests
 			}
 		}
 
+		// An auto battle on the first ruin, won before: it fights itself, and the map opens again after it.
+		[Fact]
+		public void AnAutoBattleOnTheFirstRuinReturnsToTheMap()
+		{
+			using (var game = InMainMenu())
+			{
+				const string team = "Canvas/Radar/canvas3D/PopupSelectTeam(Clone)/", collect = "Managers/canvasVictory/collectButton";
+				Game.Tap("Canvas/MainMenu/mainPanel/battle", 10);
+				Game.Tap("Canvas/MainMenu/mainPanel/battlePanel(Clone)/campaignButton", 10);
+				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "RadarScene"));
+				Game.Tap("Canvas/Radar/speach", 30);
+				Game.Tap("Canvas/Radar/buttonSectorBack", 60);
+				Game.Tap("Canvas/Radar/sectors/sector(Clone)/place0/ruin_01/medal", 60);
+				Game.Tap("Canvas/Radar/btnBattle", 10);
+				Game.Tap("CanvasPopups/canvas/PopupVideoAdsBooster(Clone)/no", 10);
+				Game.Tap(team + "gridTitansFromHangar/Viewport/Grid/titan", 10);
+				Game.Tap(team + "autoBattle/autoBattleButton", 60);
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"pve_autobattle\",\"pve\":1,") && UnityPlayer.Program.Find(collect) != null));
+				for (int tap = 0; tap < 3 && SceneManager.GetActiveScene().name != "RadarScene"; tap++)
+					if (Game.RunUntil(() => UnityPlayer.Program.Find(collect) != null || SceneManager.GetActiveScene().name == "RadarScene", 300) && SceneManager.GetActiveScene().name != "RadarScene") Game.Tap(collect, 60);
+				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "RadarScene" && UnityPlayer.Program.Find("Canvas/Radar/btnBattle") != null));
+				Assert.Empty(game.Exceptions);
+			}
+		}
+
 		// The tank's charge, aimed at the canon: the tank runs to it, and once there its button counts the cooldown down.
 		[Fact]
 		public void ATitansChargeRunsAndItsCooldownShows()

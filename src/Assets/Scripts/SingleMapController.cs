@@ -649,7 +649,7 @@ public class SingleMapController : MenuPanelController
 
         if (GlobalVariables.AUTOBATTLE && GlobalVariables.ruinLevelGenerationData != null)
         {
-            currentSelectedRuin = ruins[GlobalVariables.ruinLevelGenerationData.levelId - 2];
+            currentSelectedRuin = GlobalVariables.ruinLevelGenerationData.levelId > 1 ? ruins[GlobalVariables.ruinLevelGenerationData.levelId - 2] : null;
         }
 
         int initialSecterLoaded = 1;
