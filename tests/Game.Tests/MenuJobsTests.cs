@@ -299,6 +299,9 @@ namespace Game.Tests
 				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"timebox_claim\",\"id\":1")));
 				Assert.Equal(270, player.GetCredits());
 				Assert.Equal(before + 1, items());
+				const string celebration = "CanvasPopups/canvas/PopupPieceCelebration(Clone)/fullscreenButton"; // a new or better piece is shown first
+				Assert.True(Game.RunUntil(() => Game.TextOf(box + "/lblAmount") == "2/5" || UnityEngine.GameObject.Find(celebration) != null));
+				if (UnityEngine.GameObject.Find(celebration) != null) Game.Tap(celebration, 60);
 				Assert.Equal("2/5", Game.TextOf(box + "/lblAmount")); // one element of time_box.json's five was claimed already
 			}
 		}

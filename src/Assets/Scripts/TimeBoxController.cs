@@ -262,6 +262,7 @@ public class TimeBoxController : MonoBehaviour {
 			bool deserialization = true;
 
 			PieceCelebrationData celebrationData = PlayerManager.Instance.player.AddTitanPart (piece, ref deserialization);
+			this.pieceCelebrationData = celebrationData;
 
 			CommandManager.Instance.SendTimeBoxClaimCommand (data.key, piece);
 		}
