@@ -278,7 +278,7 @@ public static class Utils
 
 	public static string GetTitanUri(TitanCollectionData data)
 	{
-		return string.Format("titans/{0}_{1}_{2}_{3}", data.titanClass, data.category, data.modification, data.attackType).ToLower();
+		return string.Format("titans/{0}_{1}_{2}_{3}", data.titanClass, data.category, data.modification, data.attackType).ToLowerInvariant();
 	}
 
 	public static void InstantiateTitan(GameObject parent, TitanCollectionData data, out GameObject titan, out string uri, string key = "", string tag = null, bool registerTag = true, bool deallocateAssets = false)
