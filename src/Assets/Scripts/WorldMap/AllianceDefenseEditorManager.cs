@@ -163,7 +163,9 @@ public class AllianceDefenseEditorManager : MonoBehaviour
     void DidntGetMap(string msg)
     {
         Debug.Log(msg.ToString());
-        CallbackWhenFinishedDownloadingScenario(false, new JSONClass());
+        UILoadingPanelControl.instance.waitBeforeCallback = 0f;
+        UILoadingPanelControl.instance.callback = MegaManagerAllianceDefense.instance.Quit;
+        UILoadingPanelControl.instance.showHide(true);
     }
 
     void CallbackWhenFinishedDownloadingScenario(bool v, JSONClass map)
