@@ -105,6 +105,8 @@ public class PanelTitansStatsControl : MonoBehaviour
 
   public void updatePosition()
   {
+    if (!(bool) ((Object) this._currentTitan))
+      return;
     this._rectTransform.anchoredPosition3D = Tools.GetScreenPositionFromWorldPosition(this._currentTitan.position, 0.0f) + this._addPosition;
   }
 }
