@@ -357,7 +357,7 @@ public class TitansPilotComponent : MonoBehaviour, IObserverWK
             InitSkillButtonClickEffect(skill);
         }
 
-        if (skill.type == 10 || skill.type == 15)
+        if ((skill.type == 10 || skill.type == 15) && MoveAndSelectComponent.SELECTED_OBJECT != null)
         {
             MoveAndSelectComponent.SELECTED_OBJECT.moveAndSelectComponent.myCollider.enabled = false;
         }
@@ -474,7 +474,8 @@ public class TitansPilotComponent : MonoBehaviour, IObserverWK
         {
             _CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.RemoveThisSkill();
         }
-        if (_CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 10 || _CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 15)
+        if (MoveAndSelectComponent.SELECTED_OBJECT != null &&
+            (_CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 10 || _CURRENT_TITAN_AND_HIS_BUTTON.titanSkill.type == 15))
         {
             MoveAndSelectComponent.SELECTED_OBJECT.moveAndSelectComponent.myCollider.enabled = false;
         }
