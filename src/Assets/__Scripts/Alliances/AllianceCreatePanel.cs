@@ -296,6 +296,7 @@ public class AllianceCreatePanel : MonoBehaviour
         {
             PopupManager.Instance.ShowPopupNoResources(gold, black, CreatePressed);
             SoundManager.instance.PlayClick(ButtonClicks.ERROR);
+            controller.blocker.gameObject.SetActive(false);
             return;
         }
         controller.blocker.gameObject.SetActive(true);
@@ -373,8 +374,9 @@ public class AllianceCreatePanel : MonoBehaviour
         Debug.Log(msg);
         if (!String.IsNullOrEmpty(msg))
         {
-            var j = JSON.Parse(msg).AsObject;
-            if (j.ContainsKey("data"))
+            var js = JSON.Parse(msg);
+            var j = js != null ? js.AsObject : null;
+            if (j != null && j.ContainsKey("data"))
             {
                 if (j["data"].AsObject.ContainsKey("unique") && j["data"].AsObject["unique"].AsBool == false)
                 {
