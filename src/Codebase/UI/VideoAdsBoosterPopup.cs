@@ -106,7 +106,7 @@ public class VideoAdsBoosterPopup : BasePopUp {
 	private void OnAdFinished() {
 
 		int now 		= Utils.GetTimestamp() + GameDataManager.Instance.videoAdsConsts["booster_time"].AsInt;
-		string ts 		= now.ToString();
+		string ts 		= firstTime ? now.ToString() : PlayerManager.Instance.player.damageBoost.end.ToString();
 		string idStr	= kBoosterId.ToString();
 
 		// Build json
