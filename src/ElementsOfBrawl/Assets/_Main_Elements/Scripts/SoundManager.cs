@@ -124,11 +124,19 @@ public class SoundManager : MonoBehaviour, IOnSceneLoadedObserver
     public void PauseMusic()
     {
         AudioSource.volume *= 0.3f;
+        if (_currentMusicObject != null)
+        {
+            _currentMusicObject.GetComponent<AudioSource>().volume *= 0.3f;
+        }
     }
 
     public void PlayAgainMusic()
     {
         AudioSource.volume = initialMusicVolume* _musicMultiplier;
+        if (_currentMusicObject != null)
+        {
+            _currentMusicObject.GetComponent<AudioSource>().volume = initialMusicVolume * _musicMultiplier;
+        }
     }
 
     public void PlayMusic(AudioSource aSource, Music mid, bool loop)
@@ -155,7 +163,7 @@ public class SoundManager : MonoBehaviour, IOnSceneLoadedObserver
 
     void Update()
     {
-       _countTimeTonextClick -= Time.deltaTime;
+       _countTimeTonextClick -= Time.unscaledDeltaTime;
 
 
     }
@@ -238,7 +246,7 @@ public class SoundManager : MonoBehaviour, IOnSceneLoadedObserver
         if (!loop && info.Clip != null)
         {
     		var dest = audio.gameObject.AddComponent<DestroyAfterSeconds>();
-			dest.destroyAfterSeconds = info.Clip.length/pitch;
+			dest.destroyAfterSeconds = info.Clip.length/(pitch * speed);
 			dest.useRealSeconds = true;
         }
 		else if(info.Clip == null){
