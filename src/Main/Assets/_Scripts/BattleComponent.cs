@@ -1207,7 +1207,9 @@ public class BattleComponent : MonoBehaviour {
                 }
             }       
         }
-        objs.Add(tempObject);
+        if (tempObject != null) {
+            objs.Add(tempObject);
+        }
 
         if (objs.Count > 0) {
             UIManager.instance.CreateAttackArrowsForListOfObjects(objs);
