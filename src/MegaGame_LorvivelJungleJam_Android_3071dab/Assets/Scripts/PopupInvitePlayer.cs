@@ -92,7 +92,7 @@ public class PopupInvitePlayer : MonoBehaviour
         Debug.Log(json.ToString());
         PopupManager.Instance.HideBlocker();
 
-        if (json["data"].AsObject["id"].Value != null && json["data"].AsObject["id"].Value != ConnectionManager.userID)
+        if (!string.IsNullOrEmpty(json["data"].AsObject["id"].Value) && json["data"].AsObject["id"].Value != ConnectionManager.userID)
         {
             SendInviteMsg(json["data"].AsObject["id"].AsInt);
         }

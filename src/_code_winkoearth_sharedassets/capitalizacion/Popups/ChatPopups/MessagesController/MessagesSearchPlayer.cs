@@ -62,7 +62,7 @@ public class MessagesSearchPlayer : MonoBehaviour
 	void NameUnique(JSONClass json)
 	{
 		Debug.Log(json.ToString());
-		if(json["data"].AsObject["id"].Value != null 
+		if(!string.IsNullOrEmpty(json["data"].AsObject["id"].Value) 
 		   && json["data"].AsObject["id"].Value != ConnectionManager.userID )
 		{
 			GetInfo(json["data"].AsObject["id"].AsInt);
