@@ -561,6 +561,8 @@ public class PopupManager : MonoBehaviour
 
         DestroyPopup(ref _popupChoice, PopupChoiceRef);
         DestroyPopup(ref _popupAlert, PopupAlertRef);
+        if (popup == _popupStore)
+            DestroyPopup(ref _popupStore, PopupStoreRef);
         canvas.gameObject.SetActive(!closeCanvas);
         back.SetActive(false);
         backSmall.SetActive(false);
