@@ -84,6 +84,13 @@ public class GoalsData
 		}
 		obj["power"] = aclasses;
 
+		JSONClass asmclasses = new JSONClass();
+		foreach(KeyValuePair<TitanClass, int> pair in assembled)
+		{
+			asmclasses[pair.Key.ToString().ToLower()] = new JSONData(pair.Value);
+		}
+		obj["assembled"] = asmclasses;
+
 		JSONClass bclasses = new JSONClass();
 		foreach(KeyValuePair<string, int> pair in battle)
 		{
@@ -102,6 +109,11 @@ public class GoalsData
 			rclasses[pair.ToString().ToLower()] = tmp;	
 		}
 		obj["rank"] = rclasses;
+
+		JSONClass resources = new JSONClass();
+		resources["t"] = new JSONData(titanium);
+		resources["u"] = new JSONData(uranium);
+		obj["resources"] = resources;
 		return obj;
 	}
 
