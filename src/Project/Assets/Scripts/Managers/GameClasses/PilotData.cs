@@ -136,7 +136,7 @@ public class PilotData
 		try
 		{
 			int xp = Mathf.RoundToInt(vals.pilotXpMin +
-			                          (vals.pilotXpMax - vals.pilotXpMin)/(vals.pilotLevelMax - 1) * (level - 1) +
+			                          (float)(vals.pilotXpMax - vals.pilotXpMin)/(vals.pilotLevelMax - 1) * (level - 1) +
 			                          (vals.pilotXpLast - vals.pilotXpMax) / Mathf.Pow(vals.pilotLevelMax - 1, 2) * Mathf.Pow(level - 1, 2));
 			return xp;
 		}
@@ -160,7 +160,7 @@ public class PilotData
 			return 1;
 
 		float a = (XP_LAST - XP_MAX) / Mathf.Pow(LEVEL_MAX - 1, 2);
-		float b = (XP_MAX - XP_MIN) / LEVEL_MAXF;
+		float b = (XP_MAX - XP_MIN) / (LEVEL_MAXF - 1);
 		float c = XP_MIN - xp;
 
 		float level = (-b + Mathf.Sqrt(b * b - 4 * a * c)) / (2 * a);
