@@ -19,6 +19,7 @@ public class PlayerTitanPart
     {
         rarity = aRarity;
         titanPart = aTitanPart;
+        uid = aUID;
         if (generateUID && string.IsNullOrEmpty(aUID))
         {
             uid = PlayerManager.Instance.player.GetNextPieceID();
@@ -154,9 +155,10 @@ public class PlayerTitanPart
     {
         string auxType = this.titanPart.partType == TitanPartType.ARM ? string.Format("arm_{0}", this.titanPart.attackType.ToString().ToLower()) : this.titanPart.partType.ToString().ToLower();
 
+        rarity = TitanSubCategory.LEGENDARY;
+
         string auxId = string.Format("{0}_{1}_{2}", auxType, this.titanPart.titanCategory.ToString().ToLower(), rarity.ToString().ToLower());
 
-        rarity = TitanSubCategory.LEGENDARY;
         Tools.GetMaxArmor(this, false);
 
         ObmelorDictionary<TitanPartModification, uint> auxPair = GameDataManager.Instance.pieceStats[this.titanPart.titanClass][auxId];
