@@ -9,6 +9,7 @@ namespace UnityEngine
 		public int sortingOrder;
 		public RenderMode renderMode;
 		public Camera worldCamera;
+		public float scaleFactor = 1;
 		public static void ForceUpdateCanvases() { }
 	}
 

@@ -109,7 +109,7 @@ public class InventoryPiece : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         Vector2 canvasSize = canvasRectTransform.sizeDelta;
 
         if (canvas.renderMode == RenderMode.ScreenSpaceOverlay || (canvas.renderMode == RenderMode.ScreenSpaceCamera && canvas.worldCamera == null)) {
-            value = screenPosition;
+            value = screenPosition / canvas.scaleFactor;
             minPos = Vector2.zero;
             maxPos = canvasSize;
         } else {
