@@ -227,7 +227,7 @@ public class DragControl : MonoBehaviour {
 							StatsControl attackerStatsControl = _myStatsControl;
 
 							int[] farestTile = null;
-							if(currentPath != null && currentPath.Length > 0 && currentPath[1] != null)
+							if(currentPath != null && currentPath.Length > 1 && currentPath[1] != null)
 								farestTile = Tools.FindFarestTileInRangeInPath(
 									currentPath,
 									_myBattleComponent.getCurrentEnergyRange(),
