@@ -291,7 +291,9 @@ public class NewAssemblerController : MonoBehaviour, IPilotsPanelReceiver {
 
             lblNoPilot.SetActive(true);
             lblPilotName.gameObject.SetActive(false);
-            lblPilotLevel.gameObject.SetActive(false);
+            if(lblPilotLevel != null) {
+                lblPilotLevel.gameObject.SetActive(false);
+            }
         }
 
         // pilot details visibility
