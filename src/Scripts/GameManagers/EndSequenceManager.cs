@@ -1323,7 +1323,7 @@ public class EndSequenceManager : MonoBehaviour
           }
         }
       }
-      else if (!MegaManagerBattle.instance.isPvP && !MegaManagerBattle.instance.isPveEvent && GlobalVariables.ruinLevelGenerationData.pieceReward != null && !PlayerManager.Instance.player.availablePveMaps[PVEMode.NORMAL].ContainsKey(GlobalVariables.ruinLevelGenerationData.levelId))
+      else if (!MegaManagerBattle.instance.isPvP && !MegaManagerBattle.instance.isPveEvent && GlobalVariables.ruinLevelGenerationData.pieceReward != null && (!PlayerManager.Instance.player.availablePveMaps[PVEMode.NORMAL].ContainsKey(GlobalVariables.ruinLevelGenerationData.levelId) || this.IsLevelCompletedForFirstTime))
       {
         PlayerTitanPart part = RandomPartCreator.GetDefinedTitanPartBoss(GlobalVariables.ruinLevelGenerationData.pieceReward);
         bool pieceRepeated = false;
