@@ -298,7 +298,11 @@ public class PopupItemsShow : MonoBehaviour
         foreach (PlayerTitanPart part in partsClaimed)
         {
             if (PlayerManager.Instance.player.GetTitanParts().ContainsKey(part.uid))
+            {
+                int idIndex = partsClaimed.IndexOf(part);
                 part.uid = player.GetNextPieceID();
+                piecesIds[idIndex] = part.uid;
+            }
             bool variable = false;
             PlayerManager.Instance.player.AddTitanPart(part, ref variable);
         }
