@@ -204,6 +204,15 @@ namespace Game.Tests
 				Assert.True(Game.RunUntil(() => game.Got("/pvp/result")));
 				Assert.True(Game.RunUntil(() => PlayerManager.Instance.player.trophies > 620), "trophies " + PlayerManager.Instance.player.trophies + "; " + string.Join(" | ", game.Received().Where(r => r.Contains("pvp"))) + "; " + string.Join(" | ", game.Exceptions.Select(e => e.Message)));
 				Assert.Equal(1, (int)System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(game.Data, "server", "world.json")))["alliances"]["1"]["flags"]);
+				// back in the base's PvP panel, a player's colony is attacked on the usual grid, not the alliances'
+				const string collect = "Managers/canvasVictory/collectButton", colony = "Canvas/MainMenu/mainPanel/battlePanel(Clone)/pvpPanel/connectedPanel/colony1/attack";
+				for (int tap = 0; tap < 3 && UnityPlayer.Program.Find(colony) == null; tap++)
+					if (Game.RunUntil(() => UnityPlayer.Program.Find(collect) != null || UnityPlayer.Program.Find(colony) != null) && UnityPlayer.Program.Find(colony) == null) Game.Tap(collect, 60);
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find(colony) != null));
+				Game.RunUntil(() => false, 120);
+				Game.Tap(colony);
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find("BattleCanvas/pvpAttackButton") != null));
+				Assert.Equal(120, GridControl.WORLD_HEIGHT);
 			}
 		}
 

@@ -112,6 +112,7 @@ public class MainMenuController : MonoBehaviour
 		var interrupted = false;
 
 		Time.timeScale = 1;
+		GlobalVariables.Defense.GO_TO_ALLIANCES = GlobalVariables.PvP.ALLIANCE_WAR_BATTLE = false;
 
 		TutorialManager.instance.checkPointsManager.CheckCheckPoint(false);
 
