@@ -602,7 +602,10 @@ public class TutorialManager : MonoBehaviour, IOnSceneLoadedObserver
         if (this._contextSteps == null)
             return;
         if (!this._contextSteps[this.activeContextTutorial].ContainsKey(this._stepId))
+        {
             this.EndTutorialContext();
+            return;
+        }
         else if (this._contextSteps[this.activeContextTutorial][this._stepId].isContextualCheckpoint)
             this.SendTutorialEndFunnel();
         if (!this._contextSteps[this.activeContextTutorial][this._stepId].activatedManually && !this.keepForNexttouchStep)
@@ -646,7 +649,10 @@ public class TutorialManager : MonoBehaviour, IOnSceneLoadedObserver
         if (this._battleSteps == null)
             return;
         if (!this._battleSteps[this.activeBattleTutorial].ContainsKey(this._stepId))
+        {
             this.EndTutorialBattle();
+            return;
+        }
         if (!this._battleSteps[this.activeBattleTutorial][this._stepId].activatedManually && !this.keepForNexttouchStep)
             this.DeactivateSkillDependecies(this._battleSteps[this.activeBattleTutorial][this._stepId]);
         if (this._keepForNextTouch != null)
