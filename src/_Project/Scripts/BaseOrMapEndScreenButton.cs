@@ -42,7 +42,7 @@ public class BaseOrMapEndScreenButton : MonoBehaviour
                 for (int i = 0; i < GlobalVariables.SELECTED_TITANS.Length; i++)
                 {
                     Titan titam = GlobalVariables.SELECTED_TITANS[i];
-                    if (titam.armor > 0)
+                    if (titam != null && titam.armor > 0)
                     {
                         someAlive = true;
                         break;
