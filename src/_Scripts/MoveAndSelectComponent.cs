@@ -241,7 +241,7 @@ public class MoveAndSelectComponent : MonoBehaviour {
 			
 			if (_checkForPath) {
 				int[][] _tempPath = AStar.Search(new int[]{_x,_z},_currenttTarget,_currentOmmitLastNode,_objectID.myID, _go, null);
-				if (_tempPath != null && _tempPath.Length > 0 && _tempPath[0][0] == _x && _tempPath[0][1] == _z && _tempPath[1] != null) {
+				if (_tempPath != null && _tempPath.Length > 1 && _tempPath[0][0] == _x && _tempPath[0][1] == _z && _tempPath[1] != null) {
 					_passThrough = _tempPath != null && _tempPath.Length > 2;
 					if (GridControl.instance.registerMeOnGrid(_objectID.myID, _go, _tempPath[1][0],_tempPath[1][1], true, _statsControl, _passThrough)) {
 						InitMove(new int[2]{_x,_z},_currenttTarget,_currentOmmitLastNode);
@@ -368,7 +368,7 @@ public class MoveAndSelectComponent : MonoBehaviour {
 			_path = pathGiven;
 		}
 
-		if (_path != null && _path.Length > 0 && _path[0][0] == startPosition[0] && _path[0][1] == startPosition[1] && _path[1] != null) {
+		if (_path != null && _path.Length > 1 && _path[0][0] == startPosition[0] && _path[0][1] == startPosition[1] && _path[1] != null) {
 			_passThrough = _path != null && _path.Length > 2;
 
 			if (GridControl.instance.registerMeOnGrid(_objectID.myID, _go, _path[1][0],_path[1][1], true, _statsControl, _passThrough)) {
@@ -701,7 +701,7 @@ public class MoveAndSelectComponent : MonoBehaviour {
 				
 				if (!_targetInRange || _obsBeetBool || SELECTED_OBJECT.moveAndSelectComponent.moving) {
 					int[] closestResult = null;
-					if (path != null && path.Length > 0 && path[1] != null) {
+					if (path != null && path.Length > 1 && path[1] != null) {
 						closestResult  = Tools.FindFarestTileInRangeInPath(path,_otherBattleComponent.getCurrentEnergyRange(),transform.position, !_statsControlOther.canAttackThroughObstacles,
 						                                                             SELECTED_OBJECT.transform, _otherId, _statsControlOther);
 					}

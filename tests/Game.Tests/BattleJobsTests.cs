@@ -185,6 +185,8 @@ namespace Game.Tests
 				Assert.Equal("charge", skill.name);
 				Assert.InRange(int.Parse(Game.TextOf(charge + "/myCoolDownText")), (int)skill.coolDown - 1, (int)System.Math.Ceiling(skill.coolDown));
 				Assert.True(UnityEngine.Vector3.Distance(skill.sender.transform.position, UnityEngine.GameObject.Find("canon(Clone)").transform.position) < skill.range);
+				Game.Tap("BattleCanvas/titanButtons/select_titan_button_01", 10);
+				Game.Tap("canon(Clone)/mesh", 30); // an attack order where it stands: a path of one tile
 				Assert.Empty(game.Exceptions);
 			}
 		}
