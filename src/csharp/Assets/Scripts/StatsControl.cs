@@ -126,6 +126,13 @@ public class StatsControl : MonoBehaviour
 			Destroy(armorSlider.gameObject);
 		}
 
+		if(shieldSlider != null)
+		{
+			ALL_BARS.Remove(shieldSlider.gameObject);
+
+			Destroy(shieldSlider.gameObject);
+		}
+
 		_myPilotComponent = null;
 		_myTankAnimationControl = null;
 		_myRangedAnimationControl = null;
@@ -828,7 +835,7 @@ public class StatsControl : MonoBehaviour
 
 		bool impact = false;
 
-		if(myTitanAIBaseComponent != null)
+		if(myTitanAIBaseComponent != null && currentAttackingObject != null)
 		{
 			myTitanAIBaseComponent.WasHit(currentAttackingObject.gameObject);
 		}
