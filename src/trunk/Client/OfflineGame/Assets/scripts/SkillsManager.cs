@@ -735,12 +735,13 @@ public class SkillsManager : MonoBehaviour {
 
 
 
-				GameObject selObj = MoveAndSelectComponent.SELECTED_OBJECT.obj;
+				SelectedTitan prevSelected = MoveAndSelectComponent.SELECTED_OBJECT;
+				GameObject selObj = prevSelected != null ? prevSelected.obj : null;
 				MoveAndSelectComponent.SELECTED_OBJECT = new SelectedTitan(CURRNET_BATTLE_COMPONENT_FOR_SKILL.gameObject);
 				if(!meleeCharge){
 					obj.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
 				}
-				MoveAndSelectComponent.SELECTED_OBJECT = new SelectedTitan(selObj);
+				MoveAndSelectComponent.SELECTED_OBJECT = prevSelected != null ? new SelectedTitan(selObj) : null;
 
 
 				if(CURRNET_BATTLE_COMPONENT_FOR_SKILL != null && CURRNET_BATTLE_COMPONENT_FOR_SKILL.currentSkillAura != null){
