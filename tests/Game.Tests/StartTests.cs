@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 8's jobs, from the console player's start as a person would run them.
+	// The start's jobs, from the console player's start as a person would run them.
 	public class StartTests
 	{
 		[Fact]
