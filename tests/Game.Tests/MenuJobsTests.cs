@@ -343,6 +343,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ForgeRankAndModificationGoalsAreClaimedOnceReached()
+		{
+			// the veteran with 10 forges (upgrade goal 10), the tank at the top rank (goal 7), the support's four pieces of modification z (titans goal 3)
+			var state = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.Server.StatesDir, "veteran.json")));
+			state["goals"]["total_params"]["num_forged"] = 10;
+			state["titans"]["1"]["xp"] = 20000;
+			state["titans"]["4"].AsObject().Remove("collect");
+			foreach (string piece in new[] { "13", "14", "17", "18" }) state["pieces"][piece]["mod"] = "z";
+			string file = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllText(file, state.ToJsonString());
+			using (var game = InMainMenu(file))
+			{
+				Game.Tap("Canvas/MainMenu/mainPanel/main_base", 30);
+				Assert.Equal(("3", "8"), (Game.TextOf("ConnectionManager/Canvas/popupAllGoals/TITANS/notification"), Game.TextOf("ConnectionManager/Canvas/popupAllGoals/UPGRADE/notification")));
+				Game.Tap("ConnectionManager/Canvas/popupAllGoals/UPGRADE", 5);
+				Game.Tap("ConnectionManager/Canvas/popupAllGoals/goalsRoot/goalPrefab(Clone)#8/claim", 30);
+				Assert.Equal(320, PlayerManager.Instance.player.GetCredits());
+				Assert.True(Game.RunUntil(() => game.Got("\"cmd\":\"goal_claim\",\"group\":\"upgrade\",\"goal\":10")));
+			}
+			System.IO.File.Delete(file);
+		}
+
+		[Fact]
 		public void TheProfileShowsThePlayerAndSendsANewNameAndIcon()
 		{
 			using (var game = InMainMenu())

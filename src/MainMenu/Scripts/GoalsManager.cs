@@ -352,6 +352,11 @@ public class GoalPiece : Goal
 				return string.Format("{0}/{1}", PlayerManager.Instance.player.goals.dailyData.numForged, number);
 			case GoalTypes.PIECE_USE_FUSER:
 				return string.Format("{0}/{1}", PlayerManager.Instance.player.goals.goalsData.fuserUsed, 1);
+			case GoalTypes.PIECE_FORGE:
+				return string.Format("{0}/{1}", PlayerManager.Instance.player.goals.goalsData.numForged, number);
+			case GoalTypes.PIECE_RANK_UP:
+			case GoalTypes.PIECE_RANK_UP_SPECIFIC:
+				return string.Format("{0}/{1}", GetMaxRank(), rank);
 		}
 		return base.GetProgressText();
 	}
@@ -366,8 +371,22 @@ public class GoalPiece : Goal
 				return PlayerManager.Instance.player.goals.dailyData.numForged >= number;
 			case GoalTypes.PIECE_USE_FUSER:
 				return PlayerManager.Instance.player.goals.goalsData.fuserUsed >= 1;
+			case GoalTypes.PIECE_FORGE:
+				return PlayerManager.Instance.player.goals.goalsData.numForged >= number;
+			case GoalTypes.PIECE_RANK_UP:
+			case GoalTypes.PIECE_RANK_UP_SPECIFIC:
+				return GetMaxRank() >= rank;
 		}
 		return false;
+	}
+
+	// the highest rank of the player's assembled titans of the class: a titan's pieces rank up with it in the fuser
+	int GetMaxRank()
+	{
+		int m = 0;
+		foreach (Titan t in PlayerManager.Instance.player.titans.Values)
+			if (t.titanClass == titanClass && t.collected) m = Mathf.Max(m, t.rank);
+		return m;
 	}
 }
 
@@ -524,6 +543,8 @@ public class GoalTitan : Goal
 				return string.Format("{0}/{1}", PlayerManager.Instance.player.goals.goalsData.GetNumTitansAssembled(titanClass), 1);
 			case GoalTypes.TITAN_REACH_POWER:
 				return string.Format("{0}/{1}", PlayerManager.Instance.player.goals.goalsData.GetTitanMaxPower(titanClass), power);
+			case GoalTypes.TITAN_COMBO_MODIFICATION:
+				return string.Format("{0}/{1}", HasComboTitan() ? 1 : 0, 1);
 		}
 		return base.GetProgressText();
 	}
@@ -536,7 +557,17 @@ public class GoalTitan : Goal
 				return PlayerManager.Instance.player.goals.goalsData.GetNumTitansAssembled(titanClass) >= 1;
 			case GoalTypes.TITAN_REACH_POWER:
 				return PlayerManager.Instance.player.goals.goalsData.GetTitanMaxPower(titanClass) >= power;
+			case GoalTypes.TITAN_COMBO_MODIFICATION:
+				return HasComboTitan();
 		}
+		return false;
+	}
+
+	// an assembled titan of the class whose four pieces all have the goal's modification
+	bool HasComboTitan()
+	{
+		foreach (Titan t in PlayerManager.Instance.player.titans.Values)
+			if (t.titanClass == titanClass && t.collected && t.IsHero() && t.body.titanPart.partModification.ToString().ToLower() == modification) return true;
 		return false;
 	}
 }
