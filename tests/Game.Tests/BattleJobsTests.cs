@@ -246,6 +246,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARevengeFromTheBattleLogBetsByBothPlayersTrophies()
+		{
+			using (var game = InMainMenu())
+			{
+				// Player1 (540 trophies) beat the veteran (620): pvp.json's table bets 20 to win and 15 to lose at that difference
+				System.IO.File.WriteAllText(System.IO.Path.Combine(game.Data, "server", "world.json"), "{\"logs\":[{\"id\":\"1\",\"ts\":" + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 600)
+					+ ",\"result\":\"win\",\"attacker\":{\"id\":1,\"name\":\"Player1\",\"icon\":1,\"trophies\":540},\"defender\":{\"id\":" + ConnectionManager.userID + ",\"name\":\"Veteran\",\"icon\":1,\"trophies\":620},\"trophies\":{\"global\":-15}}]}");
+				game.Start("veteran.json");
+				Assert.True(Game.RunUntil(() => MainMenuController.Instance != null && Game.TextOf("TopBar/lblPlayerName") == "Veteran"));
+				Game.RunUntil(() => false, 60);
+				Game.Tap("Canvas/MainMenu/btnMessages", 10);
+				const string revenge = "CanvasChat/messagesController/logController/scrollRect/root/logSlot(Clone)/btnRevenge";
+				Assert.True(Game.RunUntil(() => UnityPlayer.Program.Find(revenge) != null));
+				Game.Tap(revenge);
+				Assert.True(Game.RunUntil(() => SceneManager.GetActiveScene().name == "BattleEditor" && GlobalVariables.PvP.ENEMY_PLAYER != null));
+				Assert.Equal((20, 15), (GlobalVariables.PvP.TROFIEZ_BET.win, GlobalVariables.PvP.TROFIEZ_BET.lose));
+			}
+		}
+
+		[Fact]
 		public void TheRankingsShowThePlayersByTrophiesAndThePrizes()
 		{
 			using (var game = InMainMenu())

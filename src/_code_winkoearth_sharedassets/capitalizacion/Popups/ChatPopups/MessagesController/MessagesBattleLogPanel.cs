@@ -146,13 +146,13 @@ public class MessagesBattleLogPanel : MonoBehaviour
 		for(int i=0;i<responseData.Count;++i)
 		{
 			JSONClass log = responseData[i].AsObject;
-			int fakeR = 746344;
+			int myTrophies = PlayerManager.Instance.player.trophies;
 			string fakeP = "asdf555";
 
 			string hash = log["attacker"].AsObject["id"].Value + "_" + log["ts"].Value;
 
 			GameObject logSlot = ObjectsInstantiator.LoadObject(BattleLogSlotPrefab);
-			logSlot.GetComponent<BattleLogSlot>().Init(i+1, log, this, fakeR, fakeP, !aux.Contains(hash));
+			logSlot.GetComponent<BattleLogSlot>().Init(i+1, log, this, myTrophies, fakeP, !aux.Contains(hash));
 			logSlot.transform.SetParent(root);
 			logSlot.transform.SetAsFirstSibling();
 			logSlot.transform.localScale = Vector3.one;
