@@ -71,7 +71,7 @@ public class PlayerPilot
     {
         PlayerPilot clonedPilot = new PlayerPilot()
         {
-            xp = xp,
+            _xp = xp,
             titan = titan,
             level = level,
             name = name,
