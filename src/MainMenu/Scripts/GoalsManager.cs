@@ -385,7 +385,12 @@ public class GoalPiece : Goal
 	{
 		int m = 0;
 		foreach (Titan t in PlayerManager.Instance.player.titans.Values)
-			if (t.titanClass == titanClass && t.collected) m = Mathf.Max(m, t.rank);
+		{
+			if (t.titanClass == titanClass && t.collected)
+			{
+				m = Mathf.Max(m, t.rank);
+			}
+		}
 		return m;
 	}
 }
@@ -567,7 +572,12 @@ public class GoalTitan : Goal
 	bool HasComboTitan()
 	{
 		foreach (Titan t in PlayerManager.Instance.player.titans.Values)
-			if (t.titanClass == titanClass && t.collected && t.IsHero() && t.body.titanPart.partModification.ToString().ToLower() == modification) return true;
+		{
+			if (t.titanClass == titanClass && t.collected && t.IsHero() && t.body.titanPart.partModification.ToString().ToLower() == modification)
+			{
+				return true;
+			}
+		}
 		return false;
 	}
 }
